@@ -1,0 +1,5 @@
+using Server;
+
+public class ChatListController : ListController<ChatMessage>
+{
+}

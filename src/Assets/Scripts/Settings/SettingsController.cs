@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using static GlobalServiceLocator;
+
+public class SettingsController : BaseSettingsController
+{
+}

@@ -1,0 +1,5 @@
+#region
+#endregion
+
+public class RoleListController : SimpleListController<Role> {
+}

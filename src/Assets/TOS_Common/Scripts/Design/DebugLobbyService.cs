@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DebugLobbyService : LobbyService {
+    public DebugLobbyService(INetworkService networkService) : base(networkService)
+    {}
+}

@@ -1,0 +1,6 @@
+using TMPro;
+using UnityEngine.EventSystems;
+
+public class FriendChatPanelController : BaseFriendChatPanelController
+{
+}

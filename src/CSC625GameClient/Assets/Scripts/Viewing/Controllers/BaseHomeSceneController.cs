@@ -1,0 +1,5 @@
+using System;
+using Client.Global;
+
+[Serializable]
+public class ViewStateDictionary : SerializableDictionary<BaseHomeSceneController.View, BaseHomeSceneController.ViewControllerState> {}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Manages the burger menu for the user.
+/// </summary>
+public class BurgerMenuController : BaseBurgerMenuController
+{
+}

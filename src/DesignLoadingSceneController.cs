@@ -1,0 +1,29 @@
+using SELVOVAN.ForeverLibs.TileMap;
+using SELVOVAN.ForeverLibs.TileMap.ForeverInfo;
+using SELVOVAN.ForeverLibs.TileMap.Core;
+using System.Collections;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+using Logging = SELVOVAN.ForeverLibs.Logging;
+
+public class DesignLoadingSceneController : UIController
+{
+    public string BundleName;
+    public string PrefabPath;
+
+    public void Start()
+    {
+        StartCoroutine(Preload());
+    }
+
+    IEnumerator Preload()
+    {
+        // This will ensure the components in the Boot scene have loaded.
+        yield return new WaitForServiceInitialization();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Server
+{
+    public class PayPalCCSaleCompleteMessage : BaseMessage
+    {
+        public PayPalCCSaleCompleteMessage(byte[] data) : base(data){ }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Server
+{
+	public class ReturnToHomeMessage : BaseMessage 
+	{
+		public ReturnToHomeMessage(byte[] data) : base(data) 
+		{ 
+		}
+	}
+}

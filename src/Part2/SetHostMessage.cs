@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Server
+{
+	public class SetHostMessage : BaseMessage 
+	{
+		public SetHostMessage(byte[] data) : base(data) 
+		{ 
+		}
+	}
+}

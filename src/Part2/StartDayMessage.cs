@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Server
+{
+    public class StartDayMessage : BaseMessage
+    {
+        public StartDayMessage(byte[] data) : base(data) { }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Server
+{
+    public class StartDefenseMessage : BaseMessage
+    {
+        public StartDefenseMessage(byte[] data) : base(data) { }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Server
+{
+    public class StartJudgementMessage : BaseMessage
+    {
+        public StartJudgementMessage(byte[] data) : base(data) { }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Server
+{
+    public class StartNightTransitionMessage : BaseMessage
+    {
+        public StartNightTransitionMessage(byte[] data) : base(data) { }
+    }
+}

@@ -1,0 +1,10 @@
+public class PirateTargetBehavior : TargetBehavior
+{
+    public override bool IsValidAbilityTarget(GameState gameState, Player player, Player target)
+    {
+        if (gameState == null || player == null || target == null)
+            return false;
+
+        return base.IsValidAbilityTarget(gameState, player, target) && target.IsAlive && target != player && !target.Tags.IsSet(PlayerTag.RecentlyDueled);
+    }
+}

@@ -1,0 +1,8 @@
+using BMG;
+using System.Xml;
+
+public abstract class IBackgroundService : ILoaded<XmlDocument>
+{
+    abstract public void Load(XmlDocument xmlDoc);
+    abstract public BackgroundData GetBackground(int id);
+}

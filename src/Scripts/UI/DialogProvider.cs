@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DialogProvider : MonoBehaviour
+{
+	public DialogController Prefab;
+}

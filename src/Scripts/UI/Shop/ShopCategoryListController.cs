@@ -1,0 +1,3 @@
+public class ShopCategoryListController : SimpleListController<Shop.Category>
+{
+}

@@ -1,0 +1,3 @@
+public class ShopCustomPurchasePanelDictionary : SerializableDictionary <Shop.CategoryType, PurchaseProductController>
+{
+}

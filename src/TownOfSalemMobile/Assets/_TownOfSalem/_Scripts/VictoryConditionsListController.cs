@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// List of Victory Conditions
+/// </summary>
+public class VictoryConditionsListController : SimpleListController<string> {
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using TMPro;
+
+public class CategoryButtonController : MonoBehaviour
+{
+    public TextMeshProUGUI NameLabel;
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using RSG;
+using DorsaTra.Profile;
+using DorsaTra.AccountSystem;
+using DorsaTra.Authentication;
+
+public abstract class IPlatformService
+{
+}

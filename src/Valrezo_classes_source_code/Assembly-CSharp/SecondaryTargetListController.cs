@@ -1,0 +1,8 @@
+public class SecondaryTargetListController : SimpleListController<Player>
+{
+
+    public SecondaryTargetListController()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+public class TargetMenuListController : BaseTargetMenuListController {
+
+    public TargetMenuListController() {
+
+    }
+}
