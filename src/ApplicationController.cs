@@ -14,7 +14,6 @@ using RSG;
 using UnityEngine.SceneManagement;
 using TypeReferences;
 using Client;
-using HomeTown.DataTransferObjects;
 
 public class ApplicationController : UIController
 {

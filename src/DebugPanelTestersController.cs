@@ -1,8 +1,3 @@
-using SELVOVAN.CodeGenerator;
-using SELVOVAN.ForeverLibs.TileMap;
-using SELVOVAN.ForeverLibs.TileMap.ForeverInfo;
-using SELVOVAN.ForeverLibs.TileMap.Core;
-using SELVOVAN.ForeverLibs.TileMap.ColorPicker;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using Logging = SELVOVAN.ForeverLibs.Logging;
 
 public class DebugPanelTestersController : UIController
 {

@@ -1,6 +1,3 @@
-using SELVOVAN.ForeverLibs.TileMap;
-using SELVOVAN.ForeverLibs.TileMap.ForeverInfo;
-using SELVOVAN.ForeverLibs.TileMap.Core;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
@@ -9,7 +6,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-using Logging = SELVOVAN.ForeverLibs.Logging;
 
 public class DesignLoadingSceneController : UIController
 {

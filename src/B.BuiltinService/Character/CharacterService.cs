@@ -1,6 +1,5 @@
 using System.Xml;
 using UnityEngine;
-using DorsaTra.Localization.Source.L10N_Stuff;
 using RSG;
 
 public abstract class ICharacterService : ILoaded<XmlDocument>

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using UnityEngine;
-using DorsaTra.Localization.Source.L10N_Stuff;
 
 public class HouseService : IHouseService
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SocialPointCore;
 using StackableFSM;
 using UnityEngine;
 

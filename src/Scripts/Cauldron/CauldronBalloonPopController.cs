@@ -1,5 +1,4 @@
 using UnityEngine;
-using SalemUnity;
 
 public class CauldronBalloonPopController : MonoBehaviour
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine.Events;
 
-using SalemUnity;
 
 
 public class CauldronViewController : HomeViewController

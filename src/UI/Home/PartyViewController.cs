@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using Unity.Cloud.UserReporting.Plugin;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

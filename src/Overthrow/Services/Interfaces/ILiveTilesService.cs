@@ -1,4 +1,3 @@
-using Overthrow.ApiResponseObjects.Core;
 using System;
 using System.Collections.Generic;
 using System.Xml;

@@ -1,5 +1,3 @@
-using Overthrow.ApiResponseObjects;
-using Overthrow.ApiResponseObjects.Core;
 using System;
 using System.Collections.Generic;
 

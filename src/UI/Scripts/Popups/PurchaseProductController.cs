@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using SalemLWF;
+using static SalemLWF;
 using UnityEngine.UI;
 
 [Serializable]

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using TMPro;
-using SalemLWF;
+using static SalemLWF;
 
 public class PurchaseResultPopupController : UIController
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Facepunch.Steamworks;
 
 public class HostControlPanelController : MonoBehaviour
 {

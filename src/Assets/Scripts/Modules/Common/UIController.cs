@@ -1,8 +1,6 @@
 using RSG;
 using System;
 using UnityEngine;
-using Slots;
-using Slots.LWF;
 
 public class UIController : MonoBehaviour
 {

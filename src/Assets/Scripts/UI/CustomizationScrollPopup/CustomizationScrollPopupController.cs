@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Disney.Kelowna.Common;
-using SalemLWF;
+using static SalemLWF;
 
 public class CustomizationScrollPopupController : UIController
 {

@@ -1,11 +1,10 @@
 using System;
-using Disney.Kelowna.Common;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using SalemLWF;
+using static SalemLWF;
 using UnityEngine.Events;
 
 public class CustomizationSelectionListItem : UIController

@@ -1,4 +1,3 @@
-using B83.Image.BMP;
 using System;
 using UnityEngine;
 

@@ -1,6 +1,3 @@
-using Bmg.Shop;
-using Facebook.Unity;
-using Loader;
 using System;
 using System.Collections;
 using System.Collections.Generic;

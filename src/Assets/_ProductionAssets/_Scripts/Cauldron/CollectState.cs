@@ -1,5 +1,3 @@
-using Bmg.Shop;
-using Loader;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Loader;
 using UnityEngine;
 
 public class ComeBackAllDoneState : BaseCauldronState {

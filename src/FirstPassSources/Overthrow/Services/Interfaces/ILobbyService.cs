@@ -1,4 +1,3 @@
-using Overthrow.ApiResponseObjects;
 using System;
 
 public abstract class ILobbyService

@@ -1,7 +1,5 @@
 using System;
 using Server;
-using Client.User;
-using Mafia.Client;
 using UnityEngine;
 using Client.Lobby;
 using Client.Home;

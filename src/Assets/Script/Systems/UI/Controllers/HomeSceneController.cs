@@ -1,8 +1,6 @@
 using System.Diagnostics;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using static Constants.MessageFilter;
-using MiniJSON;
 using System;
 using Random = UnityEngine.Random;
 using UnityEngine.Networking;

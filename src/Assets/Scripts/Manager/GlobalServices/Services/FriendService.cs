@@ -3,13 +3,7 @@ using System;
 
 using UnityEngine;
 
-using Bloodthirst.Network.Server;
 
-using Bloodthirst.Network.Client;
-using Bloodthirst.Network.Client.Global;
-using Bloodthirst.Network.Client.Home;
-using Bloodthirst.Network.Client.Friend;
-using Bloodthirst.Network.Client.Lobby;
 using UnityEngine.UI;
 
 public class FriendService : IFriendService

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Analytics;
-using I2.Loc;
 using RSG;
 using TMPro;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Client.Services;
-using Client.Services.Shop;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using TMPro;
-using SalemLWF;
-using Client.Services.Shop;
-using LoginUnityPlugin;
+using static SalemLWF;
 using UnityEngine.UI;
 using UnityEngine;
  

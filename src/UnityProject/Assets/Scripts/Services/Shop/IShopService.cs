@@ -1,19 +1,10 @@
-using Facebook.Unity;
-using RSG;
 using System;
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using Unity.Cloud.UserReporting;
 
-using AccountResult = Authentication.LoginWithBMGResultCallback;
-using DorsaTra.Profile;
-using DorsaTra.AccountSystem;
 
-using Observable = System.IObservable<WWW>;
-using Observer = System.IObserver<WWW>;
-using Configuration;
 
 public abstract class IShopService : ILoaded<XmlDocument> {
     protected IStore store_;

@@ -1,5 +1,3 @@
-using BomberGame.Common.Game;
-using Net.GameLogic;
 
 /// <summary>
 /// A representation of an active target

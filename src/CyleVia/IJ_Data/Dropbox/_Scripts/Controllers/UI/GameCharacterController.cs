@@ -1,5 +1,3 @@
-using BomberGame.Common;
-using BomberGame.Common.Game;
 using UnityEngine;
 
 public class GameCharacterController : LWFActorController {

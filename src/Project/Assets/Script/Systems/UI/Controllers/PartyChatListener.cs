@@ -1,4 +1,3 @@
-using Facepunch.Steamworks;
 using System;
 using System.Collections;
 using System.Diagnostics;

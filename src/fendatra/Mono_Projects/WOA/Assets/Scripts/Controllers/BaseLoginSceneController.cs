@@ -5,11 +5,9 @@ using System.Xml;
 using Client;
 using Facebook.Unity;
 using RSG;
-using Tarnation3;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Tarnation3.BehaviorToolKit;
 
 public class BaseLoginSceneController : UIController
 {

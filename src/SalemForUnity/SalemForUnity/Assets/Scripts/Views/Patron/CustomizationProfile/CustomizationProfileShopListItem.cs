@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using SalemLWF;
+using static SalemLWF;
 using TMPro;
 
 public class CustomizationProfileShopListItem : ListItem<ICustomizationData>

@@ -1,0 +1,122 @@
+// Stand-in for TextMesh Pro's input field and dropdown (TMPro.TMP_InputField, TMP_Dropdown).
+// Nothing is drawn and there is no keyboard: setting TMP_InputField.text raises onValueChanged when
+// it changes, and EndEdit ends an edit as the Enter key does (onSubmit, then onEndEdit; the
+// player's `type PATH TEXT`); setting TMP_Dropdown.value clamps it to the options and raises
+// onValueChanged when it changes.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_InputField : Selectable
+    {
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+
+        string text_ = "";
+        Graphic placeholder_;
+        OnChangeEvent onValueChanged_ = new OnChangeEvent();
+        SubmitEvent onEndEdit_ = new SubmitEvent();
+        SubmitEvent onSubmit_ = new SubmitEvent();
+
+        public OnChangeEvent onValueChanged { get { return onValueChanged_; } set { onValueChanged_ = value; } }
+        public SubmitEvent onEndEdit { get { return onEndEdit_; } set { onEndEdit_ = value; } }
+        public SubmitEvent onSubmit { get { return onSubmit_; } set { onSubmit_ = value; } }
+        public bool readOnly { get; set; }
+        public bool shouldHideMobileInput { get; set; }
+        /// Set by ActivateInputField, cleared when the edit ends or the field is deselected.
+        public bool isFocused { get; private set; }
+        /// Whether the last edit was ended by Escape: never, as there is no keyboard.
+        public bool wasCanceled { get; private set; }
+
+        /// The graphic shown while the field is empty. The scene would set it; here it is a text
+        /// on a child named Placeholder, made when first asked for.
+        public Graphic placeholder
+        {
+            get
+            {
+                if (placeholder_ == null && gameObject != null)
+                {
+                    var go = new GameObject("Placeholder");
+                    go.transform.SetParent(transform, false);
+                    placeholder_ = go.AddComponent<TextMeshProUGUI>();
+                }
+                return placeholder_;
+            }
+            set { placeholder_ = value; }
+        }
+
+        public string text
+        {
+            get { return text_; }
+            set
+            {
+                value = value ?? "";
+                if (value == text_) return;
+                text_ = value;
+                onValueChanged_.Invoke(text_);
+            }
+        }
+
+        public void ActivateInputField()
+        {
+            if (!isActiveAndEnabled || !IsInteractable()) return;
+            isFocused = true;
+        }
+
+        /// Ends the edit as the Enter key does (not in TMP; the player's `type` calls it): onSubmit,
+        /// then onEndEdit, each with the text as it is then.
+        public void EndEdit()
+        {
+            isFocused = false;
+            wasCanceled = false;
+            onSubmit_.Invoke(text_);
+            onEndEdit_.Invoke(text_);
+        }
+
+        /// No caret is drawn: these move nothing.
+        public void MoveTextEnd(bool shift) { }
+        public void MoveToEndOfLine(bool shift, bool ctrl) { }
+
+        public override void OnDeselect(BaseEventData eventData) { isFocused = false; base.OnDeselect(eventData); }
+    }
+
+    public class TMP_Dropdown : Selectable
+    {
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        [Serializable]
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public string text { get; set; }
+        }
+
+        int value_;
+        List<OptionData> options_ = new List<OptionData>();
+        DropdownEvent onValueChanged_ = new DropdownEvent();
+
+        public DropdownEvent onValueChanged { get { return onValueChanged_; } set { onValueChanged_ = value; } }
+        public List<OptionData> options { get { return options_; } set { options_ = value ?? new List<OptionData>(); } }
+
+        public int value
+        {
+            get { return value_; }
+            set
+            {
+                if (value == value_ || options_.Count == 0) return;
+                value_ = Mathf.Clamp(value, 0, options_.Count - 1);
+                onValueChanged_.Invoke(value_);
+            }
+        }
+
+        public void AddOptions(List<OptionData> options) { options_.AddRange(options); }
+        public void AddOptions(List<string> options) { foreach (string s in options) options_.Add(new OptionData(s)); }
+        public void ClearOptions() { options_.Clear(); value_ = 0; }
+    }
+}

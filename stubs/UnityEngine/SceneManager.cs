@@ -1,0 +1,89 @@
+// Stand-in for the Unity engine's scene manager. Scenes are not written: loading a scene ends the
+// objects not kept by DontDestroyOnLoad and creates the scene's root controllers from the table
+// that the player fills (scene name -> controller types). A load takes effect at the next frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool isLoaded { get { return name != null; } }
+        public string path { get { return name == null ? null : "Assets/Scenes/" + name + ".unity"; } }
+        public bool IsValid() { return name != null; }
+        public GameObject[] GetRootGameObjects() { return Engine.RootObjects().ToArray(); }
+        public override string ToString() { return name; }
+    }
+
+    public static class SceneManager
+    {
+        /// The player's table: for each scene, the types of the root controllers its scene file holds.
+        public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
+        /// The scenes' build order, for loads by index.
+        public static readonly List<string> BuildOrder = new List<string>();
+
+        static Scene active_ = new Scene { name = "Loading", buildIndex = 0 };
+        static readonly List<KeyValuePair<string, AsyncOperation>> pending_ = new List<KeyValuePair<string, AsyncOperation>>();
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        public static int sceneCount { get { return 1; } }
+        public static int sceneCountInBuildSettings { get { return BuildOrder.Count; } }
+        public static Scene GetActiveScene() { return active_; }
+        public static Scene GetSceneAt(int index) { return active_; }
+        public static Scene GetSceneByName(string name) { return name == active_.name ? active_ : default(Scene); }
+        public static bool SetActiveScene(Scene scene) { return scene.name == active_.name; }
+
+        public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
+        public static void LoadScene(int sceneBuildIndex) { LoadSceneAsync(sceneBuildIndex); }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(BuildOrder[sceneBuildIndex]); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            if (!Scenes.ContainsKey(sceneName))
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+                return null;
+            }
+            var op = new AsyncOperation { progress = 0.9f };
+            pending_.Add(new KeyValuePair<string, AsyncOperation>(sceneName, op));
+            if (pending_.Count == 1) Engine.RunOnMainThread(Process);
+            return op;
+        }
+        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
+        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
+
+        static void Process()
+        {
+            while (pending_.Count > 0)
+            {
+                var next = pending_[0];
+                if (!next.Value.allowSceneActivation) { Engine.RunOnMainThread(Process); return; }
+                pending_.RemoveAt(0);
+                Load(next.Key);
+                next.Value.Complete();
+            }
+        }
+
+        static void Load(string sceneName)
+        {
+            Scene old = active_;
+            Engine.UnloadScene();
+            sceneUnloaded?.Invoke(old);
+            active_ = new Scene { name = sceneName, buildIndex = Math.Max(0, BuildOrder.IndexOf(sceneName)) };
+            Time.timeSinceLevelLoad = 0f;
+            foreach (Type type in Scenes[sceneName])
+                new GameObject(type.Name).AddComponent(type);
+            activeSceneChanged?.Invoke(old, active_);
+            sceneLoaded?.Invoke(active_, LoadSceneMode.Single);
+        }
+    }
+}
