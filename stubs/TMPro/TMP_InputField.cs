@@ -28,7 +28,8 @@ namespace TMPro
         public SubmitEvent onSubmit { get { return onSubmit_; } set { onSubmit_ = value; } }
         public bool readOnly { get; set; }
         public bool shouldHideMobileInput { get; set; }
-        /// Set by ActivateInputField, cleared when the edit ends or the field is deselected.
+        /// Set by ActivateInputField or selecting the field, cleared when the edit ends or the
+        /// field is deselected.
         public bool isFocused { get; private set; }
         /// Whether the last edit was ended by Escape: never, as there is no keyboard.
         public bool wasCanceled { get; private set; }
@@ -82,6 +83,8 @@ namespace TMPro
         public void MoveTextEnd(bool shift) { }
         public void MoveToEndOfLine(bool shift, bool ctrl) { }
 
+        /// Selecting the field starts an edit, as in TMP; deselecting it ends the focus.
+        public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { isFocused = false; base.OnDeselect(eventData); }
     }
 

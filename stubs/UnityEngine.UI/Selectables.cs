@@ -159,8 +159,8 @@ namespace UnityEngine.UI
         public void RegisterToggle(Toggle toggle) { if (!toggles_.Contains(toggle)) toggles_.Add(toggle); }
         public void UnregisterToggle(Toggle toggle) { toggles_.Remove(toggle); }
 
-        public void NotifyToggleOn(Toggle toggle) { NotifyToggleOn(toggle, true); }
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback)
+        /// Turns the group's other toggles off.
+        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
             foreach (Toggle t in toggles_.ToArray())
             {
@@ -173,8 +173,7 @@ namespace UnityEngine.UI
         public IEnumerable<Toggle> ActiveToggles() { return toggles_.Where(t => t.isOn).ToArray(); }
         public Toggle GetFirstActiveToggle() { return toggles_.FirstOrDefault(t => t.isOn); }
 
-        public void SetAllTogglesOff() { SetAllTogglesOff(true); }
-        public void SetAllTogglesOff(bool sendCallback)
+        public void SetAllTogglesOff(bool sendCallback = true)
         {
             bool old = allowSwitchOff;
             allowSwitchOff = true;
@@ -206,23 +205,24 @@ namespace UnityEngine.UI
         SliderEvent onValueChanged_ = new SliderEvent();
 
         public SliderEvent onValueChanged { get { return onValueChanged_; } set { onValueChanged_ = value; } }
-        public float minValue { get { return min_; } set { min_ = value; Set(value_, true); } }
-        public float maxValue { get { return max_; } set { max_ = value; Set(value_, true); } }
-        public bool wholeNumbers { get { return wholeNumbers_; } set { wholeNumbers_ = value; Set(value_, true); } }
-        public float value { get { return wholeNumbers_ ? Mathf.Round(value_) : value_; } set { Set(value, true); } }
+        public float minValue { get { return min_; } set { min_ = value; Set(value_); } }
+        public float maxValue { get { return max_; } set { max_ = value; Set(value_); } }
+        public bool wholeNumbers { get { return wholeNumbers_; } set { wholeNumbers_ = value; Set(value_); } }
+        public float value { get { return wholeNumbers_ ? Mathf.Round(value_) : value_; } set { Set(value); } }
         public float normalizedValue
         {
             get { return Mathf.Approximately(min_, max_) ? 0f : Mathf.InverseLerp(min_, max_, value); }
             set { this.value = Mathf.Lerp(min_, max_, value); }
         }
 
-        void Set(float input, bool sendCallback)
+        /// Clamps to the range (rounds if wholeNumbers) and raises onValueChanged on a change.
+        void Set(float input)
         {
             float v = Mathf.Clamp(input, Mathf.Min(min_, max_), Mathf.Max(min_, max_));
             if (wholeNumbers_) v = Mathf.Round(v);
             if (value_ == v) return;
             value_ = v;
-            if (sendCallback) onValueChanged_.Invoke(v);
+            onValueChanged_.Invoke(v);
         }
     }
 

@@ -6,8 +6,15 @@ namespace UnityEngine
 {
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
+    public class Logger
+    {
+        public bool logEnabled { get; set; } = true;
+        public LogType filterLogType { get; set; } = LogType.Log;
+    }
+
     public static class Debug
     {
+        public static readonly Logger unityLogger = new Logger();
         /// Where messages go; the player sets it, tests may read it. Defaults to standard error.
         public static Action<LogType, string> Handler = (type, text) => Console.Error.WriteLine("[" + type + "] " + text);
         public static bool isDebugBuild { get { return true; } }
@@ -15,6 +22,7 @@ namespace UnityEngine
 
         static void Write(LogType type, object message, string stack = "")
         {
+            if (!unityLogger.logEnabled) return;
             string text = message == null ? "Null" : message.ToString();
             Handler?.Invoke(type, text);
             Application.RaiseLog(text, stack, type);

@@ -43,10 +43,9 @@ namespace UnityEngine.Events
         protected Delegate[] CurrentCalls() { return Listeners.ToArray(); }
 
         public void RemoveAllListeners() { Listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
-        /// How many runtime listeners are registered (not in Unity; for tests and the player).
+        /// How many listeners are registered (not in Unity; the player shows whether a control
+        /// is wired).
         public int ListenerCount { get { return Listeners.Count; } }
-        public override string ToString() { return base.ToString() + " " + GetType().FullName; }
     }
 
     [Serializable]

@@ -100,7 +100,7 @@ namespace UnityEngine
             clone.name = go.name + "(Clone)";
             clone.transform.SetParent(parent, instantiateInWorldSpace);
             foreach (var pair in map)
-                if (pair.Key is Component) Cloner.CopyFields(pair.Key, pair.Value, map);
+                if (pair.Key is Component && !(pair.Key is Transform)) Cloner.CopyFields(pair.Key, pair.Value, map);
             clone.AwakeHierarchy();
             return comp != null ? map[comp] : clone;
         }
@@ -154,8 +154,15 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in Fields(source.GetType()))
             {
-                if (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsPublic) continue;
-                if (!IsSerialized(f)) continue;
+                if (f.DeclaringType.Assembly == typeof(Object).Assembly)
+                {
+                    // The engine's own components keep what they hold (texts, values, sprites),
+                    // but not their place in the engine nor their events' listeners.
+                    Type d = f.DeclaringType;
+                    if (d == typeof(Component) || d == typeof(Behaviour) || d == typeof(MonoBehaviour) || f.IsInitOnly
+                        || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
+                }
+                else if (!IsSerialized(f)) continue;
                 f.SetValue(target, CopyValue(f.GetValue(source), map));
             }
         }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Server;
 using UnityEngine.SceneManagement;
 using TMPro;
-using SELVOVAN;
+using BMG;
 
 public class TOSNetworkService : INetworkService
 {

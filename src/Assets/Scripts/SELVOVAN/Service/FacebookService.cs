@@ -5,14 +5,14 @@ using Facebook.Unity;
 
 public class FacebookService : IFacebookService
 {
-    protected SELVOVAN.IServiceLogger logger;
+    protected BMG.IServiceLogger logger;
 
     protected SharedInfoProfile profile;
 
     private const string PUBLIC_PROFILE = "public_profile";
     private const string PUBLISH_ACTIONS = "publish_actions";
 
-    public FacebookService(SharedInfoProfile profile, SELVOVAN.IServiceLogger logger)
+    public FacebookService(SharedInfoProfile profile, BMG.IServiceLogger logger)
     {
         this.logger = logger;
         this.profile = profile;
