@@ -189,19 +189,19 @@ namespace UnityEngine
     /// Plays nothing: holds the clip, volume and play state the scripts set.
     public class AudioSource : Behaviour
     {
-        float started_;
+        float playStart_;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float time { get { return isPlaying ? Time.time - started_ : 0f; } set { } }
+        public float time { get { return isPlaying ? Time.time - playStart_ : 0f; } set { } }
         public bool isPlaying { get; private set; }
         public float panStereo { get; set; }
         public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
-        public void Play() { isPlaying = true; started_ = Time.time; }
+        public void Play() { isPlaying = true; playStart_ = Time.time; }
         public void Play(ulong delay) { Play(); }
         public void PlayDelayed(float delay) { Play(); }
         public void PlayOneShot(AudioClip clip) { }

@@ -113,7 +113,7 @@ namespace UnityEngine
         internal static GameObject CloneHierarchy(GameObject source, Dictionary<Object, Object> map)
         {
             var clone = new GameObject(source.name, source.transform is RectTransform);
-            clone.activeSelf_ = source.activeSelf;
+            clone.activeSelf_ = source.activeSelf || source.isPrefab_;
             clone.tag = source.tag;
             clone.layer = source.layer;
             map[source] = clone;
@@ -137,7 +137,7 @@ namespace UnityEngine
 
         internal static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
             if (f.Name.Contains("k__BackingField")) return f.GetCustomAttribute<SerializeField>() != null;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;

@@ -106,7 +106,7 @@ namespace UnityEngine
             Fill(JsonNode.Parse(json) as JsonObject, ref obj);
         }
 
-        static IEnumerable<FieldInfo> Serialized(Type type) { return Cloner.Fields(type).Where(f => !f.IsStatic && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized && !f.IsInitOnly); }
+        static IEnumerable<FieldInfo> Serialized(Type type) { return Cloner.Fields(type).Where(f => !f.IsStatic && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly); }
 
         static void Fill(JsonObject node, ref object obj)
         {
