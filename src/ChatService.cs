@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Server;
 using Client;
+using BaseMessage = Server.BaseMessage;
 
 public struct SystemCommand
 {

@@ -187,7 +187,7 @@ public abstract class ISteamService
     public System.Action<bool> OnShowSteamLinkPopup = (ignoreSuppress) => { };
     public System.Action<int> OnShowSteamPrepurchasePopup = (flag) => { };
 
-    public abstract Client Client { get; }
+    public abstract Facepunch.Steamworks.Client Client { get; }
 
     public abstract void Update();
     public abstract void Destroy();

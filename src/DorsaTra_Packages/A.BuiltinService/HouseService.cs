@@ -32,7 +32,8 @@ public class HouseService : IHouseService
             id = 0;
         }
 
-        if (position < 0 || position > housesXML_.houses[id].position.Length - 1)
+        HousesXML.House house = Array.Find(housesXML_.houses, h => h.id == id);
+        if (position < 0 || position > house.position.Length - 1)
         {
             Debug.LogWarningFormat("Unknown House Position {0}. Defaulting to Position 0", position);
             position = 0;
@@ -41,7 +42,7 @@ public class HouseService : IHouseService
         houseData.Id = id;
         houseData.Position = position;
 
-        HousesXML.Position pris = housesXML_.houses[id].position[position];
+        HousesXML.Position pris = house.position[position];
 
         switch (type)
         {

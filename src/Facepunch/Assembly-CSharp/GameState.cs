@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using StackableFSM;
 using UnityEngine;
 
 public class GameState
@@ -21,7 +20,9 @@ public class GameState
 		Judgement,
 		Innocent,
 		LastWords,
-		EndGame
+		EndGame,
+		Initial = PickNames,
+		Lobby = PickNames
 	}
 
 	public GameMode GameMode;

@@ -506,11 +506,15 @@ public class AssetService : IAssetService
             localAssetUrl = "file://" + platformConfig_.LocalAssetDirectory.TrimEnd(Path.PathSeparator) + "WebAssets/" + filename;
             Logger.LogFormat("[<color=purple>StreamingAsset</color>] <b>{0}</b>", localAssetUrl);
             yield return LoadFile<TType>(localAssetUrl, handler, processor, (obj) => { promise.Resolve(obj); });
+            if (promise.CurState == PromiseState.Pending)
+                promise.Reject(new Exception(string.Format("File not found: {0}", localAssetUrl)));
         }
         else if (IsFreshlyCached(filename))
         {            
             Logger.LogFormat("[<color=olive>Cache</color>] <b>{0}</b>", localUrl);
             yield return LoadFile<TType>(localUrl, handler, processor, (obj) => { promise.Resolve(obj); });
+            if (promise.CurState == PromiseState.Pending)
+                promise.Reject(new Exception(string.Format("File not found: {0}", localUrl)));
         }
         else
         {

@@ -18,7 +18,7 @@ public class BackgroundService : IBackgroundService
     public override BackgroundData GetBackground(int id)
     {
         BackgroundData data = new BackgroundData();
-        BackgroundsXML.Background bg = backgroundsXML_.backgrounds[id];
+        BackgroundsXML.Background bg = System.Array.Find(backgroundsXML_.backgrounds, b => b.id == id);
 
         data.Id = bg.id;
         data.Name = bg.Name;

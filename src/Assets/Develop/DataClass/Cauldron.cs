@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using StateMachine;
 
 public class Cauldron 
 {

@@ -1,16 +1,10 @@
 using System;
-using Actor;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using Globals;
-using StateMachine;
-using Timers;
 using UnityEngine;
 using System.Xml;
-using Actor.States;
 using BMG;
-using Strings;
 using Random = System.Random;
 
 public class CharacterService : ICharacterService
@@ -69,9 +63,10 @@ public class CharacterService : ICharacterService
                 id = 0;
             }
 
-            var character = charactersXML_.characters[id];
-            var shared = charactersXML_.characters[id].SharedData;
-            var positionData = charactersXML_.characters[id].PositionData.Position[position];
+            data.Id = id;
+            var character = Array.Find(charactersXML_.characters, c => c.id == id);
+            var shared = character.SharedData;
+            var positionData = character.PositionData.Position[position];
 
 
 

@@ -357,8 +357,9 @@ public class TOSNetworkService : INetworkService
             OnMessage[messageType].Invoke(message);
             OnAnyMessage.Invoke(message);
         }
-        catch (NetworkMessageParseException ex)
+        catch (System.Reflection.TargetInvocationException tie) when (tie.InnerException is NetworkMessageParseException)
         {
+            NetworkMessageParseException ex = (NetworkMessageParseException)tie.InnerException;
             logger_.LogException(ex);
             throw ex;
         }

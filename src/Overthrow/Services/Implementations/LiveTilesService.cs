@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
-using ApiExt = Overthrow.ApiResponseObjects.Core.ExtensionMethods;
+using ApiExt = ExtensionMethods;
 
 public class LiveTilesService : ILiveTilesService
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BMG;
 using Client;
 using Server;
+using BaseMessage = Server.BaseMessage;
 using Shop;
 using UnityEngine;
 

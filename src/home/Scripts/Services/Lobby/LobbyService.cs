@@ -84,7 +84,7 @@ public class LobbyService : ILobbyService
 
     public override void SendChatMessage(string text)
     {
-        networkService_.SendMessage(new ChatMessage(text));
+        networkService_.SendMessage(new Client.Global.ChatMessage(text));
     }
 
     public override void AcceptRankedQueue()

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using System;
 
 using UnityEngine;
-
-
+using Server;
+using Client.Friend;
+using Client.Home;
 using UnityEngine.UI;
 
 public class FriendService : IFriendService
@@ -418,7 +419,7 @@ public class FriendService : IFriendService
 
 	protected void HandleFriendMessage( BaseMessage msg )
 	{
-		FriendMessage message = (FriendMessage)msg;
+		Server.FriendMessage message = (Server.FriendMessage)msg;
 
 		if( string.IsNullOrEmpty( message.Message.Trim() ) )
 		{
@@ -558,7 +559,7 @@ public class FriendService : IFriendService
 	{
 		if( friend != null && string.IsNullOrEmpty( message.Trim() ) == false )
 		{
-			networkService_.SendMessage( new FriendMessage( friend.UserName, message.Trim() ) );
+			networkService_.SendMessage( new Client.Friend.FriendMessage( friend.UserName, message.Trim() ) );
 		}
 	}
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Server = ToSNetworking.Messaging.ServerMessages;
-using Client = ToSNetworking.Messaging.ClientMessages;
 using BMG;
 
 public class GameService : IGameService
@@ -164,19 +162,19 @@ public class GameService : IGameService
     #region Game actions
     public override void LeaveGame()
     {
-        ToSNetworking.Messaging.ClientMessages.Global.ReturnHomeMessage message = new ToSNetworking.Messaging.ClientMessages.Global.ReturnHomeMessage();
+        Client.Global.ReturnHomeMessage message = new Client.Global.ReturnHomeMessage();
         networkService_.SendMessage(message);
     }
     
     public override void LeaveEndGame()
     {
-        ToSNetworking.Messaging.ClientMessages.Game.LeaveGameMessage message = new ToSNetworking.Messaging.ClientMessages.Game.LeaveGameMessage();
+        Client.Game.LeaveGameMessage message = new Client.Game.LeaveGameMessage();
         networkService_.SendMessage(message);
     }
 
     public override void PickName(string name)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.RequestNameMessage(name));
+        networkService_.SendMessage(new Client.Game.RequestNameMessage(name));
     }
 
     /// <summary>
@@ -208,17 +206,17 @@ public class GameService : IGameService
             {
                 if (ActiveGameState.CurrentPhase != GameState.Phase.Night)
                 {
-                    networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.DayTargetMessage(position));
+                    networkService_.SendMessage(new Client.Game.DayTargetMessage(position));
                 }
                 else
                 {
-                    networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.NightTargetMessage(position));
+                    networkService_.SendMessage(new Client.Game.NightTargetMessage(position));
                 }
             }
         }
         else if (targetId == 2)
         {
-            networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.NightTargetSecondMessage(position));
+            networkService_.SendMessage(new Client.Game.NightTargetSecondMessage(position));
         }
     }
 
@@ -234,7 +232,7 @@ public class GameService : IGameService
 
     public override void VoteForPlayer(int position)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.VoteTargetMessage(position));
+        networkService_.SendMessage(new Client.Game.VoteTargetMessage(position));
         ActiveGameState.Me.VoteTarget = ActiveGameState.Players[position];
     }
 
@@ -242,26 +240,26 @@ public class GameService : IGameService
     {
         if (ActiveGameState.Me.VoteTarget != null)
         {
-            networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.VoteTargetMessage(ActiveGameState.Me.VoteTarget.Position));
+            networkService_.SendMessage(new Client.Game.VoteTargetMessage(ActiveGameState.Me.VoteTarget.Position));
             ActiveGameState.Me.VoteTarget = null;
         }
     }
 
     public override void JudgeGuilty()
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.VoteGuiltyMessage());
+        networkService_.SendMessage(new Client.Game.VoteGuiltyMessage());
     }
 
     public override void JudgeInnocent()
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.VoteInnocentMessage());
+        networkService_.SendMessage(new Client.Game.VoteInnocentMessage());
     }
     
     public override void SetLastWill(string will)
     {
         ActiveGameState.Me.MyLastWill = will;
 
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.SendLastWillMessage(will));
+        networkService_.SendMessage(new Client.Game.SendLastWillMessage(will));
     }
 
     public override void SetForgedWill(string will)
@@ -270,7 +268,7 @@ public class GameService : IGameService
         {
             ActiveGameState.ForgedWill = will;
 
-            networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.SendForgedWillMessage(will));
+            networkService_.SendMessage(new Client.Game.SendForgedWillMessage(will));
         }
     }
 
@@ -307,7 +305,7 @@ public class GameService : IGameService
     
     public override void ReportPlayer(ReportedPlayerInfo reportedPlayerInfo)
     {
-        ToSNetworking.Messaging.ClientMessages.Game.SendReportMessage sendReportMessage = new ToSNetworking.Messaging.ClientMessages.Game.SendReportMessage(
+        Client.Game.SendReportMessage sendReportMessage = new Client.Game.SendReportMessage(
             reportedPlayerInfo.Position,
             reportedPlayerInfo.Reason,
             reportedPlayerInfo.Description
@@ -331,10 +329,10 @@ public class GameService : IGameService
             switch (noteType)
             {
                 case DeathNoteType.Jailor:
-                    networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.SendJailorDeathNoteMessage(note));
+                    networkService_.SendMessage(new Client.Game.SendJailorDeathNoteMessage(note));
                     break;
                 default:
-                    networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.SendDeathNoteMessage(note));
+                    networkService_.SendMessage(new Client.Game.SendDeathNoteMessage(note));
                     break;
             }
         }
@@ -382,39 +380,39 @@ public class GameService : IGameService
 
     public override void ChoosePotion(PotionMasterPotionType potionType)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.PotionChosenMessage(potionType));
+        networkService_.SendMessage(new Client.Game.PotionChosenMessage(potionType));
     }
 
     public override void HypnotistSelection(int choice)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.HypnotistChoiceMessage(choice));
+        networkService_.SendMessage(new Client.Game.HypnotistChoiceMessage(choice));
     }
     
     public override void PirateSelection(int attack)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.PirateDuelSelectionMessage(attack));
+        networkService_.SendMessage(new Client.Game.PirateDuelSelectionMessage(attack));
     }
 
     public override void SetFactionTarget(int position, int lastServerRequest)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.MafiaTargetMessage(position, lastServerRequest));
+        networkService_.SendMessage(new Client.Game.MafiaTargetMessage(position, lastServerRequest));
     }
 
     public override void SetNightTarget(int position)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.NightTargetMessage(position));
+        networkService_.SendMessage(new Client.Game.NightTargetMessage(position));
     }
 
     public override void Taunt(int position, int tauntId)
     {
-        networkService_.SendMessage(new ToSNetworking.Messaging.ClientMessages.Game.TauntTargetMessage(position, 1, tauntId));
+        networkService_.SendMessage(new Client.Game.TauntTargetMessage(position, 1, tauntId));
     }
     #endregion
 
     #region Server message handlers
-    protected void OnServerPickNames(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerPickNames(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.PickNamesMessage pickNamesMsg = (ToSNetworking.Messaging.ServerMessages.PickNamesMessage) msg;
+        Server.PickNamesMessage pickNamesMsg = (Server.PickNamesMessage) msg;
         if (ActiveGameRules.GameModes.ContainsKey(pickNamesMsg.GameMode))
         {
             ActiveGameState           = new GameState();
@@ -428,33 +426,33 @@ public class GameService : IGameService
         }
     }
     
-    protected void OnServerRoleLotsInfo(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerRoleLotsInfo(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.RoleLotsInfoMessage roleMsg = (ToSNetworking.Messaging.ServerMessages.RoleLotsInfoMessage) msg;
+        Server.RoleLotsInfoMessage roleMsg = (Server.RoleLotsInfoMessage) msg;
         RaiseOnRoleLotsInfo(roleMsg.RoleLots);
     }
     
-    protected void OnServerDeathAnimationsChosen(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerDeathAnimationsChosen(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.DeathAnimationsChosenMessage deathAnimationMsg = (ToSNetworking.Messaging.ServerMessages.DeathAnimationsChosenMessage) msg;
+        Server.DeathAnimationsChosenMessage deathAnimationMsg = (Server.DeathAnimationsChosenMessage) msg;
         foreach (var deathAnimation in deathAnimationMsg.DeathAnimations)
         {
             GetOrCreatePlayerAt(deathAnimation.Key).DeathAnimation = (DeathAnimation)deathAnimation.Value;
         }
     }
 
-    protected void OnServerCharactersChosen(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerCharactersChosen(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.CharactersChosenMessage charMsg = (ToSNetworking.Messaging.ServerMessages.CharactersChosenMessage) msg;
+        Server.CharactersChosenMessage charMsg = (Server.CharactersChosenMessage) msg;
         foreach (var character in charMsg.Characters)
         {
             GetOrCreatePlayerAt(character.Key).CharacterId = character.Value;
         }
     }
 
-    protected void OnServerPetsChosen(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerPetsChosen(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.PetsChosenMessage petMsg = (ToSNetworking.Messaging.ServerMessages.PetsChosenMessage) msg;
+        Server.PetsChosenMessage petMsg = (Server.PetsChosenMessage) msg;
         foreach (var pet in petMsg.Pets)
         {
             GetOrCreatePlayerAt(pet.Key).PetId = pet.Value;
@@ -463,18 +461,18 @@ public class GameService : IGameService
         RaiseOnCustomizationsReceived();
     }
 
-    protected void OnServerHousesChosen(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerHousesChosen(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.HousesChosenMessage houseMsg = (ToSNetworking.Messaging.ServerMessages.HousesChosenMessage) msg;
+        Server.HousesChosenMessage houseMsg = (Server.HousesChosenMessage) msg;
         foreach (var house in houseMsg.Houses)
         {
             GetOrCreatePlayerAt(house.Key).HouseId = house.Value;
         }
     }
     
-    protected void OnServerHowManyAbilitiesLeft(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerHowManyAbilitiesLeft(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.HowManyAbilitiesLeftMessage HowManyAbilitiesLeftMsg = (ToSNetworking.Messaging.ServerMessages.HowManyAbilitiesLeftMessage) msg;
+        Server.HowManyAbilitiesLeftMessage HowManyAbilitiesLeftMsg = (Server.HowManyAbilitiesLeftMessage) msg;
         if (ActiveGameState.Me != null && ActiveGameState.Me.CurrentRole != null)
         {
             ActiveGameState.Me.AbilitiesRemaining = HowManyAbilitiesLeftMsg.AbilityCount;
@@ -486,16 +484,16 @@ public class GameService : IGameService
         }
     }
     
-    protected void OnServerNamesAndPositions(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerNamesAndPositions(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.NamesAndPositionsMessage namesAndPositionsMessage = (ToSNetworking.Messaging.ServerMessages.NamesAndPositionsMessage) msg;
+        Server.NamesAndPositionsMessage namesAndPositionsMessage = (Server.NamesAndPositionsMessage) msg;
         
         GetOrCreatePlayerAt(namesAndPositionsMessage.Position).Name = namesAndPositionsMessage.PlayerName;
     }
     
-    protected void OnServerRoleAndPosition(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerRoleAndPosition(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.RoleAndPositionMessage roleAndPositionMessage = (ToSNetworking.Messaging.ServerMessages.RoleAndPositionMessage) msg;
+        Server.RoleAndPositionMessage roleAndPositionMessage = (Server.RoleAndPositionMessage) msg;
 
         ActiveGameState.Me              = ActiveGameState.Players[roleAndPositionMessage.Position];
         ActiveGameState.Me.CurrentRole  = ActiveGameRules.Roles[roleAndPositionMessage.RoleId];
@@ -513,9 +511,9 @@ public class GameService : IGameService
         RaiseOnRoleInfo();
     }
     
-    protected void OnServerRoleList(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerRoleList(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.RoleListMessage roleListMessage = (ToSNetworking.Messaging.ServerMessages.RoleListMessage) msg;
+        Server.RoleListMessage roleListMessage = (Server.RoleListMessage) msg;
 
         foreach (int roleId in roleListMessage.Roles)
         {
@@ -526,7 +524,7 @@ public class GameService : IGameService
     }
 
     #region Game Transition
-    protected void OnServerFirstDayTransition(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerFirstDayTransition(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             SetGamePhase(GameState.Phase.FirstDayTransition);
@@ -539,9 +537,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerOtherMafia(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerOtherMafia(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.OtherMafiaMessage otherMafiaMessage  = (ToSNetworking.Messaging.ServerMessages.OtherMafiaMessage) msg;
+            Server.OtherMafiaMessage otherMafiaMessage  = (Server.OtherMafiaMessage) msg;
             for(int i = 0; i < otherMafiaMessage.Positions.Length; i++) {
                 ActiveGameState.Players[otherMafiaMessage.Positions[i]].CurrentRole = ActiveGameRules.Roles[otherMafiaMessage.Roles[i]];
             }
@@ -551,7 +549,7 @@ public class GameService : IGameService
         }
     }
     
-    protected void OnServerStartFirstDay(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartFirstDay(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             SetGamePhase(GameState.Phase.FirstDay);
@@ -569,9 +567,9 @@ public class GameService : IGameService
         }
 	}
 
-    protected void OnServerUserLeftGame(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserLeftGame(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.UserLeftGameMessage message = (ToSNetworking.Messaging.ServerMessages.UserLeftGameMessage) msg;
+        Server.UserLeftGameMessage message = (Server.UserLeftGameMessage) msg;
         if (message != null
               && !message.ShouldRemoveFromLobby
               && ActiveGameState != null
@@ -596,9 +594,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerUserDisconnected(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserDisconnected(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.UserDisconnectedMessage message = (ToSNetworking.Messaging.ServerMessages.UserDisconnectedMessage) msg;
+        Server.UserDisconnectedMessage message = (Server.UserDisconnectedMessage) msg;
         if(IsValidGameInitializedWithOrWithoutMe()) {
             if (message != null && message.Position < ActiveGameState.Players.Count && ActiveGameState.Players[message.Position] != null)
             {
@@ -622,10 +620,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerUserChosenName(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserChosenName(Server.BaseMessage msg)
     {
         if(IsValidGameInitializedWithOrWithoutMe()) {
-            ToSNetworking.Messaging.ServerMessages.UserChosenNameMessage message = (ToSNetworking.Messaging.ServerMessages.UserChosenNameMessage) msg;
+            Server.UserChosenNameMessage message = (Server.UserChosenNameMessage) msg;
             ActiveGameState.Players[message.Position].Name = message.PlayerName;
             RaiseOnUserChosenName(message.Position, message.PlayerName, message.StringTableId);
         }
@@ -634,10 +632,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerWhoDiedAndHow(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerWhoDiedAndHow(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.WhoDiedAndHowMessage message = (ToSNetworking.Messaging.ServerMessages.WhoDiedAndHowMessage) msg;
+            Server.WhoDiedAndHowMessage message = (Server.WhoDiedAndHowMessage) msg;
 
             Player playerWhoDied = ActiveGameState.Players[message.Position];
             
@@ -670,10 +668,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTellLastWill(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTellLastWill(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TellLastWillMessage message = (ToSNetworking.Messaging.ServerMessages.TellLastWillMessage) msg;
+            Server.TellLastWillMessage message = (Server.TellLastWillMessage) msg;
             if (message.HasLastWill)
             {
                 ActiveGameState.Players[message.Position].LastWill = message.WillText;
@@ -685,7 +683,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerFullMoonNight(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerFullMoonNight(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             ActiveGameState.Tags.Set(GameTag.FullMoon);
@@ -696,7 +694,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartNightTransition(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartNightTransition(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             ResetVoting();
@@ -727,7 +725,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartNight(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartNight(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             SetGamePhase(GameState.Phase.Night);
@@ -762,7 +760,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartDay(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartDay(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             ActiveGameState.DayNumber++;
@@ -792,10 +790,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartDayTransition(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartDayTransition(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.StartDayTransitionMessage message = (ToSNetworking.Messaging.ServerMessages.StartDayTransitionMessage)msg;
+            Server.StartDayTransitionMessage message = (Server.StartDayTransitionMessage)msg;
 
             if (message != null && message.DeadPositions != null)
             {
@@ -816,7 +814,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartDiscussion(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartDiscussion(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             SetGamePhase(GameState.Phase.Discussion);
@@ -827,10 +825,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartVoting(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartVoting(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.StartVotingMessage message = (ToSNetworking.Messaging.ServerMessages.StartVotingMessage)msg;
+            Server.StartVotingMessage message = (Server.StartVotingMessage)msg;
 
             SetGamePhase(GameState.Phase.Voting);
 			RaiseOnVoting (message.TimeRemainingSeconds);
@@ -840,10 +838,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartDefenseTransition(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartDefenseTransition(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.StartDefenseTransitionMessage message = (ToSNetworking.Messaging.ServerMessages.StartDefenseTransitionMessage)msg;
+            Server.StartDefenseTransitionMessage message = (Server.StartDefenseTransitionMessage)msg;
 
             ResetVoting();
 
@@ -859,10 +857,10 @@ public class GameService : IGameService
     #endregion
 
     #region Voting
-    protected void OnServerUserVoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserVoted(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.UserVotedMessage message = (ToSNetworking.Messaging.ServerMessages.UserVotedMessage)msg;
+            Server.UserVotedMessage message = (Server.UserVotedMessage)msg;
 
             ActiveGameState.Players[message.TargetPosition].VoteCount += message.VoteCount;
 
@@ -873,10 +871,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerUserChangedVote(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserChangedVote(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.UserChangedVoteMessage message = (ToSNetworking.Messaging.ServerMessages.UserChangedVoteMessage) msg;
+            Server.UserChangedVoteMessage message = (Server.UserChangedVoteMessage) msg;
 
             ActiveGameState.Players[message.PreviousTargetPosition].VoteCount -= message.VoteCount;
             ActiveGameState.Players[message.TargetPosition].VoteCount += message.VoteCount;
@@ -888,10 +886,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerUserCanceledVote(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserCanceledVote(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.UserCanceledVoteMessage message = (ToSNetworking.Messaging.ServerMessages.UserCanceledVoteMessage) msg;
+            Server.UserCanceledVoteMessage message = (Server.UserCanceledVoteMessage) msg;
 
             ActiveGameState.Players[message.TargetPosition].VoteCount -= message.VoteCount;
 
@@ -902,7 +900,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartJudgement(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartJudgement(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             SetGamePhase(GameState.Phase.Judgement);
@@ -913,10 +911,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTellJudgementVotes(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTellJudgementVotes(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TellJudgementVotesMessage message = (ToSNetworking.Messaging.ServerMessages.TellJudgementVotesMessage)msg;
+            Server.TellJudgementVotesMessage message = (Server.TellJudgementVotesMessage)msg;
             RaiseOnTellJudgmentVotes (message.Position, message.Vote);
         }
         else {
@@ -924,10 +922,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerJudgementVoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerJudgementVoted(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.JudgementVotedMessage message = (ToSNetworking.Messaging.ServerMessages.JudgementVotedMessage)msg;
+            Server.JudgementVotedMessage message = (Server.JudgementVotedMessage)msg;
 
             RaiseOnJudgementVoted (message.Position);
         }
@@ -936,10 +934,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerChangedJudgementVote(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerChangedJudgementVote(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.ChangedJudgementVoteMessage message = (ToSNetworking.Messaging.ServerMessages.ChangedJudgementVoteMessage)msg;
+            Server.ChangedJudgementVoteMessage message = (Server.ChangedJudgementVoteMessage)msg;
             RaiseOnChangedJudgementVote (message.Position);
         }
         else {
@@ -947,10 +945,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerCanceledJudgementVote(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerCanceledJudgementVote(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.CanceledJudgementVoteMessage message = (ToSNetworking.Messaging.ServerMessages.CanceledJudgementVoteMessage)msg;
+            Server.CanceledJudgementVoteMessage message = (Server.CanceledJudgementVoteMessage)msg;
             RaiseOnCanceledJudgementVote (message.Position);
         }
         else {
@@ -960,10 +958,10 @@ public class GameService : IGameService
     #endregion
 
     #region Trials
-    protected void OnServerTrialNotGuilty(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTrialNotGuilty(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TrialNotGuiltyMessage message = (ToSNetworking.Messaging.ServerMessages.TrialNotGuiltyMessage)msg;
+            Server.TrialNotGuiltyMessage message = (Server.TrialNotGuiltyMessage)msg;
             
 			RaiseOnInnocent(message.InnocentVoteCount, message.GuiltyVoteCount);
         }
@@ -972,10 +970,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTrialGuilty(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTrialGuilty(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TrialGuiltyMessage message = (ToSNetworking.Messaging.ServerMessages.TrialGuiltyMessage)msg;
+            Server.TrialGuiltyMessage message = (Server.TrialGuiltyMessage)msg;
 
             SetGamePhase(GameState.Phase.LastWords);
 			RaiseOnGuilty (message.InnocentVoteCount, message.GuiltyVoteCount);
@@ -987,10 +985,10 @@ public class GameService : IGameService
     #endregion
 
     #region Endgame
-    protected void OnServerSomeoneHasWon(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerSomeoneHasWon(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.SomeoneHasWonMessage message = (ToSNetworking.Messaging.ServerMessages.SomeoneHasWonMessage)msg;
+            Server.SomeoneHasWonMessage message = (Server.SomeoneHasWonMessage)msg;
 
             List<Player> winningPlayers = new List<Player>();
             if (message != null && message.WinningPositions != null)
@@ -1011,9 +1009,9 @@ public class GameService : IGameService
     #endregion
 
     #region After Game Screen
-    protected void OnServerAfterGameScreenData(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerAfterGameScreenData(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.AfterGameScreenDataMessage message = (ToSNetworking.Messaging.ServerMessages.AfterGameScreenDataMessage)msg;
+        Server.AfterGameScreenDataMessage message = (Server.AfterGameScreenDataMessage)msg;
 
         ActiveEndGameData = new EndGameData
         {
@@ -1042,16 +1040,16 @@ public class GameService : IGameService
         RaiseOnGameClosed();
     }
 
-    protected void OnServerAfterGameScreenChat(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerAfterGameScreenChat(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.AfterGameScreenChatMessage message = (ToSNetworking.Messaging.ServerMessages.AfterGameScreenChatMessage)msg;
+        Server.AfterGameScreenChatMessage message = (Server.AfterGameScreenChatMessage)msg;
 
         RaiseOnAfterGameScreenChat(message.Position, message.Message);
     }
 
-    protected void OnServerAfterGameScreenUserInfo(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerAfterGameScreenUserInfo(Server.BaseMessage msg)
     {
-        ToSNetworking.Messaging.ServerMessages.AfterGameScreenUserInfoMessage message = (ToSNetworking.Messaging.ServerMessages.AfterGameScreenUserInfoMessage)msg;
+        Server.AfterGameScreenUserInfoMessage message = (Server.AfterGameScreenUserInfoMessage)msg;
 
         Dictionary<int, EndGamePartyMemberStatus> checkUserState = message.UserState;
         if (ActiveEndGameData != null && checkUserState != null)
@@ -1071,10 +1069,10 @@ public class GameService : IGameService
     #endregion
 
     #region Other Messages
-    protected void OnServerStringTableMessage(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStringTableMessage(Server.BaseMessage msg)
     {
         if(IsValidGameInitializedWithOrWithoutMe()) {
-            ToSNetworking.Messaging.ServerMessages.StringTableMessage message = (ToSNetworking.Messaging.ServerMessages.StringTableMessage)msg;
+            Server.StringTableMessage message = (Server.StringTableMessage)msg;
 
             if (message.StringTableId == UIStringTable.UITable_Blackmailed && ActiveGameState.Me != null)
             {
@@ -1088,10 +1086,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerLookoutNightAbilityMessage(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerLookoutNightAbilityMessage(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.LookoutNightAbilityMessage message = (ToSNetworking.Messaging.ServerMessages.LookoutNightAbilityMessage)msg;
+            Server.LookoutNightAbilityMessage message = (Server.LookoutNightAbilityMessage)msg;
             RaiseOnLookoutNightAbilityMessage (message.Position);
         }
         else {
@@ -1099,7 +1097,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerUserDied(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerUserDied(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             ActiveGameState.Me.Tags.Unset(PlayerTag.Blackmailed);
@@ -1110,10 +1108,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerResurrection(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerResurrection(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.ResurrectionMessage message = (ToSNetworking.Messaging.ServerMessages.ResurrectionMessage)msg;
+            Server.ResurrectionMessage message = (Server.ResurrectionMessage)msg;
             RaiseOnResurrection(message.Position);
         }
         else {
@@ -1121,9 +1119,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerSpyNightInfo(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerSpyNightInfo(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.SpyNightInfoMessage message = (ToSNetworking.Messaging.ServerMessages.SpyNightInfoMessage)msg;
+            Server.SpyNightInfoMessage message = (Server.SpyNightInfoMessage)msg;
             RaiseOnSpyNightInfo(message.SpyMessageIds);
         }
         else {
@@ -1131,10 +1129,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTellTownAmnesiacChangedRole(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTellTownAmnesiacChangedRole(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TellTownAmnesiacChangedRoleMessage message = (ToSNetworking.Messaging.ServerMessages.TellTownAmnesiacChangedRoleMessage) msg;
+            Server.TellTownAmnesiacChangedRoleMessage message = (Server.TellTownAmnesiacChangedRoleMessage) msg;
             RaiseOnTellTownAmnesiacChangedRole (ActiveGameRules.Roles[message.Role]);
         }
         else {
@@ -1142,7 +1140,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerBroughtBackToLife(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerBroughtBackToLife(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             RaiseOnBroughtBackToLife();
@@ -1152,7 +1150,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerBeingJailed(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerBeingJailed(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             ActiveGameState.Me.Tags.Set(PlayerTag.RoleBlocked);
@@ -1164,10 +1162,10 @@ public class GameService : IGameService
         }
     }
     
-    protected void OnServerJailedTarget(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerJailedTarget(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.JailedTargetMessage message = (ToSNetworking.Messaging.ServerMessages.JailedTargetMessage)msg;
+            Server.JailedTargetMessage message = (Server.JailedTargetMessage)msg;
             if (message.HasKilledTown)
             {
                 ActiveGameState.Me.Tags.Set(PlayerTag.JailorKilledTown);
@@ -1181,7 +1179,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerExecutionerCompletedGoal(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerExecutionerCompletedGoal(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             RaiseOnExecutionerCompletedGoal();
@@ -1191,12 +1189,12 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerJesterCompletedGoal(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerJesterCompletedGoal(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             if (msg != null)
             {
-                ToSNetworking.Messaging.ServerMessages.JesterCompletedGoalMessage message = (ToSNetworking.Messaging.ServerMessages.JesterCompletedGoalMessage)msg;
+                Server.JesterCompletedGoalMessage message = (Server.JesterCompletedGoalMessage)msg;
                                 
                 if (message != null && ActiveGameState.Me != null && message != null && message.NonInnocentPositions != null)
                 {
@@ -1210,10 +1208,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMayorRevealed(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerMayorRevealed(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.MayorRevealedMessage message = (ToSNetworking.Messaging.ServerMessages.MayorRevealedMessage)msg;
+            Server.MayorRevealedMessage message = (Server.MayorRevealedMessage)msg;
 
             if (message.Position == ActiveGameState.Me.Position)
             {
@@ -1234,10 +1232,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMayorRevealedAndAlreadyVoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerMayorRevealedAndAlreadyVoted(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.MayorRevealedAndAlreadyVotedMessage message = (ToSNetworking.Messaging.ServerMessages.MayorRevealedAndAlreadyVotedMessage)msg;
+            Server.MayorRevealedAndAlreadyVotedMessage message = (Server.MayorRevealedAndAlreadyVotedMessage)msg;
             ActiveGameState.Players[message.Position].VoteCount += 2;
         }
         else {
@@ -1245,7 +1243,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMediumTalkingToUs(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerMediumTalkingToUs(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             RaiseOnMediumIsTalkingToUs();
@@ -1255,7 +1253,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMediumCommunicating(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerMediumCommunicating(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             if (ActiveGameState.Me.IsMedium())
@@ -1270,10 +1268,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerFactionTargeting(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerFactionTargeting(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.MafiaTargetingMessage message = (ToSNetworking.Messaging.ServerMessages.MafiaTargetingMessage)msg;
+            Server.MafiaTargetingMessage message = (Server.MafiaTargetingMessage)msg;
             RaiseOnFactionTargeting (message.TargetInfo);
         }
         else {
@@ -1281,9 +1279,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTellJanitorTargetsRole(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerTellJanitorTargetsRole(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TellJanitorTargetsRoleMessage message = (ToSNetworking.Messaging.ServerMessages.TellJanitorTargetsRoleMessage)msg;
+            Server.TellJanitorTargetsRoleMessage message = (Server.TellJanitorTargetsRoleMessage)msg;
             RaiseOnTellJanitorTargetsRole(message.Role);
         }
         else {
@@ -1291,9 +1289,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTellJanitorTargetsWill(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerTellJanitorTargetsWill(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TellJanitorTargetsWillMessage message = (ToSNetworking.Messaging.ServerMessages.TellJanitorTargetsWillMessage)msg;
+            Server.TellJanitorTargetsWillMessage message = (Server.TellJanitorTargetsWillMessage)msg;
 
             ActiveGameState.Players[message.Position].LastWill = message.Will;
 
@@ -1304,7 +1302,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMafiosoPromoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerMafiosoPromoted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             if(ActiveGameRules != null && ActiveGameRules.RoleConversions != null) {
 
@@ -1327,9 +1325,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMafiosoPromotedUpdateMafia(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerMafiosoPromotedUpdateMafia(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.MafiosoPromotedTellMafiaMessage message = (ToSNetworking.Messaging.ServerMessages.MafiosoPromotedTellMafiaMessage)msg;
+            Server.MafiosoPromotedTellMafiaMessage message = (Server.MafiosoPromotedTellMafiaMessage)msg;
             if (message.Position < ActiveGameState.Players.Count)
             {
                 if (ActiveGameRules != null && ActiveGameRules.RoleConversions != null)
@@ -1367,7 +1365,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMafiaPromoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerMafiaPromoted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             if(ActiveGameRules != null && ActiveGameRules.RoleConversions != null) {
 
@@ -1392,9 +1390,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMafiaPromotedUpdateMafia(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerMafiaPromotedUpdateMafia(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.MafiaPromotedTellMafiaMessage message = (ToSNetworking.Messaging.ServerMessages.MafiaPromotedTellMafiaMessage)msg;
+            Server.MafiaPromotedTellMafiaMessage message = (Server.MafiaPromotedTellMafiaMessage)msg;
             if (message.Position < ActiveGameState.Players.Count)
             {
                 if (ActiveGameRules != null && ActiveGameRules.RoleConversions != null)
@@ -1432,7 +1430,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerExecutionerConverted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerExecutionerConverted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             if(ActiveGameRules != null && ActiveGameRules.RoleConversions != null) {
 
@@ -1455,9 +1453,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerAmnesiacChangedRole(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerAmnesiacChangedRole(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.AmnesiacChangedRoleMessage message = (ToSNetworking.Messaging.ServerMessages.AmnesiacChangedRoleMessage) msg;
+            Server.AmnesiacChangedRoleMessage message = (Server.AmnesiacChangedRoleMessage) msg;
 
             if(message.RoleId == RoleId.Guardian_Angel || message.RoleId == RoleId.Survivor) {
                 ActiveGameState.Me.GoalTarget = ActiveGameState.Players[message.TargetId];
@@ -1471,9 +1469,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerAmnesiacConvertedToMafiaOrWitch(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerAmnesiacConvertedToMafiaOrWitch(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.AmnesiacConvertedToMafiaOrWitchMessage message = (ToSNetworking.Messaging.ServerMessages.AmnesiacConvertedToMafiaOrWitchMessage)msg;
+            Server.AmnesiacConvertedToMafiaOrWitchMessage message = (Server.AmnesiacConvertedToMafiaOrWitchMessage)msg;
 
             ActiveGameState.Players[message.Position].CurrentRole = ActiveGameRules.Roles[message.RoleId];
 
@@ -1484,9 +1482,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerMafiaWasJailed(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerMafiaWasJailed(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.MafiaWasJailedMessage message = (ToSNetworking.Messaging.ServerMessages.MafiaWasJailedMessage)msg;
+            Server.MafiaWasJailedMessage message = (Server.MafiaWasJailedMessage)msg;
             RaiseOnMafiaWasJailed(message.Position);
         }
         else {
@@ -1494,12 +1492,12 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerInvalidName(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
-        ToSNetworking.Messaging.ServerMessages.InvalidNameMessage message = (ToSNetworking.Messaging.ServerMessages.InvalidNameMessage)msg;
+    protected void OnServerInvalidName(Server.BaseMessage msg) {
+        Server.InvalidNameMessage message = (Server.InvalidNameMessage)msg;
         RaiseOnInvalidName (message.Reason);
     }
 
-    protected void OnServerLynchUser(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerLynchUser(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             RaiseOnPlayerLynched(ActiveGameState.PlayerOnTrial);
@@ -1509,9 +1507,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerDeathNote(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerDeathNote(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.DeathNoteMessage message = (ToSNetworking.Messaging.ServerMessages.DeathNoteMessage)msg;
+            Server.DeathNoteMessage message = (Server.DeathNoteMessage)msg;
             ActiveGameState.Players[message.Position].DeathNote = message.DeathNote;
             ActiveGameState.Players[message.Position].DeathNoteType = DeathNoteType.Default;
             RaiseOnDeathNote(ActiveGameState.Players[message.Position]);
@@ -1521,9 +1519,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerResurrectionSetAlive(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerResurrectionSetAlive(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.ResurrectionSetAliveMessage message = (ToSNetworking.Messaging.ServerMessages.ResurrectionSetAliveMessage) msg;
+            Server.ResurrectionSetAliveMessage message = (Server.ResurrectionSetAliveMessage) msg;
             ActiveGameState.Players[message.Position].IsAlive = true;
             RaiseOnPlayerAlive(message.Position);
         }
@@ -1532,7 +1530,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerStartDefense(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerStartDefense(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             SetGamePhase(GameState.Phase.Defense);
@@ -1543,15 +1541,15 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerUserLeftDuringSelection(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
-        ToSNetworking.Messaging.ServerMessages.UserLeftDuringSelectionMessage message = (ToSNetworking.Messaging.ServerMessages.UserLeftDuringSelectionMessage) msg;
+    protected void OnServerUserLeftDuringSelection(Server.BaseMessage msg) {
+        Server.UserLeftDuringSelectionMessage message = (Server.UserLeftDuringSelectionMessage) msg;
         if (message != null) {
             ActiveGameState.LeftDuringSelection.Add(message.Position);
             Debug.LogFormat("Added {0} to LeftDuringSelection list.", message.Position);
         }
     }
 
-    protected void OnServerVigilanteKilledTown(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerVigilanteKilledTown(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
             ActiveGameState.Me.Tags.Set(PlayerTag.VigilanteKilledTown);
@@ -1562,9 +1560,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerNotifyPrivateMessage(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerNotifyPrivateMessage(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.NotifyPrivateMessage message = (ToSNetworking.Messaging.ServerMessages.NotifyPrivateMessage)msg;
+            Server.NotifyPrivateMessage message = (Server.NotifyPrivateMessage)msg;
             RaiseOnNotifyUsersOfPrivateMessage(message.FromPosition, message.ToPosition);
         }
         else {
@@ -1572,19 +1570,19 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPrivateMessage(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPrivateMessage(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.PrivateMessage message = (ToSNetworking.Messaging.ServerMessages.PrivateMessage)msg;
+            Server.PrivateMessage message = (Server.PrivateMessage)msg;
                         
             switch (message.SourceType)
             {
-                case ToSNetworking.Messaging.ServerMessages.SourceType.SenderMessage:
+                case Server.SourceType.SenderMessage:
                     RaiseOnPrivateMessageSent(message.Position, message.Message);
                     break;
-                case ToSNetworking.Messaging.ServerMessages.SourceType.RecipientMessage:
+                case Server.SourceType.RecipientMessage:
                     RaiseOnPrivateMessageReceived(message.Position, message.Message);
                     break;
-                case ToSNetworking.Messaging.ServerMessages.SourceType.WhisperMessage:
+                case Server.SourceType.WhisperMessage:
                     RaiseOnPrivateMessageCommunicated(message.Position, message.Position2, message.Message);
                     break;
                 default:
@@ -1597,9 +1595,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerSpyNightAbility(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerSpyNightAbility(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.SpyNightAbilityMessage message = (ToSNetworking.Messaging.ServerMessages.SpyNightAbilityMessage)msg;
+            Server.SpyNightAbilityMessage message = (Server.SpyNightAbilityMessage)msg;
             RaiseOnSpyNightAbilityMessage(message.Type, message.Position);
         }
         else {
@@ -1607,7 +1605,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerOneDayBeforeStalemate(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerOneDayBeforeStalemate(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             RaiseOnOneDayBeforeStalemate();
         }
@@ -1616,22 +1614,22 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerFacebookShareAchievement(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
-        ToSNetworking.Messaging.ServerMessages.FacebookShareAchievementMessage message = (ToSNetworking.Messaging.ServerMessages.FacebookShareAchievementMessage)msg;
+    protected void OnServerFacebookShareAchievement(Server.BaseMessage msg) {
+        Server.FacebookShareAchievementMessage message = (Server.FacebookShareAchievementMessage)msg;
         RaiseOnFacebookShareAchievement(message.AchievementId);
     }
 
-    protected void OnServerFacebookShareWin(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
-        ToSNetworking.Messaging.ServerMessages.FacebookShareWinMessage message = (ToSNetworking.Messaging.ServerMessages.FacebookShareWinMessage)msg;
+    protected void OnServerFacebookShareWin(Server.BaseMessage msg) {
+        Server.FacebookShareWinMessage message = (Server.FacebookShareWinMessage)msg;
         RaiseOnFacebookShareWin(message.WinningGroupId);
     }
 
-    protected void OnServerIdentifyMessage(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
-        ToSNetworking.Messaging.ServerMessages.IdentifyMessage message = (ToSNetworking.Messaging.ServerMessages.IdentifyMessage)msg;
+    protected void OnServerIdentifyMessage(Server.BaseMessage msg) {
+        Server.IdentifyMessage message = (Server.IdentifyMessage)msg;
         RaiseOnIdentify(message.Message);
     }
 
-    protected void OnServerVampirePromoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerVampirePromoted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             ConvertToRole(ActiveGameRules.Roles[RoleId.Vampire]);
             ActiveGameState.Me.AbilitiesRemaining = -1;
@@ -1641,9 +1639,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerOtherVampires(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerOtherVampires(Server.BaseMessage msg) {
         if(IsValidGameInitializedWithOrWithoutMe()) {
-            ToSNetworking.Messaging.ServerMessages.OtherVampiresMessage otherVampiresMessage = (ToSNetworking.Messaging.ServerMessages.OtherVampiresMessage)msg;
+            Server.OtherVampiresMessage otherVampiresMessage = (Server.OtherVampiresMessage)msg;
             for(int i = 0; i < otherVampiresMessage.Vampires.Count; i++) {
                 Player playerToSetVampire = ActiveGameState.Players[otherVampiresMessage.Vampires[i].Position];
 
@@ -1658,9 +1656,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerAddVampire(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerAddVampire(Server.BaseMessage msg) {
         if(IsValidGameInitializedWithOrWithoutMe()) {
-            ToSNetworking.Messaging.ServerMessages.AddVampireMessage addVampireMessage = (ToSNetworking.Messaging.ServerMessages.AddVampireMessage)msg;
+            Server.AddVampireMessage addVampireMessage = (Server.AddVampireMessage)msg;
             ActiveGameState.Players[addVampireMessage.Position].CurrentRole = ActiveGameRules.Roles[RoleId.Vampire];
             if(addVampireMessage.IsYoungest) {
                 SetYoungest(ActiveGameState.Players[addVampireMessage.Position]);
@@ -1671,9 +1669,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerVampiresCanConvert(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerVampiresCanConvert(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.VampiresCanConvertMessage message = (ToSNetworking.Messaging.ServerMessages.VampiresCanConvertMessage)msg;
+            Server.VampiresCanConvertMessage message = (Server.VampiresCanConvertMessage)msg;
 
             if(message.CanConvert) {
                 ActiveGameState.Me.Tags.Set(PlayerTag.CanConvert);
@@ -1689,9 +1687,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerVampireDied(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerVampireDied(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.VampireDiedMessage message = (ToSNetworking.Messaging.ServerMessages.VampireDiedMessage)msg;
+            Server.VampireDiedMessage message = (Server.VampireDiedMessage)msg;
             if(message.YoungestPosition != null) {
                 SetYoungest(ActiveGameState.Players[(int)message.YoungestPosition]);
             }
@@ -1704,7 +1702,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerVampireHunterPromoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerVampireHunterPromoted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             if(ActiveGameRules != null && ActiveGameRules.RoleConversions != null) {
 
@@ -1728,9 +1726,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerVampireVisited(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerVampireVisited(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.VampireVisitedMessage message = (ToSNetworking.Messaging.ServerMessages.VampireVisitedMessage)msg;
+            Server.VampireVisitedMessage message = (Server.VampireVisitedMessage)msg;
             RaiseOnVampireVisited(message.Position);
         }
         else {
@@ -1738,10 +1736,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTauntResult(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTauntResult(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TauntResultMessage message = (ToSNetworking.Messaging.ServerMessages.TauntResultMessage)msg;
+            Server.TauntResultMessage message = (Server.TauntResultMessage)msg;
             RaiseOnTauntResult(message.Position, message.SubTarget, message.TauntId, message.Result);
         }
         else {
@@ -1749,10 +1747,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTauntActivated(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTauntActivated(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TauntActivatedMessage message = (ToSNetworking.Messaging.ServerMessages.TauntActivatedMessage)msg;
+            Server.TauntActivatedMessage message = (Server.TauntActivatedMessage)msg;
             RaiseOnTauntActivated(message.Position, message.SubTarget, message.TauntId);
         }
         else {
@@ -1760,10 +1758,10 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTauntConsumed(ToSNetworking.Messaging.ServerMessages.BaseMessage msg)
+    protected void OnServerTauntConsumed(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TauntConsumedMessage message = (ToSNetworking.Messaging.ServerMessages.TauntConsumedMessage)msg;
+            Server.TauntConsumedMessage message = (Server.TauntConsumedMessage)msg;
             RaiseOnTauntConsumed(message.TauntId);
         }
         else {
@@ -1771,9 +1769,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTrackerNightAbility(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerTrackerNightAbility(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TrackerNightAbilityMessage message = (ToSNetworking.Messaging.ServerMessages.TrackerNightAbilityMessage) msg;
+            Server.TrackerNightAbilityMessage message = (Server.TrackerNightAbilityMessage) msg;
             RaiseOnTrackerNightAbility(message.Position);
         }
         else {
@@ -1781,9 +1779,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerAmbusherNightAbility(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerAmbusherNightAbility(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.AmbusherNightAbilityMessage message = (ToSNetworking.Messaging.ServerMessages.AmbusherNightAbilityMessage) msg;
+            Server.AmbusherNightAbilityMessage message = (Server.AmbusherNightAbilityMessage) msg;
             RaiseOnAmbusherNightAbility(message.Position);
         }
         else {
@@ -1791,9 +1789,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerGuardianAngelProtection(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerGuardianAngelProtection(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.GuardianAngelProtectionMessage message = (ToSNetworking.Messaging.ServerMessages.GuardianAngelProtectionMessage) msg;
+            Server.GuardianAngelProtectionMessage message = (Server.GuardianAngelProtectionMessage) msg;
             ActiveGameState.Players[message.Position].Tags.Set(PlayerTag.GuardianAngelProtection);
             RaiseOnGuardianAngelProtection(message.Position);
         }
@@ -1802,7 +1800,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPirateDuel(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPirateDuel(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             if(!ActiveGameState.Me.CurrentRole.Tags.IsSet(RoleTag.RoleblockImmune)) {
                 ActiveGameState.Me.Tags.Set(PlayerTag.RoleBlocked);
@@ -1816,9 +1814,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerDuelTarget(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerDuelTarget(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.DuelTargetMessage duelTargetMessage = (ToSNetworking.Messaging.ServerMessages.DuelTargetMessage) msg;
+            Server.DuelTargetMessage duelTargetMessage = (Server.DuelTargetMessage) msg;
             if(ActiveGameState.Me.IsPirate()) {
                 ActiveGameState.Players[duelTargetMessage.Position].IsCurrentPirateDuelTarget = true;
             }
@@ -1830,9 +1828,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPotionMasterPotions(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPotionMasterPotions(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.PotionMasterPotionsMessage message = (ToSNetworking.Messaging.ServerMessages.PotionMasterPotionsMessage)msg;
+            Server.PotionMasterPotionsMessage message = (Server.PotionMasterPotionsMessage)msg;
             ActiveGameState.Me.HealPotionCooldown = message.NightsUntilHealAvailable;
             ActiveGameState.Me.AttackPotionCooldown = message.NightsUntilAttackAvailable;
             ActiveGameState.Me.InvestigatePotionCooldown = message.NightsUntilInvestigateAvailable;
@@ -1842,9 +1840,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerHasNecronomicon(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerHasNecronomicon(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.HasNecronomiconMessage message = (ToSNetworking.Messaging.ServerMessages.HasNecronomiconMessage) msg;
+            Server.HasNecronomiconMessage message = (Server.HasNecronomiconMessage) msg;
             RaiseOnHasNecronomicon(message.HasNecronomicon, message.NightsUntilNecronomicon);
         }
         else {
@@ -1852,9 +1850,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerOtherWitches(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerOtherWitches(Server.BaseMessage msg) {
         if(IsValidGameInitializedWithOrWithoutMe()) {
-            ToSNetworking.Messaging.ServerMessages.OtherWitchesMessage otherWitchesMessage  = (ToSNetworking.Messaging.ServerMessages.OtherWitchesMessage) msg;
+            Server.OtherWitchesMessage otherWitchesMessage  = (Server.OtherWitchesMessage) msg;
             for(int i = 0; i < otherWitchesMessage.Positions.Length; i++) {
                 ActiveGameState.Players[otherWitchesMessage.Positions[i]].CurrentRole = ActiveGameRules.Roles[otherWitchesMessage.Roles[i]];
             }
@@ -1864,9 +1862,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPsychicNightAbility(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPsychicNightAbility(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.PsychicNightAbilityMessage message = (ToSNetworking.Messaging.ServerMessages.PsychicNightAbilityMessage)msg;
+            Server.PsychicNightAbilityMessage message = (Server.PsychicNightAbilityMessage)msg;
             RaiseOnPsychicNightAbility(message.Positions);
         }
         else {
@@ -1874,9 +1872,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTrapperNightAbility(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerTrapperNightAbility(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TrapperNightAbilityMessage message = (ToSNetworking.Messaging.ServerMessages.TrapperNightAbilityMessage) msg;
+            Server.TrapperNightAbilityMessage message = (Server.TrapperNightAbilityMessage) msg;
             RaiseOnTrapperNightAbility(message.RoleId);
         }
         else {
@@ -1884,9 +1882,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerTrapperTrapReady(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerTrapperTrapReady(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.TrapperTrapReadyMessage message = (ToSNetworking.Messaging.ServerMessages.TrapperTrapReadyMessage) msg;
+            Server.TrapperTrapReadyMessage message = (Server.TrapperTrapReadyMessage) msg;
             switch(message.Status) {
                 case TrapStatus.Ready:
                     ActiveGameState.Me.Tags.Set(PlayerTag.TrapReady);
@@ -1913,7 +1911,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPestilenceConversion(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPestilenceConversion(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             if(ActiveGameRules != null && ActiveGameRules.RoleConversions != null) {
 
@@ -1936,9 +1934,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerJuggernautKills(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerJuggernautKills(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.JuggernautKillsMessage message = (ToSNetworking.Messaging.ServerMessages.JuggernautKillsMessage)msg;
+            Server.JuggernautKillsMessage message = (Server.JuggernautKillsMessage)msg;
             if(message.Kills == 1) {
                 ActiveGameState.Me.Tags.Unset(PlayerTag.FullmoonAttack);
             }
@@ -1955,9 +1953,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerCovenGotNecronomicon(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerCovenGotNecronomicon(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.CovenGotNecronomiconMessage message = (ToSNetworking.Messaging.ServerMessages.CovenGotNecronomiconMessage)msg;
+            Server.CovenGotNecronomiconMessage message = (Server.CovenGotNecronomiconMessage)msg;
             if(message.IsFirstPossession) {
                 ActiveGameState.Players[message.GainedPosition].Tags.Set(PlayerTag.Necronomicon);
                 RaiseOnCovenGotNecronomicon(message.GainedPosition);
@@ -1973,7 +1971,7 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerGuardianAngelPromoted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerGuardianAngelPromoted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
             ConvertToRole(ActiveGameRules.RoleConversions[msg.MessageType]);
 
@@ -1986,9 +1984,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerVIPPlayer(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerVIPPlayer(Server.BaseMessage msg) {
         if(IsValidGameInitializedWithOrWithoutMe()) {
-            ToSNetworking.Messaging.ServerMessages.VIPPlayerMessage message = (ToSNetworking.Messaging.ServerMessages.VIPPlayerMessage)msg;
+            Server.VIPPlayerMessage message = (Server.VIPPlayerMessage)msg;
             if (message != null && message.Position < ActiveGameState.Players.Count && ActiveGameState.Players[message.Position] != null)
             {
                 UnsetPlayerTagOnAllPlayers(PlayerTag.VIP);
@@ -2003,9 +2001,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPirateDuelOutcome(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPirateDuelOutcome(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.PirateDuelOutcomeMessage message = (ToSNetworking.Messaging.ServerMessages.PirateDuelOutcomeMessage) msg;
+            Server.PirateDuelOutcomeMessage message = (Server.PirateDuelOutcomeMessage) msg;
             RaiseOnPirateDuelOutcome(message.Attack, message.Defense);
         }
         else {
@@ -2013,9 +2011,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerGhoulRotted(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerGhoulRotted(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.GhoulRottedMessage message = (ToSNetworking.Messaging.ServerMessages.GhoulRottedMessage) msg;
+            Server.GhoulRottedMessage message = (Server.GhoulRottedMessage) msg;
             ActiveGameState.Players[message.Position].Tags.Set(PlayerTag.Rotten);
         }
         else {
@@ -2023,9 +2021,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerLoverTarget(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerLoverTarget(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.LoverTargetMessage message = (ToSNetworking.Messaging.ServerMessages.LoverTargetMessage)msg;
+            Server.LoverTargetMessage message = (Server.LoverTargetMessage)msg;
             ActiveGameState.Players[message.Position].Tags.Set(PlayerTag.Lover);
             RaiseOnLoverTarget(message.Position);
         }
@@ -2034,9 +2032,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerPlagueSpread(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerPlagueSpread(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.PlagueSpreadMessage message = (ToSNetworking.Messaging.ServerMessages.PlagueSpreadMessage)msg;
+            Server.PlagueSpreadMessage message = (Server.PlagueSpreadMessage)msg;
             ActiveGameState.Players[message.Position].Tags.Set(PlayerTag.Infected);
         }
         else {
@@ -2044,9 +2042,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerRivalTarget(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerRivalTarget(Server.BaseMessage msg) {
         if (IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.RivalTargetMessage message = (ToSNetworking.Messaging.ServerMessages.RivalTargetMessage)msg;
+            Server.RivalTargetMessage message = (Server.RivalTargetMessage)msg;
             RaiseOnRivalTarget(message.Position);
         }
         else {
@@ -2054,9 +2052,9 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerJailorDeathNote(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
+    protected void OnServerJailorDeathNote(Server.BaseMessage msg) {
         if(IsValidGameRunning()) {
-            ToSNetworking.Messaging.ServerMessages.JailorDeathNoteMessage message = (ToSNetworking.Messaging.ServerMessages.JailorDeathNoteMessage) msg;
+            Server.JailorDeathNoteMessage message = (Server.JailorDeathNoteMessage) msg;
             ActiveGameState.Players[message.Position].DeathNote = message.Choice.ToString();
             ActiveGameState.Players[message.Position].DeathNoteType = DeathNoteType.Jailor;
             RaiseOnDeathNote(ActiveGameState.Players[message.Position]);
@@ -2066,8 +2064,8 @@ public class GameService : IGameService
         }
     }
 
-    protected void OnServerScrollConsumed(ToSNetworking.Messaging.ServerMessages.BaseMessage msg) {
-        ToSNetworking.Messaging.ServerMessages.ScrollConsumedMessage ScrollConsumedMessage = (ToSNetworking.Messaging.ServerMessages.ScrollConsumedMessage)msg;
+    protected void OnServerScrollConsumed(Server.BaseMessage msg) {
+        Server.ScrollConsumedMessage ScrollConsumedMessage = (Server.ScrollConsumedMessage)msg;
         if(ScrollConsumedMessage.ScrollId > -1) {
             RaiseOnScrollConsumed(ScrollConsumedMessage.ScrollId);
         }

@@ -1,0 +1,36 @@
+/// The kinds of item a user owns, as the server numbers them (the same numbers as ProductItem.ItemType);
+/// the last ones are only redeemed, never owned.
+public enum UserItemType
+{
+    Undefined = 0,
+    Character = 1,
+    House = 2,
+    Background = 3,
+    Pet = 4,
+    LobbyIcon = 5,
+    DeathAnimation = 6,
+    Scroll = 7,
+    Taunt = 8,
+    Pack = 9,
+    AccountItem = 10,
+    Currency = 12,
+    Potion = 13,
+    Ticket = 14,
+    PointsPackage = 20,
+    Achievement = 21,
+    HappyBirthday = 22,
+    Birthday10 = 23,
+    Birthday11 = 24,
+    Birthday12 = 25,
+    Birthday13 = 26,
+    PremiumBirthdayPack = 27,
+    HmongPackRed = 28,
+    HmongPackGreen = 29,
+    HmongPackPurple = 30,
+    HmongPremiumPack = 31,
+    HmongPremiumPack2 = 32,
+    HmongPremiumPack3 = 33,
+    HacktoberTrick = 34,
+    HacktoberTreat = 35,
+    HacktoberSpooks = 36
+}

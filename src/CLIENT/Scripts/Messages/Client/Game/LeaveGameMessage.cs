@@ -1,0 +1,10 @@
+namespace Client.Game
+{
+    // [LeaveGame][00]
+    public class LeaveGameMessage : BaseMessage
+    {
+        public LeaveGameMessage() : base(MessageType.LeaveGame)
+        {
+        }
+    }
+}

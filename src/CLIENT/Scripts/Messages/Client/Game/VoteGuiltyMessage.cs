@@ -1,0 +1,10 @@
+namespace Client.Game
+{
+    // [VoteGuilty][00]
+    public class VoteGuiltyMessage : BaseMessage
+    {
+        public VoteGuiltyMessage() : base(MessageType.VoteGuilty)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Client.Game
+{
+    // [VoteInnocent][00]
+    public class VoteInnocentMessage : BaseMessage
+    {
+        public VoteInnocentMessage() : base(MessageType.VoteInnocent)
+        {
+        }
+    }
+}

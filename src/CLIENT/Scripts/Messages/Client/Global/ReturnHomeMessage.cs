@@ -1,0 +1,10 @@
+namespace Client.Global
+{
+    // [ReturnHome][00]
+    public class ReturnHomeMessage : BaseMessage
+    {
+        public ReturnHomeMessage() : base(MessageType.ReturnHome)
+        {
+        }
+    }
+}

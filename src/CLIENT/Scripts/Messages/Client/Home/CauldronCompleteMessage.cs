@@ -1,0 +1,10 @@
+namespace Client.Home
+{
+    // [CauldronComplete][00]
+    public class CauldronCompleteMessage : BaseMessage
+    {
+        public CauldronCompleteMessage() : base(MessageType.CauldronComplete)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Client.Home
+{
+    // [RequestCodes][00]
+    public class RequestCodesMessage : BaseMessage
+    {
+        public RequestCodesMessage() : base(MessageType.RequestCodes)
+        {
+        }
+    }
+}

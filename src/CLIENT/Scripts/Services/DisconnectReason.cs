@@ -1,0 +1,6 @@
+/// Why the connection to the server ended without the client asking.
+public enum DisconnectReason
+{
+    UnexpectedError,
+    NetworkError
+}

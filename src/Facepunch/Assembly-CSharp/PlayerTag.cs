@@ -1,0 +1,31 @@
+/// What holds for a player in a game (set by GameService as the server tells it).
+public enum PlayerTag
+{
+    Blackmailed,
+    Buried,
+    CanConvert,
+    Cleaned,
+    Dead,
+    Doused,
+    FullmoonAttack,
+    GoalTarget,
+    Graveyard,
+    GuardianAngelProtection,
+    Hexed,
+    Infected,
+    JailorKilledTown,
+    Lover,
+    Necronomicon,
+    Poisoned,
+    RecentlyDueled,
+    Revealed,
+    RoleBlocked,
+    Rotten,
+    Stoned,
+    TrapBeingBuilt,
+    TrapReady,
+    TrapSet,
+    VigilanteKilledTown,
+    VIP,
+    YoungestVampire
+}

@@ -1,0 +1,10 @@
+namespace Server
+{
+    // [type]
+    public class FirstDayTransitionMessage : BaseMessage
+    {
+        public FirstDayTransitionMessage(byte[] data) : base(data)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// [type]
+namespace Server
+{
+    public class HostClickedCatalogMessage : BaseMessage
+    {
+        public HostClickedCatalogMessage(byte[] data) : base(data) { }
+    }
+}

@@ -1,0 +1,8 @@
+// [type]
+namespace Server
+{
+    public class LeavePartyMessage : BaseMessage
+    {
+        public LeavePartyMessage(byte[] data) : base(data) { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Server
+{
+    // [type]
+    public class MafiaPromotedMessage : BaseMessage
+    {
+        public MafiaPromotedMessage(byte[] data) : base(data)
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Server
+{
+    // [type][position+1]
+    public class MayorRevealedAndAlreadyVotedMessage : BaseMessage
+    {
+        public readonly int Position;
+
+        public MayorRevealedAndAlreadyVotedMessage(byte[] data) : base(data)
+        {
+            try
+            {
+                Position = data[1] - 1;
+            }
+            catch (Exception e)
+            {
+                ThrowNetworkMessageFormatException(e);
+            }
+        }
+    }
+}

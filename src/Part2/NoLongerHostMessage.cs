@@ -1,0 +1,8 @@
+// [type]
+namespace Server
+{
+    public class NoLongerHostMessage : BaseMessage
+    {
+        public NoLongerHostMessage(byte[] data) : base(data) { }
+    }
+}

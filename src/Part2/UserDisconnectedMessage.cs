@@ -1,0 +1,22 @@
+using System;
+
+namespace Server
+{
+    // [type][position+1]
+    public class UserDisconnectedMessage : BaseMessage
+    {
+        public readonly int Position;
+
+        public UserDisconnectedMessage(byte[] data) : base(data)
+        {
+            try
+            {
+                Position = data[1] - 1;
+            }
+            catch (Exception e)
+            {
+                ThrowNetworkMessageFormatException(e);
+            }
+        }
+    }
+}

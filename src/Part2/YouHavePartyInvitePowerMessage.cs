@@ -1,0 +1,8 @@
+// [type]
+namespace Server
+{
+    public class YouHavePartyInvitePowerMessage : BaseMessage
+    {
+        public YouHavePartyInvitePowerMessage(byte[] data) : base(data) { }
+    }
+}

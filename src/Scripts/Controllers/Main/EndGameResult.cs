@@ -1,0 +1,7 @@
+/// How a finished game ended for the user.
+public enum EndGameResult
+{
+    Win,
+    Loss,
+    Draw
+}

@@ -1,0 +1,9 @@
+public enum ActorAnimation
+{
+    Idle,
+    FrontIdle,
+    WalkingForward,
+    WalkingBackward,
+    Dead,
+    Execute
+}

@@ -1,0 +1,8 @@
+public enum ActorPositions
+{
+    Home,
+    Town,
+    Center,
+    Dead,
+    Hanging
+}

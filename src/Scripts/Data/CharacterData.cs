@@ -1,0 +1,5 @@
+public class CharacterData : ActorData
+{
+    public CharacterGender Gender;
+    public bool SpecialDeath;
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Whether a friend is online (Friend.Status).
+/// </summary>
+public enum ActivityStatus
+{
+    Offline,
+    Online,
+    Active,
+    AFK
+}

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// The catalog services, each loaded through its own Load from the data file that ships.
+    public class CatalogDataTests
+    {
+        static XmlDocument Shipped(string name)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(AppContext.BaseDirectory, "Assets/StreamingAssets/res/WebAssets/XMLData", name));
+            return doc;
+        }
+
+        static XmlDocument Xml(string text)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(text);
+            return doc;
+        }
+
+        [Fact]
+        public void AchievementsAreGroupedByGenreAndRole()
+        {
+            var service = new AchievementService();
+            service.Load(Shipped("Achievements.xml"));
+
+            var town = service.GetGenres()[0];
+            Assert.Equal(new[] { "Doctor", "Sheriff" }, town.roles.Select(r => r.name));
+            Assert.Equal("#7FFF00", town.roles[0].color);
+            Assert.Equal(new[] { 2, 1 }, service.GetAchievements(town).Select(a => a.id));
+            Assert.Equal(3, service.GetAchievements(service.GetGenres()[1].roles[0]).Single().id);
+            Assert.True(service.GetAchievement(4).isShadowAchievement);
+            Assert.Null(service.GetAchievement(99));
+        }
+
+        [Fact]
+        public void CustomizationFindsItemsAndFallsBackToTheDefaults()
+        {
+            var service = new CustomizationService();
+            service.Load(Shipped("Customization.xml"));
+
+            Assert.Equal("Mary Warren", service.GetCharacterData(1).Name);
+            Assert.Equal("Cotton Mather", service.GetCharacterData(-1).Name);
+            Assert.Equal("Characters/GilesCorey/BlastOff", service.GetDeathAnimationData(7, 2).PreviewFile);
+            Assert.Equal(1, service.GetTicketData(0).id);
+            Assert.Equal(3, service.GetCount(UserItemType.Pet));
+            Assert.Equal(Shop.CategoryType.LobbyIcon, service.GetLobbyIconData(2).ShopCategoryType);
+        }
+
+        [Fact]
+        public void HousesArePlacedBySeatAndLookUpTheirIdNotTheirIndex()
+        {
+            var service = new HouseService();
+            service.Load(Shipped("Houses.xml"));
+
+            HouseData windmill = service.GetHouseData(2, 4, HouseType.Standard);
+            Assert.Equal("Houses/Windmill/Day.png", windmill.DayFile);
+            Assert.Equal(0, service.GetHouseData(9, 0, HouseType.Standard).Id);
+
+            service.Load(Xml("<Houses><House><id>5</id><Position><DayFile>b</DayFile></Position></House><House><id>0</id><Position><DayFile>a</DayFile></Position></House></Houses>"));
+            Assert.Equal("b", service.GetHouseData(5, 0, HouseType.Standard).DayFile);
+            Assert.Equal("a", service.GetHouseData(0, 0, HouseType.Standard).DayFile);
+        }
+
+        [Fact]
+        public void PetsGetTheirSeatsAnimationsAndPlaces()
+        {
+            var service = new PetService();
+            service.Load(Shipped("Pets.xml"));
+
+            PetData cat = service.GetPetData(1, 1);
+            Assert.Equal("Pets/Cat", cat.LWFName);
+            Assert.Equal("Pets/Cat/TopRightIdle", cat.Animations[ActorAnimation.Idle].FileName);
+            Assert.Equal("Pets/Cat/BottomRightWalking", cat.Animations[ActorAnimation.WalkingBackward].FileName);
+            Assert.Equal(5, cat.Positions.Count);
+            Assert.True(service.IsValidPet(2));
+            Assert.Null(service.GetPetData(9, 0));
+        }
+
+        [Fact]
+        public void TauntsKnowTheirPhasesAndSeats()
+        {
+            var service = new TauntService(new BMG.ServiceLogger("test"));
+            service.Load(Shipped("Taunts.xml"));
+
+            TauntData tomato = service.GetTauntData(0);
+            Assert.True(tomato.IsDayTaunt());
+            Assert.False(tomato.IsNightTaunt());
+            Assert.Equal(15, tomato.Positions[TauntPhase.Dead].Length);
+            Assert.True(service.GetTauntData(1).IsNightTaunt());
+            Assert.Equal(12, service.GetTauntData(1).RemoveCharacterFrame);
+            Assert.Null(service.GetTauntData(5));
+        }
+
+        [Fact]
+        public void LiveTilesKeepTheirFiltersAndAssets()
+        {
+            var service = new LiveTilesService();
+            service.Load(Shipped("HomeLiveTiles.xml"));
+
+            LiveTileDefinition home = service.GetLiveTilesData().liveTileDefinitions.Single();
+            Assert.Equal("Home", home.id);
+            Assert.Equal("is_unrestricted", home.liveTiles[0].Filter);
+            Assert.Equal(2, home.liveTiles[0].Assets.Count);
+            Assert.Equal("openFeaturedItem", ((XmlAsset.ImageAsset)home.liveTiles[0].Assets[0]).assetEvent.action);
+        }
+
+        [Fact]
+        public void AFileOfTheWrongShapeIsRejected()
+        {
+            Assert.Throws<InvalidOperationException>(() => new CustomizationService().Load(Shipped("Shop.xml")));
+            Assert.Throws<FormatException>(() => new TauntService(new BMG.ServiceLogger("test")).Load(Xml("<Taunts><Taunt id='x'/></Taunts>")));
+        }
+    }
+}
