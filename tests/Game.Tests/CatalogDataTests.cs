@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml;
+using Server;
 using Xunit;
 
 namespace Game.Tests
@@ -108,6 +110,80 @@ namespace Game.Tests
             Assert.Equal("is_unrestricted", home.liveTiles[0].Filter);
             Assert.Equal(2, home.liveTiles[0].Assets.Count);
             Assert.Equal("openFeaturedItem", ((XmlAsset.ImageAsset)home.liveTiles[0].Assets[0]).assetEvent.action);
+        }
+
+        /// A network service that hands the test's server messages to the registered handlers.
+        class FakeNetwork : INetworkService
+        {
+            public void Deliver(Server.BaseMessage msg) { OnMessage[(MessageType)msg.MessageType](msg); }
+            public override void Connect() { }
+            public override void Disconnect() { }
+            public override void Poll() { }
+            public override void Ping() { }
+            public override void SendMessage(Client.BaseMessage msg) { }
+            public override bool VerifySocketConnection() { return true; }
+            public override System.Collections.Generic.List<Server.BaseMessage> GetReceivedMessages() { return null; }
+        }
+
+        [Fact]
+        public void CharactersGetTheirSeatGenderAndDeath()
+        {
+            var service = new CharacterService();
+            service.Load(Shipped("Characters.xml"));
+
+            CharacterData mary = service.GetCharacterData(1, 3, DeathAnimation.Burning);
+            Assert.Equal(1, mary.Id);
+            Assert.Equal(CharacterGender.Female, mary.Gender);
+            Assert.Equal("Sound/Game/BurningSoundFemale", mary.DeathAnimationSound);
+            Assert.Equal("Characters/MaryWarren/RightIdle", mary.Animations[ActorAnimation.Idle].FileName);
+            Assert.Equal("Characters/MaryWarren/Burning", mary.Animations[ActorAnimation.Execute].FileName);
+            Assert.Equal("Hanging", service.GetCharacterData(0, 0, DeathAnimation.Normal).Animations[ActorAnimation.Execute].Name);
+            Assert.Equal(0, service.GetCharacterData(9, 0, DeathAnimation.Hanging).Id);
+            Assert.Equal("GUI_HE", service.GetCharacterGenderStringTableKey(2));
+        }
+
+        [Fact]
+        public void BackgroundsAreFoundByTheirId()
+        {
+            var service = new BackgroundService(null);
+            service.Load(Shipped("Backgrounds.xml"));
+
+            BackgroundData forest = service.GetBackground(2);
+            Assert.Equal("Forest", forest.Name);
+            Assert.Equal(HouseType.Standard, forest.HouseType);
+            Assert.Equal(new UnityEngine.Vector3(-1.2f, 3.2f, 1f), forest.DayLynchPosition);
+        }
+
+        [Fact]
+        public void APresentedPromotionIsKeptUntilCleared()
+        {
+            var network = new FakeNetwork();
+            var service = new PromotionService(network);
+            service.Load(Shipped("Promotions/Promotions.xml"));
+            IPromotionService.PromotionDetails received = null;
+            service.OnPromotionReceived += d => received = d;
+
+            byte[] text = Encoding.UTF8.GetBytes("1,7,0.25,3600,promo.starterbundle");
+            network.Deliver(new PresentPromotionMessage(new[] { (byte)MessageType.PresentPromotion }.Concat(text).ToArray()));
+
+            Assert.Same(received, service.CurrentPromotion);
+            Assert.Equal(0.25f, received.Discount);
+            Assert.Equal("promo.starterbundle", received.ProductId);
+            Assert.Equal("XMLData/Promotions/StarterBundle.xml", service.GetPromotionInfo(received.PromotionId).file);
+            service.ClearCurrentPromotion();
+            Assert.Null(service.CurrentPromotion);
+        }
+
+        [Fact]
+        public void CauldronTilesAreFoundByIdAndFilter()
+        {
+            var service = new CauldronService(new FakeNetwork());
+            service.Load(Shipped("Cauldron.xml"));
+
+            var tiles = service.CauldronXml.CauldronTileDefinition;
+            Assert.Equal("Background", tiles.FindLast(a => a.Id == "Background").CauldronTile.Assets[0].name);
+            Assert.NotNull(tiles.FindAll(a => a.Id == "Witch").FindLast(a => a.Filter == "CauldronEmptyIdle"));
+            Assert.Equal(2, tiles.FindAll(a => a.Id == "Balloon").FindLast(a => a.Filter == "DailyFreePotion7").CauldronTile.Assets.Count);
         }
 
         [Fact]

@@ -6,7 +6,6 @@ public static class CompressedTextureBuilder
     public static Texture2D GetTexture2D(byte[] data, string extension)
     {
         Texture2D texture = new Texture2D(2, 2);
-        texture.name = extension;
         texture.LoadImage(data);
         return texture;
     }

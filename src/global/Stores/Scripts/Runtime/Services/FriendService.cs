@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BMG.Messaging;
 using UnityEngine;
 
 public abstract class IFriendService
