@@ -131,7 +131,7 @@ namespace Game.Tests
             var service = new CharacterService();
             service.Load(Shipped("Characters.xml"));
 
-            CharacterData mary = service.GetCharacterData(1, 3, DeathAnimation.Burning);
+            CharacterData mary = service.GetCharacterData(new Player(3) { CharacterId = 1, DeathAnimation = DeathAnimation.Burning });
             Assert.Equal(1, mary.Id);
             Assert.Equal(CharacterGender.Female, mary.Gender);
             Assert.Equal("Sound/Game/BurningSoundFemale", mary.DeathAnimationSound);

@@ -1,9 +1,8 @@
-using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
-/// Reads Pets.xml: Pet[@id] with Name and File, and the places all pets share, in design coordinates:
+/// Reads Pets.xml: Pet[@id] with its File, and the places all pets share, in design coordinates:
 /// one Seats/Seat per seat (home, town and dead spots, and the scale there) and the Center and Hanging spots.
 public class PetService : IPetService
 {
@@ -43,13 +42,12 @@ public class PetService : IPetService
         PetData data = new PetData();
         data.Id = id;
         data.Position = position;
-        data.Name = pet["Name"].InnerText;
         data.LWFName = file;
-        data.Positions.Add(ActorPositions.Home, Point(seat, "home"));
-        data.Positions.Add(ActorPositions.Town, Point(seat, "town"));
-        data.Positions.Add(ActorPositions.Dead, Point(seat, "dead"));
-        data.Positions.Add(ActorPositions.Center, Point(center, ""));
-        data.Positions.Add(ActorPositions.Hanging, Point(hanging, ""));
+        data.Positions.Add(ActorPositions.Home, Point(seat, "homeX", "homeY"));
+        data.Positions.Add(ActorPositions.Town, Point(seat, "townX", "townY"));
+        data.Positions.Add(ActorPositions.Dead, Point(seat, "deadX", "deadY"));
+        data.Positions.Add(ActorPositions.Center, Point(center, "x", "y"));
+        data.Positions.Add(ActorPositions.Hanging, Point(hanging, "x", "y"));
 
         Vector2 scale = Scale(seat);
         AddAnimation(data, ActorAnimation.Idle, file, ForwardFaces[position] + "Idle", scale, true);
@@ -77,16 +75,19 @@ public class PetService : IPetService
         data.Animations[anim] = animation;
     }
 
-    private Vector3 Point(XmlElement node, string prefix)
+    private Vector3 Point(XmlElement node, string xName, string yName)
     {
-        float x = float.Parse(node.GetAttribute(prefix == "" ? "x" : prefix + "X"), CultureInfo.InvariantCulture);
-        float y = float.Parse(node.GetAttribute(prefix == "" ? "y" : prefix + "Y"), CultureInfo.InvariantCulture);
+        float x = Parse(node, xName), y = Parse(node, yName);
         return new Vector2((x - designResolution_.x / 2) / 100, (designResolution_.y - y - designResolution_.y / 2) / 100);
     }
 
     private static Vector2 Scale(XmlElement node)
     {
-        return new Vector2(float.Parse(node.GetAttribute("scaleX"), CultureInfo.InvariantCulture),
-            float.Parse(node.GetAttribute("scaleY"), CultureInfo.InvariantCulture));
+        return new Vector2(Parse(node, "scaleX"), Parse(node, "scaleY"));
+    }
+
+    private static float Parse(XmlElement node, string name)
+    {
+        return float.Parse(node.GetAttribute(name), CultureInfo.InvariantCulture);
     }
 }

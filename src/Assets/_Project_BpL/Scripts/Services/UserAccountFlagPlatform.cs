@@ -1,0 +1,12 @@
+/// <summary>
+/// Where an account item can be shown and bought.
+/// </summary>
+public enum UserAccountFlagPlatform
+{
+    All,
+    Web,
+    Mobile,
+    WebAndMobile,
+    WebAndSteam,
+    MobileAndSteam
+}
