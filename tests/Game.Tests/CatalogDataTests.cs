@@ -187,6 +187,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheShopHasItsCategoriesAndProductsAndForgetsOldOnesOnReload()
+        {
+            var service = new ShopService(new FakeNetwork(), UnityEngine.ScriptableObject.CreateInstance<SharedInfoProfile>(),
+                new PlatformConfig { Store = new NullStore() }, new BMG.ServiceLogger("test"));
+            XmlDocument doc = Shipped("Shop.xml");
+            service.Load(doc);
+
+            Assert.Equal(SalemLWF.FitBehavior.Fit, service.GetCategory(Shop.CategoryType.Taunt).FitBehavior);
+            Assert.Equal("FullPreview", service.GetCommonData(Shop.CategoryType.Taunt, 1).LWFAnimation);
+            Assert.Equal(4.99f, service.GetCommonData(Shop.CategoryType.Account, (int)Shop.AccountIdType.NAME_CHANGE).USD);
+            Assert.True(service.IsPromo("promo.starterbundle"));
+
+            doc.SelectSingleNode("//ShopCharacters/Character[id='2']/Name").InnerText = "Giles";
+            service.Load(doc);
+            Assert.Equal("Giles", service.GetCommonData("tp.character.2").Name);
+        }
+
+        [Fact]
         public void AFileOfTheWrongShapeIsRejected()
         {
             Assert.Throws<InvalidOperationException>(() => new CustomizationService().Load(Shipped("Shop.xml")));

@@ -51,8 +51,8 @@ public class GraveyardTargetMenuItemController : ListItem<Target>
     {
         PositionLabel.SetText((targetInfo_.Player.Position + 1).ToString());
         DeathDateNumLabel.SetText(targetInfo_.Player.DeathDate.ToString());
-        DayIcon.SetActive(targetInfo_.Player.DeathPhase == TimeService.PhaseType.Day);
-        NightIcon.SetActive(targetInfo_.Player.DeathPhase == TimeService.PhaseType.Night);
+        DayIcon.SetActive(targetInfo_.Player.DeathPhase == GameState.Phase.Day);
+        NightIcon.SetActive(targetInfo_.Player.DeathPhase == GameState.Phase.Night);
         string playerName = targetInfo_.Player.Name;
         string roleName = String.Empty;
         Color nameColor = Color.white;

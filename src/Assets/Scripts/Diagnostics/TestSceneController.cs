@@ -23,7 +23,7 @@ public class TestSceneController : UIController
 
         for (int i = 0; i < 15; i++)
         {
-            CharacterData data = CharacterService.GetCharacterData(i, i, DeathAnimation.Hanging);
+            CharacterData data = GlobalServiceLocator.CharacterService.GetCharacterData(i, i, DeathAnimation.Hanging);
             GameObject go = Instantiate(CharacterPrefab);
             GameCharacterController cc = go.GetComponent<GameCharacterController>();
             cc.transform.parent = this.gameObject.transform;

@@ -22,25 +22,25 @@ public class NavigationController : MonoBehaviour
         DestroyListeners();
 
         Debug.Log("Initializing NavigationController listeners.");
-        UserService.OnLoginCompleted += HandleServerOnLoginCompleted;
-        ApplicationService.OnReturnToHome += HandleServerOnReturnToHome;
-        LobbyService.OnLobbyCreated += HandleServerOnLobbyCreated;
-        LobbyService.OnHostStartedGame += HandleOnHostStartedGame;
-        GameService.OnInvalidGameMode += HandleServerOnInvalidGameMode;
-        GameService.OnGameStarted += HandleServerOnGameStarted;
-        GameService.OnGameClosed += HandleServerOnGameClosed;
+        GlobalServiceLocator.UserService.OnLoginCompleted += HandleServerOnLoginCompleted;
+        GlobalServiceLocator.ApplicationService.OnReturnToHome += HandleServerOnReturnToHome;
+        GlobalServiceLocator.LobbyService.OnLobbyCreated += HandleServerOnLobbyCreated;
+        GlobalServiceLocator.LobbyService.OnHostStartedGame += HandleOnHostStartedGame;
+        GlobalServiceLocator.GameService.OnInvalidGameMode += HandleServerOnInvalidGameMode;
+        GlobalServiceLocator.GameService.OnGameStarted += HandleServerOnGameStarted;
+        GlobalServiceLocator.GameService.OnGameClosed += HandleServerOnGameClosed;
         NetworkService.OnDisconnected += HandleServerOnDisconnected;
         NetworkService.OnClientConnectionLost += HandleOnClientConnectionLost;
-        FriendService.OnPartyJoinFailed += HandleOnPartyJoinFailed;
+        GlobalServiceLocator.FriendService.OnPartyJoinFailed += HandleOnPartyJoinFailed;
 
-        ApplicationService.ShowScene(Scene.Login);
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.Login);
     }
 
     #region Handle Server Events
     private void HandleServerOnLoginCompleted()
     {
         Debug.Log("Login Completed");
-        ApplicationService.ShowScene(Scene.Home);
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.Home);
     }
 
     private void HandleServerOnReturnToHome()
@@ -48,12 +48,12 @@ public class NavigationController : MonoBehaviour
         Debug.Log("Returning to Home");
 
         // if we are in a party we need to leave
-        if (FriendService.InParty)
+        if (GlobalServiceLocator.FriendService.InParty)
         {
-            FriendService.ResetParty();
+            GlobalServiceLocator.FriendService.ResetParty();
         }
 
-        ApplicationService.ShowScene(Scene.Home);
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.Home);
     }
 
     private void HandleServerOnLobbyCreated(bool isHost, GameMode mode)
@@ -61,29 +61,29 @@ public class NavigationController : MonoBehaviour
         Debug.LogFormat("Creating lobby: {0} | Is host: {1}", mode.Name, isHost);
 
         lobbyGameModeForAutostart = mode;
-        ApplicationService.ShowScene(Scene.Lobby);
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.Lobby);
     }
 
     private void HandleOnHostStartedGame()
     {
-        if (ApplicationService != null && LobbyService != null)
+        if (GlobalServiceLocator.ApplicationService != null && GlobalServiceLocator.LobbyService != null)
         {
-            Scene currentScene = ApplicationService.CurrentScene;
+            Scene currentScene = GlobalServiceLocator.ApplicationService.CurrentScene;
             if (currentScene != Scene.Lobby && currentScene != Scene.BigLobby)
             {
-                LobbyService.AutoStartLobby = true;
+                GlobalServiceLocator.LobbyService.AutoStartLobby = true;
                 int secondsUntilStart = 20;
                 if (lobbyGameModeForAutostart != null && lobbyGameModeForAutostart.TimingProfile != null && lobbyGameModeForAutostart.TimingProfile.ContainsKey("lobby_start"))
                 {
                     secondsUntilStart = lobbyGameModeForAutostart.TimingProfile["lobby_start"] - 1;
                 }
                 DateTime endTime = DateTime.Now.Add(TimeSpan.FromSeconds(secondsUntilStart));
-                LobbyService.LobbyCountdownEndTime = endTime;
+                GlobalServiceLocator.LobbyService.LobbyCountdownEndTime = endTime;
             }
         }
         else
         {
-            LobbyService.AutoStartLobby = false;
+            GlobalServiceLocator.LobbyService.AutoStartLobby = false;
         }
     }
 
@@ -95,23 +95,23 @@ public class NavigationController : MonoBehaviour
 
     private void HandleServerOnGameStarted(int gameMode)
     {
-        int secondsPickNames = GameService.ActiveGameState.GameMode.TimingProfile["pick_names"];
+        int secondsPickNames = GlobalServiceLocator.GameService.ActiveGameState.GameMode.TimingProfile["pick_names"];
         DateTime endTimePickNames = DateTime.Now.Add(TimeSpan.FromSeconds(secondsPickNames));
-        GameService.PickNamesEndTime = endTimePickNames;
+        GlobalServiceLocator.GameService.PickNamesEndTime = endTimePickNames;
 
-        ApplicationService.ShowScene(Scene.PreGame, true);
-        ApplicationService.ShowSceneAdditive(Scene.Game);
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.PreGame, true);
+        GlobalServiceLocator.ApplicationService.ShowSceneAdditive(Scene.Game);
     }
 
     private void HandleServerOnGameClosed()
     {
-        ApplicationService.ShowScene(Scene.EndGame);
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.EndGame);
     }
 
     private void HandleServerOnDisconnected(DisconnectReason reason, string description, string trace)
     {
         // Are we capturing a bug or returning to the login screen?
-        if (ApplicationService.AutoBugReportEnabled && UserService.Settings.BugReportingEnabled)
+        if (GlobalServiceLocator.ApplicationService.AutoBugReportEnabled && GlobalServiceLocator.UserService.Settings.BugReportingEnabled)
         {
             if (reason == DisconnectReason.UnexpectedError)
             {
@@ -123,7 +123,7 @@ public class NavigationController : MonoBehaviour
 
                 Bug report = new Bug();
                 report.Reason = reason;
-                report.Username = UserService.UserInfo.Username;
+                report.Username = GlobalServiceLocator.UserService.UserInfo.Username;
                 report.Summary = string.Format("[Auto] User Disconnected - {0}", report.Username);
                 report.Description = description;
                 report.StackTrace = trace;
@@ -142,9 +142,9 @@ public class NavigationController : MonoBehaviour
     private void HandleOnClientConnectionLost()
     {
         string description = string.Empty;
-        if (LocalizationService != null)
+        if (GlobalServiceLocator.LocalizationService != null)
         {
-            description = LocalizationService.GetLocalizedString("GUI_DISCONNECTED_3");
+            description = GlobalServiceLocator.LocalizationService.GetLocalizedString("GUI_DISCONNECTED_3");
         }
 
         ReturnToLoginWithDisconnectNotice(DisconnectReason.NetworkError, description);
@@ -153,7 +153,7 @@ public class NavigationController : MonoBehaviour
     private void HandleOnPartyJoinFailed()
     {
         // is it safe to return to home?
-        if (!FriendService.InParty)
+        if (!GlobalServiceLocator.FriendService.InParty)
         {
             HandleServerOnReturnToHome();
         }
@@ -163,9 +163,9 @@ public class NavigationController : MonoBehaviour
     #region Utility
     private void ReturnToLoginWithDisconnectNotice(DisconnectReason reason, string description)
     {
-        ApplicationService.LoginMessageDescription = description;
-        ApplicationService.LoginMessagel10nKey = reason == DisconnectReason.UnexpectedError ? "GUI_UNEXPECTED_ERROR" : "GUI_DISCONNECTED";
-        ApplicationService.ShowScene(Scene.Login, false);
+        GlobalServiceLocator.ApplicationService.LoginMessageDescription = description;
+        GlobalServiceLocator.ApplicationService.LoginMessagel10nKey = reason == DisconnectReason.UnexpectedError ? "GUI_UNEXPECTED_ERROR" : "GUI_DISCONNECTED";
+        GlobalServiceLocator.ApplicationService.ShowScene(Scene.Login, false);
     }
 
     private void OnDestroy()
@@ -178,22 +178,22 @@ public class NavigationController : MonoBehaviour
     {
         if (GlobalServiceLocator.Instance != null)
         {
-            if (ApplicationService != null)
+            if (GlobalServiceLocator.ApplicationService != null)
             {
-                ApplicationService.OnReturnToHome -= HandleServerOnReturnToHome;
+                GlobalServiceLocator.ApplicationService.OnReturnToHome -= HandleServerOnReturnToHome;
             }
 
-            if (LobbyService != null)
+            if (GlobalServiceLocator.LobbyService != null)
             {
-                LobbyService.OnLobbyCreated -= HandleServerOnLobbyCreated;
-                LobbyService.OnHostStartedGame -= HandleOnHostStartedGame;
+                GlobalServiceLocator.LobbyService.OnLobbyCreated -= HandleServerOnLobbyCreated;
+                GlobalServiceLocator.LobbyService.OnHostStartedGame -= HandleOnHostStartedGame;
             }
 
-            if (GameService != null)
+            if (GlobalServiceLocator.GameService != null)
             {
-                GameService.OnInvalidGameMode -= HandleServerOnInvalidGameMode;
-                GameService.OnGameStarted -= HandleServerOnGameStarted;
-                GameService.OnGameClosed -= HandleServerOnGameClosed;
+                GlobalServiceLocator.GameService.OnInvalidGameMode -= HandleServerOnInvalidGameMode;
+                GlobalServiceLocator.GameService.OnGameStarted -= HandleServerOnGameStarted;
+                GlobalServiceLocator.GameService.OnGameClosed -= HandleServerOnGameClosed;
             }
 
             if (NetworkService != null)
@@ -202,14 +202,14 @@ public class NavigationController : MonoBehaviour
                 NetworkService.OnClientConnectionLost -= HandleOnClientConnectionLost;
             }
 
-            if (FriendService != null)
+            if (GlobalServiceLocator.FriendService != null)
             {
-                FriendService.OnPartyJoinFailed -= HandleOnPartyJoinFailed;
+                GlobalServiceLocator.FriendService.OnPartyJoinFailed -= HandleOnPartyJoinFailed;
             }
 
-            if (UserService != null)
+            if (GlobalServiceLocator.UserService != null)
             {
-                UserService.OnLoginCompleted -= HandleServerOnLoginCompleted;
+                GlobalServiceLocator.UserService.OnLoginCompleted -= HandleServerOnLoginCompleted;
             }
         }
     }

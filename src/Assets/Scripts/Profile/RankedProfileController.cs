@@ -79,7 +79,7 @@ public class RankedProfileController : UIController
             gameObject.SetActive(true);
         }
 
-        ownsCoven_ = UserService.AccountFlags.OwnsCoven;
+        ownsCoven_ = GlobalServiceLocator.UserService.AccountFlags.OwnsCoven;
 
         tabToggles[(int) PermissionLevel.Classic].isOn = true;
         ShowStats();
@@ -91,10 +91,10 @@ public class RankedProfileController : UIController
 
         if (ApplicationController.ApplicationContext.IsSteamPlatform())
         {
-            if (IsReady && SteamService.IsSupported && SteamService.IsInitialized)
+            if (IsReady && GlobalServiceLocator.SteamService.IsSupported && GlobalServiceLocator.SteamService.IsInitialized)
             {
                 OnRequestCloseBurgerMenu();
-                SteamService.ShowSteamDLCStoreAppPage();
+                GlobalServiceLocator.SteamService.ShowSteamDLCStoreAppPage();
             }
             else
             {
@@ -104,7 +104,7 @@ public class RankedProfileController : UIController
         else
         {
             OnRequestCloseBurgerMenu();
-            ShopService.ShowPremiumPopup();
+            GlobalServiceLocator.ShopService.ShowPremiumPopup();
         }
     }
 
@@ -201,7 +201,7 @@ public class RankedProfileController : UIController
         int seasonRating = rankedInfo_ != null ? rankedInfo_.SeasonRating : 0;
         int seasonHighRating = rankedInfo_ != null ? rankedInfo_.SeasonHighRating : 0;
 
-        RatingTier tier = GameRulesService.GetRatingTierForRating(seasonHighRating);
+        RatingTier tier = GlobalServiceLocator.GameRulesService.GetRatingTierForRating(seasonHighRating);
         string rank = l10n("GUI_POST_GAME_LOBBY_RANK_X");
         string rankName = l10n("GUI_PARTY_PENDING");
         if (tier != null)
@@ -237,7 +237,7 @@ public class RankedProfileController : UIController
         seasonHighLabel.SetText(season);
 
         string rankUp = string.Empty;
-        RatingTier highestTier = GameRulesService.GetHighestPossibleRatingTier();
+        RatingTier highestTier = GlobalServiceLocator.GameRulesService.GetHighestPossibleRatingTier();
         if (tier == null || tier.Id != highestTier.Id)
         {
             int rankMinRating = tier != null ? tier.MaximumRating + 1 : 0;
@@ -285,7 +285,7 @@ public class RankedProfileController : UIController
         if (GetSelectedPermissionLevel() != PermissionLevel.Coven) { return false; }
 
         // if the server deems you at least SelfRestricted, we don't show more info
-        if (UserService.ServerFlags.CheckFlag((uint) ServerFlags.SelfRestricted)) { return false; }
+        if (GlobalServiceLocator.UserService.ServerFlags.CheckFlag((uint) ServerFlags.SelfRestricted)) { return false; }
 
         // You own coven
         if (ownsCoven_) { return false; }
@@ -300,7 +300,7 @@ public class RankedProfileController : UIController
             return GetTestRankedInfo();
         }
 
-        return rankedInfo_ = UserService.RankedInfoMap[GameModeId];
+        return rankedInfo_ = GlobalServiceLocator.UserService.RankedInfoMap[GameModeId];
     }
 
     private RankedInformation GetTestRankedInfo()
@@ -330,7 +330,7 @@ public class RankedProfileController : UIController
             return GetTestStatistics();
         }
 
-        return UserService.Statistics;
+        return GlobalServiceLocator.UserService.Statistics;
     }
 
     private UserStatistics GetTestStatistics()

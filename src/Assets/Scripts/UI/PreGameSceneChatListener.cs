@@ -120,7 +120,7 @@ public class PreGameSceneChatListener : UIController
     private void HandleOnChatInput(string text)
     {
         // if the user sends a message while in the lobby before naming themselves. Tell them they can't do that.
-        if (!string.IsNullOrEmpty(text.Trim()) && ActiveGameState.CurrentPhase == GamePhase.PreGame &&!userHasChosenName_)
+        if (!string.IsNullOrEmpty(text.Trim()) && ActiveGameState.CurrentPhase == GameState.Phase.PickNames &&!userHasChosenName_)
         {
             PlaySound("Sound/Common/Error");
 

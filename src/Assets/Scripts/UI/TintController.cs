@@ -43,7 +43,7 @@ public class TintController : MonoBehaviour
 
     public void UpdateTintColors(PermissionLevel brand = PermissionLevel.Unspecified, GameObject parent = null)
     {
-        PermissionLevel currentBrand = (brand == PermissionLevel.Unspecified) ? UserService.CurrentBrand : brand;
+        PermissionLevel currentBrand = (brand == PermissionLevel.Unspecified) ? GlobalServiceLocator.UserService.CurrentBrand : brand;
         switch (currentBrand)
         {
             case PermissionLevel.Classic:
@@ -130,10 +130,10 @@ public class TintController : MonoBehaviour
 
     public Color GetBrandTextColor(bool overrideDefaultToWhite = false)
     {
-        PermissionLevel brand = UserService.CurrentBrand;
+        PermissionLevel brand = GlobalServiceLocator.UserService.CurrentBrand;
         if (brand == PermissionLevel.Unspecified)
         {
-            Debug.LogWarningFormat("Current PermissionLevel (Brand) is invalid: {0}", UserService.CurrentBrand);
+            Debug.LogWarningFormat("Current PermissionLevel (Brand) is invalid: {0}", GlobalServiceLocator.UserService.CurrentBrand);
             brand = PermissionLevel.Classic;
         }
 
@@ -153,7 +153,7 @@ public class TintController : MonoBehaviour
                 break;
 
             default:
-                Debug.LogWarningFormat("Current PermissionLevel (Brand) is invalid: {0}", UserService.CurrentBrand);
+                Debug.LogWarningFormat("Current PermissionLevel (Brand) is invalid: {0}", GlobalServiceLocator.UserService.CurrentBrand);
                 break;
         }
 

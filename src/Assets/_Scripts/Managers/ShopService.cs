@@ -35,6 +35,7 @@ public class ShopService : IShopService
     public override void Load(XmlDocument doc)
     {
         commonData_.Clear();
+        productIdMap_.Clear();
         shop = null;
         shop = ShopXML.Load(doc);
         Logger.Log("shop loaded " + shop);
