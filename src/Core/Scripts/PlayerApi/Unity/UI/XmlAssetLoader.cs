@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Analytics;
 using RSG;
 using TMPro;
 using UnityEngine;
