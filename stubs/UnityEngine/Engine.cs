@@ -166,6 +166,8 @@ namespace UnityEngine
             toDestroy_.Clear();
             invokes_.Clear();
             Exceptions.Clear();
+            lock (mainThreadQueue_) mainThreadQueue_.Clear();
+            SceneManagement.SceneManager.Reset();
         }
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)

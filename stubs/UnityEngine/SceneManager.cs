@@ -24,6 +24,9 @@ namespace UnityEngine.SceneManagement
     {
         /// The player's table: for each scene, the types of the root controllers its scene file holds.
         public static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
+        /// What a scene holds beyond its root controllers (objects with inspector settings), made
+        /// before them when the scene loads.
+        public static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
         /// The scenes' build order, for loads by index.
         public static readonly List<string> BuildOrder = new List<string>();
 
@@ -58,6 +61,12 @@ namespace UnityEngine.SceneManagement
             if (pending_.Count == 1) Engine.RunOnMainThread(Process);
             return op;
         }
+        internal static void Reset()
+        {
+            pending_.Clear();
+            active_ = new Scene { name = "Loading", buildIndex = 0 };
+        }
+
         public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
@@ -80,6 +89,7 @@ namespace UnityEngine.SceneManagement
             sceneUnloaded?.Invoke(old);
             active_ = new Scene { name = sceneName, buildIndex = Math.Max(0, BuildOrder.IndexOf(sceneName)) };
             Time.timeSinceLevelLoad = 0f;
+            if (Builders.TryGetValue(sceneName, out Action build)) build();
             foreach (Type type in Scenes[sceneName])
                 new GameObject(type.Name).AddComponent(type);
             activeSceneChanged?.Invoke(old, active_);

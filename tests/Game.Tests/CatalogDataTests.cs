@@ -9,6 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// The catalog services, each loaded through its own Load from the data file that ships.
+    [Collection("Engine")]
     public class CatalogDataTests
     {
         static XmlDocument Shipped(string name)

@@ -1,0 +1,70 @@
+extern alias Player;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// The program's start as the player runs it: ApplicationController preloads every data file.
+    [Collection("Engine")]
+    public class StartTests
+    {
+        static bool RunFrames(Func<bool> until, double seconds = 30)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!until())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                Engine.Tick(1f / 30f);
+                Thread.Sleep(5);
+            }
+            return true;
+        }
+
+        static void Boot()
+        {
+            Engine.Reset();
+            GlobalServiceLocator.Destroy();
+            ApplicationController.ApplicationContext = null;
+            Player::Program.Boot("StandardServiceLocator", "LocalProfile", null);
+        }
+
+        [Fact]
+        public void TheStartLoadsEveryServiceAndShowsTheLoginScene()
+        {
+            Boot();
+
+            Assert.True(RunFrames(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
+            Assert.NotEmpty(GlobalServiceLocator.GameRulesService.GetGameRules().GameModes);
+            Assert.True(RunFrames(() => SceneManager.GetActiveScene().name == "BigLogin"));
+        }
+
+        [Fact]
+        public void APreloadThatFailsShowsTheErrorDialogAndOkReloads()
+        {
+            string pets = Path.Combine(Application.streamingAssetsPath, "res", "WebAssets", "XMLData", "Pets.xml");
+            File.Move(pets, pets + ".hidden");
+            try
+            {
+                Boot();
+                DialogController dialog = null;
+                Assert.True(RunFrames(() => (dialog = UnityEngine.Object.FindObjectOfType<DialogController>()) != null));
+                Assert.Equal("OK", dialog.button1Text.text);
+
+                File.Move(pets + ".hidden", pets);
+                dialog.button1.Press();
+
+                Assert.True(RunFrames(() => SceneManager.GetActiveScene().name == "Reload"));
+                Assert.True(RunFrames(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
+            }
+            finally
+            {
+                if (File.Exists(pets + ".hidden")) File.Move(pets + ".hidden", pets);
+            }
+        }
+    }
+}
