@@ -509,6 +509,14 @@ public class ApplicationController : UIController
         }
     }
 
+    public void ToggleDebugPanel()
+    {
+        if (DebugPanel == null)
+            DebugPanel = Instantiate(DebugPanelPrefab, transform);
+        else
+            DebugPanel.SetActive(!DebugPanel.activeSelf);
+    }
+
     public bool IsSteamPlatform()
     {
         return (platformConfig_.Platform == Client.Platform.STEAM);

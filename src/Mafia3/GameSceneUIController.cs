@@ -1811,7 +1811,7 @@ public class BaseGameSceneUIController : UIController
 
     private void HideLastWill()
     {
-        WhoDiedLastWill.Close();
+        WhoDiedLastWill.Close(false);
     }
 
     public void ShowDeathNote(string text, bool readOnly, bool closeable, DeathNoteType type)
@@ -1976,7 +1976,7 @@ public class BaseGameSceneUIController : UIController
     {
         if (m_currentDeathNote != null)
         {
-            m_currentDeathNote.Close();
+            m_currentDeathNote.Close(false);
             m_currentDeathNote = null;
         }
     }

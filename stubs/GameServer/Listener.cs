@@ -8,7 +8,7 @@ using System.Threading;
 
 namespace GameServer
 {
-    public class Listener
+    public partial class Listener
     {
         private readonly TcpListener listener_;
         private readonly Dictionary<string, int> accountIds_ = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
@@ -59,8 +59,29 @@ namespace GameServer
             }
         }
 
+        /// Whether a name is free for that account: no other account has it.
+        public bool IsNameFree(string username, int accountId)
+        {
+            lock (accountIds_)
+            {
+                int id;
+                return !accountIds_.TryGetValue(username, out id) || id == accountId;
+            }
+        }
+
+        /// The account's name changes: the new name gets its id, and the old one is free.
+        public void Rename(string oldName, string newName)
+        {
+            lock (accountIds_)
+            {
+                accountIds_[newName] = accountIds_[oldName];
+                accountIds_.Remove(oldName);
+            }
+        }
+
         public void Remove(Session session)
         {
+            session.LeaveLobby();
             lock (sessions_)
             {
                 sessions_.Remove(session);

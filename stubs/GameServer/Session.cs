@@ -78,7 +78,137 @@ namespace GameServer
                 case ClientMessage.Login:
                     Login(message);
                     break;
+                case ClientMessage.RegisterAccount:
+                    Register(message);
+                    break;
+                case ClientMessage.SteamLinkAccount:
+                    LinkSteamAccount(message);
+                    break;
                 case ClientMessage.Ping:
+                    break;
+                case ClientMessage.JoinGame:
+                case ClientMessage.RequestRankedGame:
+                    JoinGame(message, (ClientMessage)message[0] == ClientMessage.RequestRankedGame);
+                    break;
+                case ClientMessage.RankedQueueAccept:
+                    AcceptRankedMatch();
+                    break;
+                case ClientMessage.RankedQueueLeave:
+                    LeaveRankedQueue();
+                    break;
+                case ClientMessage.CheckUsername:
+                    CheckUsername(message);
+                    break;
+                case ClientMessage.NameChange:
+                    ChangeName(message);
+                    break;
+                case ClientMessage.CaptchaAnswer:
+                    AnswerCaptcha(message);
+                    break;
+                case ClientMessage.AccountSetting:
+                    AccountSetting(message);
+                    break;
+                case ClientMessage.SystemCommand:
+                    SystemCommand(message);
+                    break;
+                case ClientMessage.FriendAdd:
+                    AddFriend(message);
+                    break;
+                case ClientMessage.FriendConfirm:
+                    ConfirmFriend(message);
+                    break;
+                case ClientMessage.FriendDecline:
+                    DeclineFriend(message);
+                    break;
+                case ClientMessage.FriendRemove:
+                    RemoveFriend(message);
+                    break;
+                case ClientMessage.FriendMessage:
+                    FriendChat(message);
+                    break;
+                case ClientMessage.RequestCodes:
+                    RequestCodes();
+                    break;
+                case ClientMessage.PartyCreate:
+                    CreateParty();
+                    break;
+                case ClientMessage.PartyInvite:
+                    InviteToParty(message);
+                    break;
+                case ClientMessage.PartyResponse:
+                    AnswerPartyInvite(message);
+                    break;
+                case ClientMessage.PartyLeave:
+                    LeaveParty(true);
+                    break;
+                case ClientMessage.PartyMessage:
+                    PartyChat(message);
+                    break;
+                case ClientMessage.PartyChangeHost:
+                case ClientMessage.PartyGiveInvitePrivileges:
+                case ClientMessage.PartyKick:
+                    PartyHostAction(message);
+                    break;
+                case ClientMessage.HostSetPartyConfig:
+                    SetPartyConfig(message);
+                    break;
+                case ClientMessage.PartyStart:
+                    StartParty(message);
+                    break;
+                case ClientMessage.VoteTarget:
+                case ClientMessage.VoteGuilty:
+                case ClientMessage.VoteInnocent:
+                case ClientMessage.DayTarget:
+                case ClientMessage.NightTarget:
+                case ClientMessage.MafiaTarget:
+                case ClientMessage.SendLastWill:
+                case ClientMessage.SendDeathNote:
+                case ClientMessage.SendJailorDeathNote:
+                case ClientMessage.PrivateMessage:
+                case ClientMessage.PirateDuelSelection:
+                case ClientMessage.TauntTarget:
+                    GameAction(message);
+                    break;
+                case ClientMessage.NightTargetSecond:
+                case ClientMessage.SendForgedWill:
+                case ClientMessage.PotionChosen:
+                case ClientMessage.HypnotistChoice:
+                    break;
+                case ClientMessage.ChatMessage:
+                    if (!EndGameChat(message)) LobbyChat(message);
+                    break;
+                case ClientMessage.LeaveGame:
+                    LeaveEndGame();
+                    break;
+                case ClientMessage.SendReport:
+                    Report(message);
+                    break;
+                case ClientMessage.AddRole:
+                case ClientMessage.RemoveRole:
+                case ClientMessage.StartGame:
+                case ClientMessage.Repick:
+                    LobbyCommand(message);
+                    break;
+                case ClientMessage.ReturnHome:
+                    ReturnHome();
+                    break;
+                case ClientMessage.RequestName:
+                    RequestName(message);
+                    break;
+                case ClientMessage.PurchaseProduct:
+                    PurchaseProduct(message);
+                    break;
+                case ClientMessage.RedeemCode:
+                    RedeemCode(message);
+                    break;
+                case ClientMessage.SendCustomizationSettings:
+                    SaveCustomization(message);
+                    break;
+                case ClientMessage.RequestCauldronStatus:
+                    RequestCauldronStatus();
+                    break;
+                case ClientMessage.CauldronComplete:
+                    CompleteCauldron();
                     break;
                 default:
                     Console.WriteLine("Not handled: client message {0}", (ClientMessage)message[0]);

@@ -70,13 +70,22 @@ namespace TMPro
         }
 
         /// Ends the edit as the Enter key does (not in TMP; the player's `type` calls it): onSubmit,
-        /// then onEndEdit, each with the text as it is then.
+        /// then onEndEdit, each with the text as it is then, the Return key held down meanwhile.
         public void EndEdit()
         {
             isFocused = false;
             wasCanceled = false;
-            onSubmit_.Invoke(text_);
-            onEndEdit_.Invoke(text_);
+            bool held = Input.Held.Add(KeyCode.Return), pressed = Input.PressedThisFrame.Add(KeyCode.Return);
+            try
+            {
+                onSubmit_.Invoke(text_);
+                onEndEdit_.Invoke(text_);
+            }
+            finally
+            {
+                if (held) Input.Held.Remove(KeyCode.Return);
+                if (pressed) Input.PressedThisFrame.Remove(KeyCode.Return);
+            }
         }
 
         /// No caret is drawn: these move nothing.

@@ -14,6 +14,9 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
+    /// Sends pointer events to 2D colliders under a camera; there is no pointer here.
+    public class Physics2DRaycaster : MonoBehaviour { }
+
     public interface IEventSystemHandler { }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }

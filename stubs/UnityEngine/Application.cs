@@ -14,6 +14,7 @@ namespace UnityEngine
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public delegate void LowMemoryCallback();
 
         static string persistent_;
         public static event LogCallback logMessageReceived;
@@ -21,6 +22,7 @@ namespace UnityEngine
         public static event Action quitting;
         public static event Func<bool> wantsToQuit;
         public static event Action<bool> focusChanged;
+        public static event LowMemoryCallback lowMemory;
 
         internal static void RaiseLog(string text, string stack, LogType type)
         {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12, ETC_RGB4 = 34, ETC2_RGBA8 = 47, ASTC_4x4 = 48 }
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34, ETC2_RGB = 45, ETC2_RGBA8 = 47, ASTC_4x4 = 48 }
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum SpriteMeshType { FullRect, Tight }
@@ -333,7 +333,7 @@ namespace UnityEngine
         public void Play(string stateName) { Play(StringToHash(stateName), -1, 0f); }
         public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-        public void Play(int stateNameHash, int layer, float normalizedTime) { CurrentStateHash = stateNameHash; }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { CurrentStateHash = stateNameHash; }
         public void Rebind() { params_.Clear(); }
         public void Update(float deltaTime) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(CurrentStateHash); }
@@ -373,12 +373,13 @@ namespace UnityEngine
         public WrapMode preWrapMode { get; set; }
         public WrapMode postWrapMode { get; set; }
         public Keyframe this[int index] { get { return keys[index]; } }
-        public int AddKey(float time, float value)
+        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
+        public int AddKey(Keyframe key)
         {
-            var list = new List<Keyframe>(keys) { new Keyframe(time, value) };
+            var list = new List<Keyframe>(keys) { key };
             list.Sort((a, b) => a.time.CompareTo(b.time));
             keys = list.ToArray();
-            return list.FindIndex(k => k.time == time);
+            return list.FindIndex(k => k.time == key.time);
         }
         public float Evaluate(float time)
         {

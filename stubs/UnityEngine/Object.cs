@@ -163,7 +163,13 @@ namespace UnityEngine
                         || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
                 }
                 else if (!IsSerialized(f)) continue;
-                f.SetValue(target, CopyValue(f.GetValue(source), map));
+                object value = f.GetValue(source);
+                // Unity serializes no plain Dictionary, nor an object of a class not marked [Serializable]
+                // (an event's own subclass, say): the clone keeps the one its constructor made.
+                if (value is IDictionary && value.GetType().Assembly == typeof(object).Assembly
+                    || value != null && value.GetType().IsClass && !(value is Object) && !(value is string) && !(value is Array)
+                       && value.GetType().GetCustomAttribute<SerializableAttribute>() == null) continue;
+                f.SetValue(target, CopyValue(value, map));
             }
         }
 
@@ -185,8 +191,14 @@ namespace UnityEngine
                 foreach (object item in (IList)value) copy.Add(CopyValue(item, map));
                 return copy;
             }
+            if (value is IDictionary dictionary && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                IDictionary copy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary) copy[CopyValue(entry.Key, map)] = CopyValue(entry.Value, map);
+                return copy;
+            }
             if (type.GetCustomAttribute<SerializableAttribute>() != null && type.GetConstructor(Type.EmptyTypes) != null
-                && !(value is IDictionary) && !(value is Delegate))
+                && !(value is Delegate))
             {
                 object copy = Activator.CreateInstance(type);
                 foreach (FieldInfo f in Fields(type))

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's scene manager. Scenes are not written: loading a scene ends the
 // objects not kept by DontDestroyOnLoad and creates the scene's root controllers from the table
-// that the player fills (scene name -> controller types). A load takes effect at the next frame.
+// that the player fills (scene name -> controller types); an additive load keeps what is there, and
+// unloading a scene ends the root controllers it made. A load takes effect at the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +33,8 @@ namespace UnityEngine.SceneManagement
 
         static Scene active_ = new Scene { name = "Loading", buildIndex = 0 };
         static readonly List<KeyValuePair<string, AsyncOperation>> pending_ = new List<KeyValuePair<string, AsyncOperation>>();
+        static readonly Dictionary<AsyncOperation, LoadSceneMode> modes_ = new Dictionary<AsyncOperation, LoadSceneMode>();
+        static readonly Dictionary<string, List<GameObject>> roots_ = new Dictionary<string, List<GameObject>>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
@@ -58,16 +61,30 @@ namespace UnityEngine.SceneManagement
             }
             var op = new AsyncOperation { progress = 0.9f };
             pending_.Add(new KeyValuePair<string, AsyncOperation>(sceneName, op));
+            modes_[op] = mode;
             if (pending_.Count == 1) Engine.RunOnMainThread(Process);
             return op;
         }
         internal static void Reset()
         {
             pending_.Clear();
+            modes_.Clear();
+            roots_.Clear();
             active_ = new Scene { name = "Loading", buildIndex = 0 };
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new AsyncOperation(); op.Complete(); return op; }
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            if (roots_.TryGetValue(sceneName, out List<GameObject> roots))
+            {
+                roots_.Remove(sceneName);
+                foreach (GameObject go in roots) Object.Destroy(go);
+                sceneUnloaded?.Invoke(new Scene { name = sceneName, buildIndex = Math.Max(0, BuildOrder.IndexOf(sceneName)) });
+            }
+            var op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
         public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
         static void Process()
@@ -77,7 +94,10 @@ namespace UnityEngine.SceneManagement
                 var next = pending_[0];
                 if (!next.Value.allowSceneActivation) { Engine.RunOnMainThread(Process); return; }
                 pending_.RemoveAt(0);
-                Load(next.Key);
+                LoadSceneMode mode = modes_[next.Value];
+                modes_.Remove(next.Value);
+                if (mode == LoadSceneMode.Additive) LoadAdditive(next.Key);
+                else Load(next.Key);
                 next.Value.Complete();
             }
         }
@@ -86,14 +106,32 @@ namespace UnityEngine.SceneManagement
         {
             Scene old = active_;
             Engine.UnloadScene();
+            roots_.Clear();
             sceneUnloaded?.Invoke(old);
             active_ = new Scene { name = sceneName, buildIndex = Math.Max(0, BuildOrder.IndexOf(sceneName)) };
             Time.timeSinceLevelLoad = 0f;
             if (Builders.TryGetValue(sceneName, out Action build)) build();
-            foreach (Type type in Scenes[sceneName])
-                new GameObject(type.Name).AddComponent(type);
+            CreateRoots(sceneName);
             activeSceneChanged?.Invoke(old, active_);
             sceneLoaded?.Invoke(active_, LoadSceneMode.Single);
+        }
+
+        static void LoadAdditive(string sceneName)
+        {
+            CreateRoots(sceneName);
+            sceneLoaded?.Invoke(new Scene { name = sceneName, buildIndex = Math.Max(0, BuildOrder.IndexOf(sceneName)) }, LoadSceneMode.Additive);
+        }
+
+        static void CreateRoots(string sceneName)
+        {
+            var roots = new List<GameObject>();
+            roots_[sceneName] = roots;
+            foreach (Type type in Scenes[sceneName])
+            {
+                var go = new GameObject(type.Name);
+                roots.Add(go);
+                go.AddComponent(type);
+            }
         }
     }
 }

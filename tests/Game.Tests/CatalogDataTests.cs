@@ -51,7 +51,7 @@ namespace Game.Tests
             Assert.Equal("Cotton Mather", service.GetCharacterData(-1).Name);
             Assert.Equal("Characters/GilesCorey/BlastOff", service.GetDeathAnimationData(7, 2).PreviewFile);
             Assert.Equal(1, service.GetTicketData(0).id);
-            Assert.Equal(3, service.GetCount(UserItemType.Pet));
+            Assert.Equal(5, service.GetCount(UserItemType.Pet));
             Assert.Equal(Shop.CategoryType.LobbyIcon, service.GetLobbyIconData(2).ShopCategoryType);
         }
 

@@ -148,9 +148,9 @@ namespace Game.Tests
             Assert.Contains(rules.GameTypes, t => t.GameModes.Contains(classic));
             Assert.IsType<JailorTargetBehavior>(rules.Roles[4].TargetBehaviors[0]);
             Assert.Equal(DeathNoteType.Jailor, rules.Roles[4].NoteType);
-            Assert.True(rules.Roles[21].Tags.IsSet(RoleTag.RoleblockImmune));
+            Assert.True(rules.Roles[28].Tags.IsSet(RoleTag.RoleblockImmune));
             Assert.Equal("Cleaned", rules.Roles[Role.ID.Cleaned].Name);
-            Assert.Same(rules.Roles[20], rules.RoleConversions[19]);
+            Assert.Same(rules.Roles[RoleId.Jester], rules.RoleConversions[(int)Server.MessageType.ExecutionerConverted]);
         }
 
         [Fact]
@@ -161,8 +161,8 @@ namespace Game.Tests
             var validator = new RoleListValidator(custom.RoleListRuleSets, English(), rules);
             Func<int[], List<Role>> list = ids => ids.Select(id => rules.Roles[id]).ToList();
 
-            Assert.True(validator.Validate(list(new[] { 4, 9, 1, 17 })));
-            Assert.False(validator.Validate(list(new[] { 4, 9, 1, 17, 4 })));
+            Assert.True(validator.Validate(list(new[] { 4, 9, 1, 21 })));
+            Assert.False(validator.Validate(list(new[] { 4, 9, 1, 21, 4 })));
             Assert.Contains("There can be no more than 1 Jailor.", validator.BrokenRules);
             Assert.False(validator.Validate(list(new[] { 4, 9, 1 })));
             Assert.Contains(custom.RoleListRuleSets[0].Rules[0].Name, validator.BrokenRules);

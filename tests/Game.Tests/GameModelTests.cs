@@ -75,6 +75,7 @@ namespace Game.Tests
         [Fact]
         public void ATextTimerCountsDownOverFramesAndFinishesOnce()
         {
+            Engine.Reset();
             var timer = new GameObject("timer").AddComponent<TextTimer>();
             int finished = 0;
             timer.onTimerFinished += () => finished++;

@@ -70,7 +70,7 @@ public class SteamService : ISteamService
 
     public override string GetAuthTicket()
     {
-        return IsInitialized ? client_.SteamId.ToString() : AUTHTICKET_Invalid.ToString();
+        return IsInitialized ? client_.SteamId.ToString() : "null_error";
     }
 
     public override void SaveSettingsToSteamCloud()

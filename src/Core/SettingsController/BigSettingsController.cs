@@ -285,7 +285,7 @@ public class BigSettingsController : BaseSettingsController
 				popup.AutoClose();
 				popup.OnButtonActivated += (button) =>
 				{
-					if (button == (int)DialogDetails.Response.YES)
+					if (button == DialogDetails.Button.YES)
 					{
 						try
 						{

@@ -297,7 +297,7 @@ public class GameModeSelectViewController : HomeViewController
             GlobalServiceLocator.UserService.CurrentBrand == PermissionLevel.Classic &&
             GlobalServiceLocator.SteamService.CurrentSteamLinkStatus == ISteamService.SteamLinkStatus.MustLink)
         {
-            GlobalServiceLocator.SteamService.ShowSteamLinkPopup();
+            GlobalServiceLocator.SteamService.ShowSteamLinkPopup(true);
             return;
         }
 

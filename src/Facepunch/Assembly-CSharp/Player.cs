@@ -25,8 +25,8 @@ public class Player
     public int DeathOrder;
     public int DeathDate;
     public GameState.Phase DeathPhase;
-    public string LastWill;
-    public string MyLastWill;
+    public string LastWill = "";
+    public string MyLastWill = "";
     public string DeathNote;
     public string MurderNote;
     public DeathNoteType DeathNoteType;

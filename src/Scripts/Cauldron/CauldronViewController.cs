@@ -448,7 +448,7 @@ public class CauldronViewController : HomeViewController
 
 		foreach(ProductItem award in awards)
 		{
-			if(award.Type == (int)(ProductType.Currency) && award.Id == (int)currencyType)
+			if(award.Type == (int)(ProductItem.ItemType.Currency) && award.Id == (int)currencyType)
 			{
 				currencyAmt += award.Quantity;
 			}

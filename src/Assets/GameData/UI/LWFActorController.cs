@@ -241,7 +241,7 @@ public class LWFActorController : UIController
             }
         }
     }
-    public void DoAction(ActorAction action, float duration)
+    public void DoAction(ActorAction action, float duration = 0f)
     {
         
         SetVisible(true);

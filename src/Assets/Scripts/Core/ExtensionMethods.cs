@@ -51,6 +51,18 @@ public static class ExtensionMethods
         return color;
     }
 
+    /// The text with its line breaks taken out.
+    public static string RemoveNewLines(this string text)
+    {
+        return text.Replace("\r", "").Replace("\n", "");
+    }
+
+    /// The string-table key naming a customization slot (its shop category's name).
+    public static string GuiTag(this Customization.CustomizationType type)
+    {
+        return "SHOP_CATEGORY_" + (int)type;
+    }
+
     public static float ParseFloat(string text, float defaultValue)
     {
         float value;

@@ -28,17 +28,17 @@ public class TintController : MonoBehaviour
 
     private void Awake()
     {
-        TINT_CLASSIC_WOOD = ParseColor("#FF8800FF");
-        TINT_COVEN_WOOD = ParseColor("#75FFB3FF");
+        TINT_CLASSIC_WOOD = ExtensionMethods.ParseColor("#FF8800FF");
+        TINT_COVEN_WOOD = ExtensionMethods.ParseColor("#75FFB3FF");
 
-        TINT_CLASSIC_PAPER = ParseColor("#DD852CFF");
-        TINT_COVEN_PAPER = ParseColor("#3F8788FF");
+        TINT_CLASSIC_PAPER = ExtensionMethods.ParseColor("#DD852CFF");
+        TINT_COVEN_PAPER = ExtensionMethods.ParseColor("#3F8788FF");
 
-        TINT_CLASSIC_WOOD_TRANSPARENT = ParseColor("#FF880044");
-        TINT_COVEN_WOOD_TRANSPARENT = ParseColor("#75FFB344");
+        TINT_CLASSIC_WOOD_TRANSPARENT = ExtensionMethods.ParseColor("#FF880044");
+        TINT_COVEN_WOOD_TRANSPARENT = ExtensionMethods.ParseColor("#75FFB344");
 
-        DEFAULT_CLASSIC_TEXT_COLOR = ParseColor("#FDBF2DFF");
-        DEFAULT_COVEN_TEXT_COLOR = ParseColor("#35FD91FF");
+        DEFAULT_CLASSIC_TEXT_COLOR = ExtensionMethods.ParseColor("#FDBF2DFF");
+        DEFAULT_COVEN_TEXT_COLOR = ExtensionMethods.ParseColor("#35FD91FF");
     }
 
     public void UpdateTintColors(PermissionLevel brand = PermissionLevel.Unspecified, GameObject parent = null)

@@ -1,5 +1,3 @@
-using UI.Common;
-using UI.ZooLobby;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

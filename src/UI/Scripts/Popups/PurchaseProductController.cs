@@ -20,7 +20,7 @@ public class PurchaseProductController : UIController
 
     [Header("UI")]
     public TextMeshProUGUI NameLabel        = null;
-    public FitBehavior LWFFitBehavior       = null;
+    public FitBehavior LWFFitBehavior;
     public Image ItemImage                  = null;
     public RectTransform DialogPanel        = null;
 
@@ -177,7 +177,7 @@ public class PurchaseProductController : UIController
 
                     if ( itemData.ApplyXmlSizeAndPositioning )
                     {
-                        XMLAssetLoader.ScaleAndPositionElements();
+                        XMLAssetLoader.ScaleAndPositionElements(1f);
                         XMLAssetLoader.gameObject.GetComponent<RectTransform>().SetPivot( ExtensionMethods.PivotPresets.TopLeft );
                     }
                     else

@@ -50,7 +50,7 @@ public class PurchaseResultPopupController : UIController
 
                         foreach ( ProductItem productItem in result.Items )
                         {
-                            if ( productItem.Type == Shop.Category.Type.Changeable && productItem.Id == NAME_CHANGE_ID )
+                            if ( productItem.Type == (int)ProductItem.ItemType.AccountItem && productItem.Id == NAME_CHANGE_ID )
                             {
                                 displayCongratulationsDialog = false;
                                 PlaySound("Sound/Home/PurchaseSound");
@@ -70,18 +70,18 @@ public class PurchaseResultPopupController : UIController
                                 break;
                             }
                             
-                            if ( productItem.Type == Shop.Category.Type.Sku || productItem.Type == Shop.Category.Type.MysteryPoints )
+                            if ( productItem.Type == (int)ProductItem.ItemType.Scroll || productItem.Type == (int)ProductItem.ItemType.Taunt )
                             {
                                 message = l10n("GUI_SUCCESS_PURCHASE_" + productItem.Type.ToString()).Replace( "%quantity%", ( productItem.Quantity * result.Quantity ).ToString() );
                                 break;
                             }
-                            else if ( productItem.Type == Shop.Category.Type.Template ||
-                                      productItem.Type == Shop.Category.Type.Background ||
-                                      productItem.Type == Shop.Category.Type.EightBit ||
-                                      productItem.Type == Shop.Category.Type.Music ||
-                                      productItem.Type == Shop.Category.Type.Dead ||
-                                      productItem.Type == Shop.Category.Type.Effect ||
-                                      productItem.Type == Shop.Category.Type.Dialog )
+                            else if ( productItem.Type == (int)ProductItem.ItemType.Character ||
+                                      productItem.Type == (int)ProductItem.ItemType.Background ||
+                                      productItem.Type == (int)ProductItem.ItemType.House ||
+                                      productItem.Type == (int)ProductItem.ItemType.Pet ||
+                                      productItem.Type == (int)ProductItem.ItemType.DeathAnimation ||
+                                      productItem.Type == (int)ProductItem.ItemType.LobbyIcon ||
+                                      productItem.Type == (int)ProductItem.ItemType.AccountFeature )
                             {
                                 if ( data != null && string.IsNullOrEmpty( data.Name ) == false )
                                 {
@@ -93,7 +93,7 @@ public class PurchaseResultPopupController : UIController
                                 }
                                 break;
                             }
-                            else if ( productItem.Type == Shop.Category.Type.Null )
+                            else if ( productItem.Type == (int)ProductItem.ItemType.Promotion )
                             {
                                 displayCongratulationsDialog = false;
                             }

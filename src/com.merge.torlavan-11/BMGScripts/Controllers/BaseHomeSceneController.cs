@@ -548,7 +548,7 @@ public class BaseHomeSceneController : UIController
 
             m_dialogExitInstance.OnButtonActivated += (button) =>
             {
-                if (button == (int)DialogController.Button.YES)
+                if (button == DialogDetails.Button.YES)
                 {
                     SendLeaveRankedQueueMessage();
                 }
@@ -600,7 +600,7 @@ public class BaseHomeSceneController : UIController
         ShowDialog(l10n("GUI_LEAVE_PARTY_Q"), l10n("GUI_LEAVE_PARTY_MSG"), DialogDetails.IconType.QUESTION, DialogDetails.Preset.YES_NO).AutoClose()
             .OnButtonActivated += (button) =>
             {
-                if (button == (int)DialogController.Button.YES)
+                if (button == DialogDetails.Button.YES)
                 {
                     SendLeavePartyMessage();
                 }
@@ -655,14 +655,14 @@ public class BaseHomeSceneController : UIController
         m_acceptRankedPopupInstance = PopupController.ShowAcceptRankedPopup();
         m_acceptRankedPopupInstance.OnButtonActivated += (button) =>
         {
-            switch ((DialogController.Button)button)
+            switch (button)
             {
-                case DialogController.Button.ACCEPT:
+                case DialogDetails.Button.ACCEPT:
                     Debug.Log("User accepted the Ranked Match.");
                     GlobalServiceLocator.LobbyService.AcceptRankedQueue();
                     break;
 
-                case DialogController.Button.DECLINE:
+                case DialogDetails.Button.DECLINE:
                     Debug.Log("User declined the Ranked Match.");
                     GlobalServiceLocator.LobbyService.LeaveRankedQueue();
                     break;
@@ -1047,7 +1047,7 @@ public class BaseHomeSceneController : UIController
             ShowDialog(mismatchHeader, body, DialogDetails.IconType.WARNING, DialogDetails.Preset.YES_NO).AutoClose()
                 .OnButtonActivated += (button) =>
                 {
-                    if (button == (int)DialogController.Button.YES && m_restrictedPopupPrefabInstance != null)
+                    if (button == DialogDetails.Button.YES && m_restrictedPopupPrefabInstance != null)
                     {
                         m_restrictedPopupPrefabInstance.overrideExistingRAF = true;
                         m_restrictedPopupPrefabInstance.HandleTrialInputCodeButtonClick();

@@ -133,7 +133,7 @@ public class BaseLobbySceneController : UIController
 
         StopMusic();
 
-        PlayMusic("Sound/Home/LobbyMusic", loop: true, audioChannel: global::AudioController.AudioChannel.Music);
+        PlayMusic("Sound/Home/LobbyMusic", loop: true, channel: global::AudioController.AudioChannel.Music);
 
         AutoStartLobbyIfWeAreLastPlayer();
 
@@ -221,7 +221,7 @@ public class BaseLobbySceneController : UIController
         PlaySound("Sound/Common/ClickSound");
         ShowDialog(
             title: l10n("GUI_LEAVE_LOBBY_Q"),
-            text: l10n("GUI_LEAVE_LOBBY_MSG"),
+            message: l10n("GUI_LEAVE_LOBBY_MSG"),
             icon: DialogDetails.IconType.QUESTION,
             preset: DialogDetails.Preset.YES_NO
         ).AutoClose().OnButtonActivated += (int button) =>
@@ -389,7 +389,7 @@ public class BaseLobbySceneController : UIController
 
         StopCoroutine("PlayTickTock");
         StopMusic();
-        PlayMusic("Sound/Home/LobbyMusic", loop: true, audioChannel: global::AudioController.AudioChannel.Music);
+        PlayMusic("Sound/Home/LobbyMusic", loop: true, channel: global::AudioController.AudioChannel.Music);
     }
 
     protected void HandleOnNoLongerHost()
@@ -477,7 +477,7 @@ public class BaseLobbySceneController : UIController
     {
         if (captchaPopupInstance_ != null)
         {
-            captchaPopupInstance_.ShowPopup(question, reloadCaptcha: true);
+            captchaPopupInstance_.ShowPopup(question, repop: true);
         }
         else if (SafeZone != null)
         {

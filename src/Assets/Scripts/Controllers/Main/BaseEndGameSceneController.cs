@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Game.Rules;
 using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;

@@ -147,7 +147,7 @@ public class GameRulesService : IGameRulesService {
         role.SingleTargetMenuEnabled = true;
         if (roleNode["SingleTargetMenu"].HasAttribute("mode")
           && roleNode["SingleTargetMenu"].Attributes["mode"].Value == "instant") {
-          role.SingleTargetMode = Role.SingleTargetMenuMode.Instant;
+          role.SingleTargetMode = Role.SingleTargetMenuMode.AutoSelect;
         } else {
           role.SingleTargetMode = Role.SingleTargetMenuMode.Toggle;
         }

@@ -263,6 +263,7 @@ public class CustomizationScrollPopupController : UIController
         {
             EquipScroll();
         }
+        GlobalServiceLocator.UserService.SaveSelections();
         UpdateInventoryItemDisplay(selectedId_);
         InvalidateView(false);
     }

@@ -1,4 +1,3 @@
-using BM;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -8,7 +8,6 @@ public class DebugGameService : GameService
         gamePhaseEvents.Add(GameState.Phase.RoleInfo, RaiseOnRoleInfo);
         gamePhaseEvents.Add(GameState.Phase.FirstDay, () =>
         {
-            ActiveGameState.DayNumber++;
             RaiseOnFirstDay();
         });
         gamePhaseEvents.Add(GameState.Phase.FirstDayTransition, () =>
@@ -18,7 +17,7 @@ public class DebugGameService : GameService
         });
         gamePhaseEvents.Add(GameState.Phase.Day, () =>
         {
-            RaiseOnDay(++ActiveGameState.DayNumber);
+            RaiseOnDay(ActiveGameState.DayNumber);
         });
         gamePhaseEvents.Add(GameState.Phase.DayTransition, () =>
         {

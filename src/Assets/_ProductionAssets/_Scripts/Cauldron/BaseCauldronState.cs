@@ -471,7 +471,7 @@ public class BaseCauldronState : IState {
                 DialogDetails.IconType.DEFAULT,
                 DialogDetails.Preset.YES_NO
             ).AutoClose().OnButtonActivated += (button) => {
-                if (button == (int)DialogButton.ButtonType.YES) {
+                if (button == DialogDetails.Button.YES) {
                     m_controller.NavigateToShop();
                 }
             };

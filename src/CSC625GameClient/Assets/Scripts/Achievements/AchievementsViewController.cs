@@ -42,11 +42,11 @@ public class AchievementsViewController : HomeViewController
     categoryPanel.onRoleSelect += (Achievements.Role role) =>
     {
       List<Achievements.Achievement> achievements = GlobalServiceLocator.AchievementService.GetAchievements(role);
-      contentPanel.ShowAchievements(achievements);
       foreach(Achievements.Achievement achievement in achievements) 
       {
         achievement.isEarned = GlobalServiceLocator.UserService.EarnedAchievements.Contains(achievement.id);
       }
+      contentPanel.ShowAchievements(achievements);
       contentPanel.scrollBar.value = 1f;
     };
   }

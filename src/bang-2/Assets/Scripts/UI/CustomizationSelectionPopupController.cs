@@ -392,6 +392,7 @@ public class CustomizationSelectionPopupController : UIController
 		PlaySound("Sound/Common/ClickSound");
 
 		selectedId_ = data.id;
+		userService_.SaveSelections();
 		OnSelectCustomizationItem(customizationType_, data.id);
 	}
 

@@ -70,6 +70,7 @@ public class LobbyService : ILobbyService
     public override void RemoveRole(int index)
     {
         networkService_.SendMessage(new RemoveRoleMessage(index));
+        this.currentLobby_.CustomRoles.RemoveAt(index);
     }
 
     public override void RequestRepick()

@@ -63,8 +63,7 @@ public class AcceptRankedPopupController : UIController
 	private void InitializePopupTimer()
 	{
 		FinishTimer.ScheduleFor(10f);
-		PopupTimer finishTimer = FinishTimer;
-		finishTimer.OnCountdownComplete = (Action)Delegate.Combine(finishTimer.OnCountdownComplete, new Action(HandleOnCountdownComplete));
+		FinishTimer.OnCountdownComplete += HandleOnCountdownComplete;
 	}
 
 	private void InitializeTimerDisplay()
@@ -120,8 +119,7 @@ public class AcceptRankedPopupController : UIController
 		{
 			button2.onClick.RemoveAllListeners();
 		}
-		PopupTimer finishTimer = FinishTimer;
-		finishTimer.OnCountdownComplete = (Action)Delegate.Remove(finishTimer.OnCountdownComplete, new Action(HandleOnCountdownComplete));
+		FinishTimer.OnCountdownComplete -= HandleOnCountdownComplete;
 	}
 
 	public void Close()

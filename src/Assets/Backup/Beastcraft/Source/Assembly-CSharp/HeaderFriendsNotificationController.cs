@@ -38,70 +38,42 @@ public class HeaderFriendsNotificationController : UIController
 	{
 		if (GlobalServiceLocator.FriendService != null)
 		{
-			FriendService friendService = GlobalServiceLocator.FriendService;
-			friendService.OnAddFriendRequest = (Action<bool>)Delegate.Combine(friendService.OnAddFriendRequest, new Action<bool>(FriendService_OnAddFriendRequest));
-			FriendService friendService2 = GlobalServiceLocator.FriendService;
-			friendService2.OnRemoveFriendRequest = (Action<FriendRequest>)Delegate.Combine(friendService2.OnRemoveFriendRequest, new Action<FriendRequest>(FriendService_OnRemoveFriendRequest));
-			FriendService friendService3 = GlobalServiceLocator.FriendService;
-			friendService3.OnReceivedFriendRequests = (Action<List<FriendRequest>>)Delegate.Combine(friendService3.OnReceivedFriendRequests, new Action<List<FriendRequest>>(FriendService_OnReceivedFriendRequests));
-			FriendService friendService4 = GlobalServiceLocator.FriendService;
-			friendService4.OnRemovePartyInvite = (Action<PartyInvite>)Delegate.Combine(friendService4.OnRemovePartyInvite, new Action<PartyInvite>(FriendService_OnRemovePartyInvite));
-			FriendService friendService5 = GlobalServiceLocator.FriendService;
-			friendService5.OnAddPartyInvite = (Action<PartyInvite>)Delegate.Combine(friendService5.OnAddPartyInvite, new Action<PartyInvite>(FriendService_OnAddPartyInvite));
-			FriendService friendService6 = GlobalServiceLocator.FriendService;
-			friendService6.OnKickedFromParty = (Action)Delegate.Combine(friendService6.OnKickedFromParty, new Action(FriendService_OnKickedFromParty));
-			FriendService friendService7 = GlobalServiceLocator.FriendService;
-			friendService7.OnRemovedKick = (Action)Delegate.Combine(friendService7.OnRemovedKick, new Action(FriendService_OnRemovedKick));
-			FriendService friendService8 = GlobalServiceLocator.FriendService;
-			friendService8.OnFriendChatMessage = (Action<Friend, FriendChatMessage>)Delegate.Combine(friendService8.OnFriendChatMessage, new Action<Friend, FriendChatMessage>(FriendService_OnFriendChatMessage));
-			FriendService friendService9 = GlobalServiceLocator.FriendService;
-			friendService9.OnPartyJoinFailed = (Action)Delegate.Combine(friendService9.OnPartyJoinFailed, new Action(HandleOnPartyJoinFailed));
-			FriendService friendService10 = GlobalServiceLocator.FriendService;
-			friendService10.OnFriendsList = (Action<List<Friend>>)Delegate.Combine(friendService10.OnFriendsList, new Action<List<Friend>>(HandleOnFriendsList));
-			FriendService friendService11 = GlobalServiceLocator.FriendService;
-			friendService11.OnFriendAdded = (Action<Friend>)Delegate.Combine(friendService11.OnFriendAdded, new Action<Friend>(HandleOnFriendAdded));
-			FriendService friendService12 = GlobalServiceLocator.FriendService;
-			friendService12.OnFriendRemoved = (Action<Friend>)Delegate.Combine(friendService12.OnFriendRemoved, new Action<Friend>(HandleOnFriendRemoved));
-			FriendService friendService13 = GlobalServiceLocator.FriendService;
-			friendService13.OnFriendUpdated = (Action<Friend>)Delegate.Combine(friendService13.OnFriendUpdated, new Action<Friend>(HandleOnFriendUpdated));
+			GlobalServiceLocator.FriendService.OnAddFriendRequest += FriendService_OnAddFriendRequest;
+			GlobalServiceLocator.FriendService.OnRemoveFriendRequest += FriendService_OnRemoveFriendRequest;
+			GlobalServiceLocator.FriendService.OnReceivedFriendRequests += FriendService_OnReceivedFriendRequests;
+			GlobalServiceLocator.FriendService.OnRemovePartyInvite += FriendService_OnRemovePartyInvite;
+			GlobalServiceLocator.FriendService.OnAddPartyInvite += FriendService_OnAddPartyInvite;
+			GlobalServiceLocator.FriendService.OnKickedFromParty += FriendService_OnKickedFromParty;
+			GlobalServiceLocator.FriendService.OnRemovedKick += FriendService_OnRemovedKick;
+			GlobalServiceLocator.FriendService.OnFriendChatMessage += FriendService_OnFriendChatMessage;
+			GlobalServiceLocator.FriendService.OnPartyJoinFailed += HandleOnPartyJoinFailed;
+			GlobalServiceLocator.FriendService.OnFriendsList += HandleOnFriendsList;
+			GlobalServiceLocator.FriendService.OnFriendAdded += HandleOnFriendAdded;
+			GlobalServiceLocator.FriendService.OnFriendRemoved += HandleOnFriendRemoved;
+			GlobalServiceLocator.FriendService.OnFriendUpdated += HandleOnFriendUpdated;
 		}
-		FriendsListController obj = friendsListController;
-		obj.OnFriendsListControllerNotificationsUpdated = (Action)Delegate.Combine(obj.OnFriendsListControllerNotificationsUpdated, new Action(HandleOnFriendsListControllerNotificationsUpdated));
+		friendsListController.OnFriendsListControllerNotificationsUpdated += HandleOnFriendsListControllerNotificationsUpdated;
 	}
 
 	private void RemoveListeners()
 	{
 		if (GlobalServiceLocator.FriendService != null)
 		{
-			FriendService friendService = GlobalServiceLocator.FriendService;
-			friendService.OnAddFriendRequest = (Action<bool>)Delegate.Remove(friendService.OnAddFriendRequest, new Action<bool>(FriendService_OnAddFriendRequest));
-			FriendService friendService2 = GlobalServiceLocator.FriendService;
-			friendService2.OnRemoveFriendRequest = (Action<FriendRequest>)Delegate.Remove(friendService2.OnRemoveFriendRequest, new Action<FriendRequest>(FriendService_OnRemoveFriendRequest));
-			FriendService friendService3 = GlobalServiceLocator.FriendService;
-			friendService3.OnReceivedFriendRequests = (Action<List<FriendRequest>>)Delegate.Remove(friendService3.OnReceivedFriendRequests, new Action<List<FriendRequest>>(FriendService_OnReceivedFriendRequests));
-			FriendService friendService4 = GlobalServiceLocator.FriendService;
-			friendService4.OnRemovePartyInvite = (Action<PartyInvite>)Delegate.Remove(friendService4.OnRemovePartyInvite, new Action<PartyInvite>(FriendService_OnRemovePartyInvite));
-			FriendService friendService5 = GlobalServiceLocator.FriendService;
-			friendService5.OnAddPartyInvite = (Action<PartyInvite>)Delegate.Remove(friendService5.OnAddPartyInvite, new Action<PartyInvite>(FriendService_OnAddPartyInvite));
-			FriendService friendService6 = GlobalServiceLocator.FriendService;
-			friendService6.OnKickedFromParty = (Action)Delegate.Remove(friendService6.OnKickedFromParty, new Action(FriendService_OnKickedFromParty));
-			FriendService friendService7 = GlobalServiceLocator.FriendService;
-			friendService7.OnRemovedKick = (Action)Delegate.Remove(friendService7.OnRemovedKick, new Action(FriendService_OnRemovedKick));
-			FriendService friendService8 = GlobalServiceLocator.FriendService;
-			friendService8.OnFriendChatMessage = (Action<Friend, FriendChatMessage>)Delegate.Remove(friendService8.OnFriendChatMessage, new Action<Friend, FriendChatMessage>(FriendService_OnFriendChatMessage));
-			FriendService friendService9 = GlobalServiceLocator.FriendService;
-			friendService9.OnPartyJoinFailed = (Action)Delegate.Remove(friendService9.OnPartyJoinFailed, new Action(HandleOnPartyJoinFailed));
-			FriendService friendService10 = GlobalServiceLocator.FriendService;
-			friendService10.OnFriendsList = (Action<List<Friend>>)Delegate.Remove(friendService10.OnFriendsList, new Action<List<Friend>>(HandleOnFriendsList));
-			FriendService friendService11 = GlobalServiceLocator.FriendService;
-			friendService11.OnFriendAdded = (Action<Friend>)Delegate.Remove(friendService11.OnFriendAdded, new Action<Friend>(HandleOnFriendAdded));
-			FriendService friendService12 = GlobalServiceLocator.FriendService;
-			friendService12.OnFriendRemoved = (Action<Friend>)Delegate.Remove(friendService12.OnFriendRemoved, new Action<Friend>(HandleOnFriendRemoved));
-			FriendService friendService13 = GlobalServiceLocator.FriendService;
-			friendService13.OnFriendUpdated = (Action<Friend>)Delegate.Remove(friendService13.OnFriendUpdated, new Action<Friend>(HandleOnFriendUpdated));
+			GlobalServiceLocator.FriendService.OnAddFriendRequest -= FriendService_OnAddFriendRequest;
+			GlobalServiceLocator.FriendService.OnRemoveFriendRequest -= FriendService_OnRemoveFriendRequest;
+			GlobalServiceLocator.FriendService.OnReceivedFriendRequests -= FriendService_OnReceivedFriendRequests;
+			GlobalServiceLocator.FriendService.OnRemovePartyInvite -= FriendService_OnRemovePartyInvite;
+			GlobalServiceLocator.FriendService.OnAddPartyInvite -= FriendService_OnAddPartyInvite;
+			GlobalServiceLocator.FriendService.OnKickedFromParty -= FriendService_OnKickedFromParty;
+			GlobalServiceLocator.FriendService.OnRemovedKick -= FriendService_OnRemovedKick;
+			GlobalServiceLocator.FriendService.OnFriendChatMessage -= FriendService_OnFriendChatMessage;
+			GlobalServiceLocator.FriendService.OnPartyJoinFailed -= HandleOnPartyJoinFailed;
+			GlobalServiceLocator.FriendService.OnFriendsList -= HandleOnFriendsList;
+			GlobalServiceLocator.FriendService.OnFriendAdded -= HandleOnFriendAdded;
+			GlobalServiceLocator.FriendService.OnFriendRemoved -= HandleOnFriendRemoved;
+			GlobalServiceLocator.FriendService.OnFriendUpdated -= HandleOnFriendUpdated;
 		}
-		FriendsListController obj = friendsListController;
-		obj.OnFriendsListControllerNotificationsUpdated = (Action)Delegate.Remove(obj.OnFriendsListControllerNotificationsUpdated, new Action(HandleOnFriendsListControllerNotificationsUpdated));
+		friendsListController.OnFriendsListControllerNotificationsUpdated -= HandleOnFriendsListControllerNotificationsUpdated;
 	}
 
 	private void HandleOnFriendsListControllerNotificationsUpdated()

@@ -10,31 +10,21 @@ public class NotificationsListController : ListController<NotificationListData>
 	private IEnumerator Start()
 	{
 		yield return new WaitForServiceInitialization();
-		FriendService friendService = GlobalServiceLocator.FriendService;
-		friendService.OnReceivedFriendRequests = (Action<List<FriendRequest>>)Delegate.Combine(friendService.OnReceivedFriendRequests, new Action<List<FriendRequest>>(HandleNewFriendRequests));
-		FriendService friendService2 = GlobalServiceLocator.FriendService;
-		friendService2.OnRemoveFriendRequest = (Action<FriendRequest>)Delegate.Combine(friendService2.OnRemoveFriendRequest, new Action<FriendRequest>(HandleRemoveFriendRequest));
-		FriendService friendService3 = GlobalServiceLocator.FriendService;
-		friendService3.OnAddPartyInvite = (Action<PartyInvite>)Delegate.Combine(friendService3.OnAddPartyInvite, new Action<PartyInvite>(HandleOnAddPartyInvite));
-		FriendService friendService4 = GlobalServiceLocator.FriendService;
-		friendService4.OnRemovePartyInvite = (Action<PartyInvite>)Delegate.Combine(friendService4.OnRemovePartyInvite, new Action<PartyInvite>(HandleOnRemovePartyInvite));
-		FriendService friendService5 = GlobalServiceLocator.FriendService;
-		friendService5.OnKickedFromParty = (Action)Delegate.Combine(friendService5.OnKickedFromParty, new Action(HandleOnKickedFromParty));
+		GlobalServiceLocator.FriendService.OnReceivedFriendRequests += HandleNewFriendRequests;
+		GlobalServiceLocator.FriendService.OnRemoveFriendRequest += HandleRemoveFriendRequest;
+		GlobalServiceLocator.FriendService.OnAddPartyInvite += HandleOnAddPartyInvite;
+		GlobalServiceLocator.FriendService.OnRemovePartyInvite += HandleOnRemovePartyInvite;
+		GlobalServiceLocator.FriendService.OnKickedFromParty += HandleOnKickedFromParty;
 		RebuildList();
 	}
 
 	private void OnDestroy()
 	{
-		FriendService friendService = GlobalServiceLocator.FriendService;
-		friendService.OnReceivedFriendRequests = (Action<List<FriendRequest>>)Delegate.Remove(friendService.OnReceivedFriendRequests, new Action<List<FriendRequest>>(HandleNewFriendRequests));
-		FriendService friendService2 = GlobalServiceLocator.FriendService;
-		friendService2.OnRemoveFriendRequest = (Action<FriendRequest>)Delegate.Remove(friendService2.OnRemoveFriendRequest, new Action<FriendRequest>(HandleRemoveFriendRequest));
-		FriendService friendService3 = GlobalServiceLocator.FriendService;
-		friendService3.OnAddPartyInvite = (Action<PartyInvite>)Delegate.Remove(friendService3.OnAddPartyInvite, new Action<PartyInvite>(HandleOnAddPartyInvite));
-		FriendService friendService4 = GlobalServiceLocator.FriendService;
-		friendService4.OnRemovePartyInvite = (Action<PartyInvite>)Delegate.Remove(friendService4.OnRemovePartyInvite, new Action<PartyInvite>(HandleOnRemovePartyInvite));
-		FriendService friendService5 = GlobalServiceLocator.FriendService;
-		friendService5.OnKickedFromParty = (Action)Delegate.Remove(friendService5.OnKickedFromParty, new Action(HandleOnKickedFromParty));
+		GlobalServiceLocator.FriendService.OnReceivedFriendRequests -= HandleNewFriendRequests;
+		GlobalServiceLocator.FriendService.OnRemoveFriendRequest -= HandleRemoveFriendRequest;
+		GlobalServiceLocator.FriendService.OnAddPartyInvite -= HandleOnAddPartyInvite;
+		GlobalServiceLocator.FriendService.OnRemovePartyInvite -= HandleOnRemovePartyInvite;
+		GlobalServiceLocator.FriendService.OnKickedFromParty -= HandleOnKickedFromParty;
 	}
 
 	private void RebuildList()

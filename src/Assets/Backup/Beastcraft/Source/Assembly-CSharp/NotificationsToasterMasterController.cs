@@ -97,14 +97,10 @@ public class NotificationsToasterMasterController : UIController
 	{
 		if (GlobalServiceLocator.FriendService != null)
 		{
-			FriendService friendService = GlobalServiceLocator.FriendService;
-			friendService.OnReceivedFriendRequests = (Action<List<FriendRequest>>)Delegate.Combine(friendService.OnReceivedFriendRequests, new Action<List<FriendRequest>>(HandleOnReceivedFriendRequests));
-			FriendService friendService2 = GlobalServiceLocator.FriendService;
-			friendService2.OnAddPartyInvite = (Action<PartyInvite>)Delegate.Combine(friendService2.OnAddPartyInvite, new Action<PartyInvite>(HandleOnAddPartyInvite));
-			FriendService friendService3 = GlobalServiceLocator.FriendService;
-			friendService3.OnKickedFromParty = (Action)Delegate.Combine(friendService3.OnKickedFromParty, new Action(HandleOnKickedFromParty));
-			FriendService friendService4 = GlobalServiceLocator.FriendService;
-			friendService4.OnFriendChatMessage = (Action<Friend, FriendChatMessage>)Delegate.Combine(friendService4.OnFriendChatMessage, new Action<Friend, FriendChatMessage>(HandleOnFriendChatMessage));
+			GlobalServiceLocator.FriendService.OnReceivedFriendRequests += HandleOnReceivedFriendRequests;
+			GlobalServiceLocator.FriendService.OnAddPartyInvite += HandleOnAddPartyInvite;
+			GlobalServiceLocator.FriendService.OnKickedFromParty += HandleOnKickedFromParty;
+			GlobalServiceLocator.FriendService.OnFriendChatMessage += HandleOnFriendChatMessage;
 		}
 	}
 
@@ -112,14 +108,10 @@ public class NotificationsToasterMasterController : UIController
 	{
 		if (GlobalServiceLocator.FriendService != null)
 		{
-			FriendService friendService = GlobalServiceLocator.FriendService;
-			friendService.OnReceivedFriendRequests = (Action<List<FriendRequest>>)Delegate.Remove(friendService.OnReceivedFriendRequests, new Action<List<FriendRequest>>(HandleOnReceivedFriendRequests));
-			FriendService friendService2 = GlobalServiceLocator.FriendService;
-			friendService2.OnAddPartyInvite = (Action<PartyInvite>)Delegate.Remove(friendService2.OnAddPartyInvite, new Action<PartyInvite>(HandleOnAddPartyInvite));
-			FriendService friendService3 = GlobalServiceLocator.FriendService;
-			friendService3.OnKickedFromParty = (Action)Delegate.Remove(friendService3.OnKickedFromParty, new Action(HandleOnKickedFromParty));
-			FriendService friendService4 = GlobalServiceLocator.FriendService;
-			friendService4.OnFriendChatMessage = (Action<Friend, FriendChatMessage>)Delegate.Remove(friendService4.OnFriendChatMessage, new Action<Friend, FriendChatMessage>(HandleOnFriendChatMessage));
+			GlobalServiceLocator.FriendService.OnReceivedFriendRequests -= HandleOnReceivedFriendRequests;
+			GlobalServiceLocator.FriendService.OnAddPartyInvite -= HandleOnAddPartyInvite;
+			GlobalServiceLocator.FriendService.OnKickedFromParty -= HandleOnKickedFromParty;
+			GlobalServiceLocator.FriendService.OnFriendChatMessage -= HandleOnFriendChatMessage;
 		}
 	}
 

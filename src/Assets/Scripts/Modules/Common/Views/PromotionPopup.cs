@@ -100,11 +100,11 @@ public class PromotionPopup : UIController
             if (newValue < 1)
             {
                 totalCountdownTime = 0;
-                xmlAssetLoader.UpdateTextToken("{TIME_SHORT}", l10n("GUI_OFFER_EXPIRED"), truncateNumbers:true);
+                xmlAssetLoader.UpdateTextToken("{TIME_SHORT}", l10n("GUI_OFFER_EXPIRED"), alwaysUpdateFromOriginalText:true);
             }
             else if (oldValue != (newValue))
             {
-                xmlAssetLoader.UpdateTextToken("{TIME_SHORT}", TimeUtils.ConvertToHMS(newValue), truncateNumbers:true);
+                xmlAssetLoader.UpdateTextToken("{TIME_SHORT}", TimeUtils.ConvertToHMS(newValue), alwaysUpdateFromOriginalText:true);
             }
         }
     }

@@ -32,7 +32,7 @@ public class PartyInvitePopupController : UIController
 	private IEnumerator Start()
 	{
 		yield return new WaitForServiceInitialization();
-		PreloadSounds("Sound/Common/ClickSound", "Sound/Common/Error");
+		PreloadSounds(new[] { "Sound/Common/ClickSound", "Sound/Common/Error" });
 	}
 
 	public PartyInvitePopupController Show()

@@ -772,7 +772,7 @@ public class XmlAssetLoader : UIController
 
         this.GetLWFData(fileName)
             .Then(lwfData => {
-                lwf.LoadLWF(fileName, lwfData, forceRelativeFilepath: true, bAlwaysShow: false, loadImmediately: true);
+                lwf.LoadLWF(fileName, lwfData);
                 OnAssetLoaded(asset, lwfObject);
             })
             .Catch(e => {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public static class RectTransformExt {
-    public static Rect GetWorldRect(RectTransform rect, Vector2 scale)
+    public static Rect GetWorldRect(this RectTransform rect, Vector2 scale)
     {
 		// This returns the corners of the rectTransform as a list. They go in clockwise order starting in the bottom left
 		// corner of the rect transform.

@@ -181,7 +181,7 @@ public class NameChangePopupController : UIController
 				button2Details = new DialogDetails.ButtonDetails
 				{
 					label = l10n("GUI_CANCEL"),
-					id = (int)DialogDetails.Preset.CANCEL // No
+					id = DialogDetails.Button.CANCEL // No
 				},
 			};
 

@@ -140,7 +140,7 @@ public class BaseTargetMenuListController : ListController<Target>
         RefreshList();
     }
 
-    public void AddItem(BaseActionPanelController actionPanelPrefab, Target data, BaseActionPanelController inlineActionPanelPrefab)
+    public void AddItem(BaseActionPanelController actionPanelPrefab, Target data, BaseActionPanelController inlineActionPanelPrefab = null)
     {
         BaseTargetMenuItemController item = GameObject.Instantiate(TargetListItemPrefab);
         item.ActionPanelPrefab = (ActionPanelController)actionPanelPrefab;

@@ -121,7 +121,7 @@ public class CustomizationProfilePopupController : UIController
         {
             foreach (var item in result.Items)
             {
-                if (item.Type == UserItemType.AccountItem && item.Id == NAME_CHANGE_ID)
+                if (item.Type == (int)UserItemType.AccountItem && item.Id == NAME_CHANGE_ID)
                 {
                     InvalidateView();
                 }

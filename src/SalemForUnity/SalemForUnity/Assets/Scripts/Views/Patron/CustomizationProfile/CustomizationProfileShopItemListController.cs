@@ -118,7 +118,7 @@ public class CustomizationProfileShopItemListController : ListController<ICustom
             foreach (var item in result.Items)
             {
                 // Purchased Scroll
-                if (item.Type == UserItemType.Scroll && selectedItemType == UserItemType.Scroll)
+                if (item.Type == (int)UserItemType.Scroll && selectedItemType == UserItemType.Scroll)
                 {                
                     ICustomizationData itemData = data_.Find((f) => f.id == item.Id);
                     if (itemData == null) break;
@@ -127,7 +127,7 @@ public class CustomizationProfileShopItemListController : ListController<ICustom
                 }
 
                 // Purchased Taunt
-                if (item.Type == UserItemType.Taunt && selectedItemType == UserItemType.Taunt)
+                if (item.Type == (int)UserItemType.Taunt && selectedItemType == UserItemType.Taunt)
                 {
                     ICustomizationData itemData = data_.Find((f) => f.id == item.Id);
                     if (itemData == null) break;

@@ -53,6 +53,7 @@ public class GameService : IGameService
         networkService_.RegisterCallback(Server.MessageType.AfterGameScreenChat, OnServerAfterGameScreenChat);
         networkService_.RegisterCallback(Server.MessageType.AfterGameScreenUserInfo, OnServerAfterGameScreenUserInfo);
         networkService_.RegisterCallback(Server.MessageType.UserDisconnected, OnServerUserDisconnected);
+        networkService_.RegisterCallback(Server.MessageType.UserLeftGame, OnServerUserLeftGame);
         networkService_.RegisterCallback(Server.MessageType.FullMoonNight, OnServerFullMoonNight);
         networkService_.RegisterCallback(Server.MessageType.StringTableMessage, OnServerStringTableMessage);
         networkService_.RegisterCallback(Server.MessageType.UserChosenName, OnServerUserChosenName);
@@ -185,7 +186,7 @@ public class GameService : IGameService
     /// <param name="preventServerTargetNotification">Prevents the target from being sent to the server. This should only be used when the target is being set based upon a message from the server</param>
     public override void TargetPosition(int targetId, int position, bool preventServerTargetNotification = false)
     {
-        if (position <= ActiveGameState.Players.Count)
+        if (position < ActiveGameState.Players.Count)
         {
             if (ActiveGameState.Me.AbilityTargets.Count > targetId)
             {
@@ -660,6 +661,9 @@ public class GameService : IGameService
             if (message.Role == RoleId.Cleaned) { playerWhoDied.Tags.Set(PlayerTag.Cleaned); }
             if (message.Role == RoleId.Stoned) { playerWhoDied.Tags.Set(PlayerTag.Stoned); }
             playerWhoDied.IsAlive = false;
+            playerWhoDied.DeathOrder = ++ActiveGameState.LatestDeathOrder;
+            playerWhoDied.DeathPhase = message.WasLynched ? GameState.Phase.Day : GameState.Phase.Night;
+            playerWhoDied.DeathDate = message.WasLynched ? ActiveGameState.DayNumber : ActiveGameState.NightNumber;
 
             RaiseOnPlayerDied(playerWhoDied);
         }
@@ -763,8 +767,6 @@ public class GameService : IGameService
     protected void OnServerStartDay(Server.BaseMessage msg)
     {
         if(IsValidGameRunning()) {
-            ActiveGameState.DayNumber++;
-
             ActiveGameState.Me.AbilityTargets.Clear();
             RaiseOnAbilityTargetsChanged(ActiveGameState.Me.AbilityTargets);
 
@@ -794,6 +796,7 @@ public class GameService : IGameService
     {
         if(IsValidGameRunning()) {
             Server.StartDayTransitionMessage message = (Server.StartDayTransitionMessage)msg;
+            ActiveGameState.DayNumber++;
 
             if (message != null && message.DeadPositions != null)
             {

@@ -1,0 +1,57 @@
+// What the home scene file holds for the friends and the party beyond what the Unity stand-in fills:
+// the party view's buttons have their labels, its chat box is the one beside its chat listener and
+// its popups are the home scene's; the header's friend bubbles follow the friends panel's list; the
+// notifications list shows the desktop kind of item; the referral panel holds its list of codes; the
+// party invite popup's players are buttons.
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class FriendsSceneData
+{
+    public static void Complete(Component c)
+    {
+        if (c is PartyViewController party)
+        {
+            foreach (Button button in new[] { party.StartButton, party.InviteButton, party.GameModeSelectButton })
+            {
+                var label = new GameObject("Label");
+                label.transform.SetParent(button.transform, false);
+                label.AddComponent<TextMeshProUGUI>();
+            }
+            Object.DestroyImmediate(party.PartyChatController.gameObject);
+            party.PartyChatController = party.partyChatListener.GetComponent<ChatController>();
+            BaseHomeSceneController home = party.GetComponentInParent<BaseHomeSceneController>();
+            if (home != null)
+            {
+                Object.DestroyImmediate(party.PopupController.gameObject);
+                party.PopupController = home.PopupController;
+            }
+        }
+        if (c is NotificationsListController notifications && notifications.NotificationListItemTemplate.GetType() == typeof(BaseNotificationsListItem))
+        {
+            GameObject template = notifications.NotificationListItemTemplate.gameObject;
+            foreach (Transform child in template.transform.Cast<Transform>().ToArray()) Object.DestroyImmediate(child.gameObject);
+            Object.DestroyImmediate(notifications.NotificationListItemTemplate);
+            notifications.NotificationListItemTemplate = template.AddComponent<BigNotificationsListItem>();
+        }
+        if (c is PartyInvitePopupController invite && invite.ListItemTemplate.GetComponent<Button>() == null)
+        {
+            invite.ListItemTemplate.gameObject.AddComponent<Button>();
+        }
+        if (c is FriendReferralProfileController referrals)
+        {
+            var codes = new GameObject("CodesList");
+            codes.transform.SetParent(referrals.transform, false);
+            codes.AddComponent<FriendReferralsItemListController>();
+        }
+        if (c is HeaderFriendsNotificationController header)
+        {
+            BaseHomeSceneController home = Object.FindObjectsOfType<BaseHomeSceneController>().FirstOrDefault(h => h.transform.parent == null);
+            if (home == null) return;
+            Object.DestroyImmediate(header.friendsListController.gameObject);
+            header.friendsListController = home.FriendsPanelController.FriendsList;
+        }
+    }
+}

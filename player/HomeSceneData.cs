@@ -1,0 +1,60 @@
+// What the home scene file holds beyond what the Unity stand-in fills: the scene starts on the Home
+// view, and each view shows its panels (BaseHomeSceneController.ViewStates): a panel the home
+// controller names in a field, or a view's own controller that the scene holds beside it. The home
+// view's live tiles show the "Home" tiles; the name change popup waits hidden. In every scene, a
+// settings panel's toggles and sliders set the property of their name (MusicEnabledToggle -> MusicEnabled).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using View = BaseHomeSceneController.View;
+
+static class HomeSceneData
+{
+    static readonly Dictionary<View, string> Views = new Dictionary<View, string>
+    {
+        { View.Home, "LiveTilesController" },
+        { View.GameModeSelect, "GameModeController" },
+        { View.Cauldron, "CauldronController" },
+        { View.Party, "PartyViewController" },
+        { View.Shop, "ShopController" },
+        { View.Customization, "CustomizationMenuListController" },
+        { View.Achievements, "AchievementsViewController" },
+        { View.Statistics, "RankedProfileController" },
+    };
+
+    public static void Complete(Component c)
+    {
+        if (c is BaseSettingsController settings) WireSettings(settings);
+        if (!(c is BaseHomeSceneController home)) return;
+        home.StartingView = View.Home;
+        home.nameChangePopup.gameObject.SetActive(false);
+        foreach (var view in Views)
+        {
+            var field = typeof(BaseHomeSceneController).GetField(view.Value);
+            GameObject panel = field != null ? ((Component)field.GetValue(home)).gameObject : new GameObject(view.Value);
+            panel.SetActive(false);
+            if (field == null)
+            {
+                panel.transform.SetParent(home.transform, false);
+                Component controller = panel.AddComponent(Type.GetType(view.Value + ", Game"));
+                if (controller is LiveTilesController tiles) tiles.LiveTileDefinitionId = "Home";
+            }
+            home.ViewStates[view.Key] = new BaseHomeSceneController.ViewControllerState { Views = new List<GameObject> { panel } };
+        }
+    }
+
+    static void WireSettings(BaseSettingsController settings)
+    {
+        foreach (FieldInfo f in settings.GetType().GetFields())
+        {
+            PropertyInfo p = settings.GetType().GetProperty(f.Name.Replace("Toggle", "").Replace("Slider", ""));
+            if (p == null || !p.CanWrite) continue;
+            if (f.GetValue(settings) is Toggle toggle && p.PropertyType == typeof(bool))
+                toggle.onValueChanged.AddListener(v => p.SetValue(settings, v));
+            else if (f.GetValue(settings) is Slider slider && p.PropertyType == typeof(float))
+                slider.onValueChanged.AddListener(v => p.SetValue(settings, v));
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for the game server's system commands, which the debug panel sends: setting the user's role
+// for the next game (kept on the session), and ending the cauldron's cooldown (Session.Shop.cs sends its status). Each is
+// answered with a system message saying what was done; other commands are answered as unknown.
+using System.Text;
+using ServerMessage = Server.MessageType;
+
+namespace GameServer
+{
+    public partial class Session
+    {
+        private const int SetRoleCommand = 28, ResetCauldronCooldownCommand = 35;
+
+        /// The role id the user asked for with the set-role command, for the next game.
+        public int? ChosenRoleId;
+
+        /// [SystemCommand][command+1] args (text, or a code byte)
+        private void SystemCommand(byte[] message)
+        {
+            string args = Encoding.UTF8.GetString(message, 2, message.Length - 2);
+            int roleId;
+            switch (message[1] - 1)
+            {
+                case SetRoleCommand when int.TryParse(args, out roleId):
+                    ChosenRoleId = roleId;
+                    Send(ServerMessage.SystemMessage, "Your role in the next game: " + roleId);
+                    break;
+                case ResetCauldronCooldownCommand:
+                    ResetCauldronCooldown();
+                    Send(ServerMessage.SystemMessage, "The cauldron's cooldown is reset.");
+                    break;
+                default:
+                    Send(ServerMessage.SystemMessage, "Unknown system command " + (message[1] - 1) + " " + args);
+                    break;
+            }
+        }
+    }
+}
