@@ -1,10 +1,12 @@
 // What the game scene file holds beyond what the Unity stand-in fills: the panels that start hidden,
-// the target list's filter tabs wired to its filters,
-// the chat listeners beside the chat box, the sprite atlases, the scrim's image, the name plates'
-// sorting group, the single target menu's button, the second target menus' drawer, the pirate menus'
-// options, the jailor's note reasons, the wills' and notes' input wiring, the who-died
-// panel's animator and killer icons, the desktop target list's items and action panels (with their
-// configs), the death note prefabs by kind and the aux ability menus by their GameRules.xml names.
+// the target list's filter tabs wired to its filters, the notepad's controller, the chat listeners
+// beside the chat box, the players' name colour, the sprite atlases, the scrim's image, the name
+// plates' sorting group, the single target menu's button, the second target menus' drawer, the
+// forger's animator, the pirate menus' options, the jailor's note reasons, the input wiring of wills
+// and notes, the who-died panel's animator and killer icons, the desktop target list's items and
+// action panels (with their configs), the death note prefabs by kind and the aux ability menus by
+// their GameRules.xml names; and a dialog's title in a title bar of its own (a dialog without a
+// title hides the bar, not itself).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +40,11 @@ static class GameSceneData
             item.ActionPanelContainer.SetActive(false);
         }
         if (c is SecondaryTargetController) c.gameObject.AddComponent<Drawer>();
+        if (c is ForgerAbilityController forger)
+        {
+            forger.gameObject.AddComponent<Animator>();
+            forger.ForgedWillInput.onValueChanged.AddListener(forger.OnValueChanged);
+        }
         if (c is PirateMenuController pirate)
         {
             pirate.Options = Children(pirate, "Option", 3);
@@ -66,6 +73,12 @@ static class GameSceneData
                 whoDied.RoleIcons[i] = icon.AddComponent<Image>();
             }
         }
+        if (c is DialogController dialog && dialog.title != null && dialog.title.transform.parent == dialog.transform)
+        {
+            var bar = new GameObject("TitleBar");
+            bar.transform.SetParent(dialog.transform, false);
+            dialog.title.transform.SetParent(bar.transform, false);
+        }
         if (c is GameSceneWorldController world) world.CharacterNameLabel.gameObject.AddComponent<SortingGroup>();
     }
 
@@ -76,6 +89,7 @@ static class GameSceneData
             game.LastWillPanel, game.DeathNotePanel, game.ChatLogPanel, game.WhoDiedLastWill.gameObject, game.MyLastWill.gameObject, game.OtherLastWill.gameObject })
             hidden.SetActive(false);
         game.SingleTargetMenu.GetComponent<Button>().onClick.AddListener(game.HandleSingleTargetMenuClicked);
+        game.Notepad.AddComponent<NotepadController>();
         TargetMenuFilterController filters = game.TargetMenuFilters;
         ToggleGroup tabs = filters.gameObject.AddComponent<ToggleGroup>();
         foreach (Toggle tab in new[] { filters.AllToggle, filters.GraveyardToggle, filters.FactionToggle, filters.TargetToggle }) tab.group = tabs;
@@ -88,6 +102,7 @@ static class GameSceneData
         UnityEngine.Object.DestroyImmediate(listener.chatLog.gameObject);
         listener.chatBox = game.ChatboxController;
         listener.chatLog = game.ChatlogController;
+        game.PlayerNameColor = listener.PlayerNameColor = Color.white;
         game.ChatboxController.gameObject.AddComponent<ModeratorChatListener>();
         game.RoleAbilityAtlas = new SpriteAtlas();
         game.FactionIconAtlas = new SpriteAtlas();

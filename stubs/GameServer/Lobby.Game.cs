@@ -3,7 +3,8 @@
 // voting day (Days) with EndGame. It answers the clients' actions with what they wait for and decides
 // nothing else: seats no client holds do not act; a player goes on trial when more than half of the
 // living clients vote for them, and is lynched when more of them judge guilty than innocent; a Jailor's
-// prisoner dies when executed. A will and a death note are kept and told at death.
+// prisoner dies when executed; both sides of a Pirate's duel hear the choices made; a Mayor's reveal is
+// told to all. A will and a death note are kept and told at death.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
