@@ -16,31 +16,19 @@ namespace Game.Tests
     [Collection("Engine")]
     public class DevToolsTests
     {
-        static bool RunFrames(Func<bool> until, double seconds = 30)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                if (clock.Elapsed.TotalSeconds > seconds) return false;
-                Engine.Tick(1f / 30f);
-                Thread.Sleep(5);
-            }
-            return true;
-        }
-
         static void Boot(string scene = "Loading", string port = null, string locator = "StandardServiceLocator")
         {
             Engine.Reset();
             GlobalServiceLocator.Destroy();
             ApplicationController.ApplicationContext = null;
             Player::Program.Boot(locator, "LocalProfile", port, scene);
-            Assert.True(RunFrames(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
+            Assert.True(Frames.Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
         }
 
         static T Find<T>() where T : UnityEngine.Object
         {
             T found = null;
-            Assert.True(RunFrames(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null));
+            Assert.True(Frames.Run(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null));
             return found;
         }
 
@@ -58,20 +46,20 @@ namespace Game.Tests
             try
             {
                 Boot("Loading", server.Port.ToString());
-                Assert.True(RunFrames(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigLogin"));
+                Assert.True(Frames.Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "BigLogin"));
                 var said = new List<string>();
                 GlobalServiceLocator.ChatService.OnSystemMessageReceived += said.Add;
                 GlobalServiceLocator.UserService.Login("Dev", "secret", Client.LoginType.Mobile, 1);
                 var panel = OpenDebugPanel<DebugPanelSystemCommandController>();
                 var testers = panel.GetComponent<DebugPanelTestersController>();
-                Assert.True(RunFrames(() => panel.RoleDropdown.options.Count > 3 && testers.AchievementsDropdown.options.Count > 0));
+                Assert.True(Frames.Run(() => panel.RoleDropdown.options.Count > 3 && testers.AchievementsDropdown.options.Count > 0));
                 Assert.Equal("Town", testers.WinningGroupsDropdown.options[1].text);
 
                 panel.RoleDropdown.value = 3;
                 panel.HandleClickSetRole();
                 panel.HandleClickResetCauldronCooldown();
 
-                Assert.True(RunFrames(() => said.Count == 2));
+                Assert.True(Frames.Run(() => said.Count == 2));
                 Assert.Equal("Your role in the next game: 3", said[0]);
                 Assert.Equal("The cauldron's cooldown is reset.", said[1]);
             }
@@ -113,7 +101,7 @@ namespace Game.Tests
             var image = tween.GetComponent<Image>();
             var rect = tween.GetComponent<RectTransform>();
 
-            Assert.True(RunFrames(() => rect.anchoredPosition.x < 150));
+            Assert.True(Frames.Run(() => rect.anchoredPosition.x < 150));
             Assert.True(rect.anchoredPosition.x > 0 && image.color.a > 0.5f);
         }
 
@@ -127,7 +115,7 @@ namespace Game.Tests
             try
             {
                 Find<StateMachineTestController>().onSubmitButtonClick();
-                Assert.True(RunFrames(() => log.Count == 5, 10));
+                Assert.True(Frames.Run(() => log.Count == 5, 10));
             }
             finally
             {
@@ -142,7 +130,7 @@ namespace Game.Tests
         {
             Boot("TestChat");
             ChatController chat = Find<TestChat>().chat;
-            Assert.True(RunFrames(() => chat.chatList.ItemContainer.transform.childCount > 0));
+            Assert.True(Frames.Run(() => chat.chatList.ItemContainer.transform.childCount > 0));
             Engine.Tick(1f / 30f);
 
             chat.chatInput.text = "Hello there";
@@ -159,7 +147,7 @@ namespace Game.Tests
             Boot("Credits");
             var credits = Find<ScrollingTextController>();
 
-            Assert.True(RunFrames(() => credits.scrollbar.rect.width == 20, 5));
+            Assert.True(Frames.Run(() => credits.scrollbar.rect.width == 20, 5));
         }
 
         [Fact]
@@ -167,7 +155,7 @@ namespace Game.Tests
         {
             Boot("DesignGame", null, "DebugServiceLocator");
             GameState game = null;
-            Assert.True(RunFrames(() => (game = GlobalServiceLocator.GameService.ActiveGameState)?.Me != null));
+            Assert.True(Frames.Run(() => (game = GlobalServiceLocator.GameService.ActiveGameState)?.Me != null));
             for (int i = 0; i < 100 && game.CurrentPhase != GameState.Phase.FirstDayTransition; i++)
                 Engine.Tick(0.25f);
 

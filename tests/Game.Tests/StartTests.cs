@@ -13,18 +13,6 @@ namespace Game.Tests
     [Collection("Engine")]
     public class StartTests
     {
-        static bool RunFrames(Func<bool> until, double seconds = 30)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                if (clock.Elapsed.TotalSeconds > seconds) return false;
-                Engine.Tick(1f / 30f);
-                Thread.Sleep(5);
-            }
-            return true;
-        }
-
         static void Boot()
         {
             Engine.Reset();
@@ -38,9 +26,9 @@ namespace Game.Tests
         {
             Boot();
 
-            Assert.True(RunFrames(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
+            Assert.True(Frames.Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
             Assert.NotEmpty(GlobalServiceLocator.GameRulesService.GetGameRules().GameModes);
-            Assert.True(RunFrames(() => SceneManager.GetActiveScene().name == "BigLogin"));
+            Assert.True(Frames.Run(() => SceneManager.GetActiveScene().name == "BigLogin"));
         }
 
         [Fact]
@@ -52,14 +40,14 @@ namespace Game.Tests
             {
                 Boot();
                 DialogController dialog = null;
-                Assert.True(RunFrames(() => (dialog = UnityEngine.Object.FindObjectOfType<DialogController>()) != null));
+                Assert.True(Frames.Run(() => (dialog = UnityEngine.Object.FindObjectOfType<DialogController>()) != null));
                 Assert.Equal("OK", dialog.button1Text.text);
 
                 File.Move(pets + ".hidden", pets);
                 dialog.button1.Press();
 
-                Assert.True(RunFrames(() => SceneManager.GetActiveScene().name == "Reload"));
-                Assert.True(RunFrames(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
+                Assert.True(Frames.Run(() => SceneManager.GetActiveScene().name == "Reload"));
+                Assert.True(Frames.Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
             }
             finally
             {

@@ -1,0 +1,22 @@
+using System;
+using System.Threading;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    static class Frames
+    {
+        /// Runs frames until the condition holds (true) or the seconds run out (false).
+        public static bool Run(Func<bool> until, double seconds = 30)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!until())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                Engine.Tick(1f / 30f);
+                Thread.Sleep(5);
+            }
+            return true;
+        }
+    }
+}
