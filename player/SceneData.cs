@@ -1,7 +1,9 @@
 // What the scene and prefab files hold beyond what the Unity stand-in fills from the fields, for
 // every scene: a list's item template holds the list item of its kind (with a Button when the item
 // has none of its own); a chat box holds its line renderer and a chat style for each style name the
-// program uses (the *ChatStyle constants, the string table's styles and the names written inline).
+// program uses (the *ChatStyle constants, the string table's styles and the names written inline);
+// the chat test's box holds a second line renderer, for its line with no sender; the state machine
+// test's button starts the test.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +34,10 @@ static class SceneData
             log.ListItemRenderers = Renderers(log.ListItemRenderers);
             FillStyles(log.ChatStyles);
         }
+        if (c is StateMachineTestController fsm)
+            fsm.submitButton.onClick.AddListener(fsm.onSubmitButtonClick);
+        if (c is TestChat test)
+            test.chat.ListItemRenderers = new[] { test.chat.ListItemRenderers[0], test.chat.ListItemRenderers[0] };
     }
 
     static Type GenericBase(Type type, Type definition)

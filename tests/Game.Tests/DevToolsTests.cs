@@ -137,6 +137,7 @@ namespace Game.Tests
             chat.chatInput.EndEdit();
 
             var lines = Array.ConvertAll(chat.chatList.ItemContainer.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text);
+            Assert.Contains("First", lines);
             Assert.Contains(lines, l => l.EndsWith("Test Sender</color>: Second"));
             Assert.Contains(lines, l => l.EndsWith("Me</color>: Hello there"));
         }
