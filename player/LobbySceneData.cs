@@ -1,5 +1,6 @@
 // What the lobby and pre-game scene files hold beyond what the Unity stand-in fills: the scene's chat
-// listener beside its chat box (pointed at that chat box), the role reveal's icon atlas, and the
+// listener beside its chat box (pointed at that chat box), the lobby's add-role button, invalid-list and
+// list-full messages inside the objects shown and hidden for them, the role reveal's icon atlas, and the
 // labels and frames of the water wheel's role slots (deeper than the stand-in fills).
 using System.Linq;
 using System.Reflection;
@@ -11,7 +12,13 @@ static class LobbySceneData
 {
     public static void Complete(Component c)
     {
-        if (c is BaseLobbySceneController lobby) AddListener(lobby.ChatBox, typeof(LobbySceneChatListener));
+        if (c is BaseLobbySceneController lobby)
+        {
+            AddListener(lobby.ChatBox, typeof(LobbySceneChatListener));
+            lobby.AddRoleButton.transform.SetParent(lobby.AddRoleButtonGO.transform, false);
+            lobby.InvalidRoleListMessageLabel.transform.SetParent(lobby.InvalidRoleListMessageGO.transform, false);
+            lobby.RoleListInfoPanelMessage.transform.SetParent(lobby.RoleListInfoPanel.transform, false);
+        }
         if (c is BasePreGameSceneController pregame) AddListener(pregame.ChatboxController, typeof(PreGameSceneChatListener));
         if (c is RoleRevealController reveal && reveal.RoleIconAtlas == null) reveal.RoleIconAtlas = new SpriteAtlas();
         if (c is WaterWheelRoleController slot && slot.RoleLabel == null)

@@ -192,6 +192,7 @@ namespace Game.Tests
             CatalogRole(scene, 0, "Doctor").button.Press();
             Run(() => bob_.Lobby.CurrentLobby.CustomRoles.Count == 3);
             Assert.Equal(new[] { "Sheriff", "Godfather", "Doctor" }, scene.RoleList.GetListData().Select(r => r.Name));
+            Assert.False(scene.InvalidRoleListMessageLabel.gameObject.activeInHierarchy);
 
             scene.RoleList.SelectItem(0);
             Run(() => bob_.Lobby.CurrentLobby.CustomRoles.Count == 2);
@@ -239,6 +240,7 @@ namespace Game.Tests
             Run(() => !GlobalServiceLocator.LobbyService.CurrentLobby.IAmHost && bob_.Lobby.CurrentLobby.IAmHost);
             Run(() => Chat(scene.ChatBox).Contains("Bob is the new host"));
             Assert.False(scene.StartGameButton.gameObject.activeSelf);
+            Assert.False(scene.AddRoleButton.gameObject.activeInHierarchy);
             Assert.True(GlobalServiceLocator.LobbyService.CurrentLobby.Users[1].IsHost);
         }
 
