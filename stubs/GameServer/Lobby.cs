@@ -317,7 +317,7 @@ namespace GameServer
                 ToAll(ServerMessage.NamesAndPositions, With(new[] { (byte)(p + 1) }, Seats[p].GameName));
             }
             List<int> dealt = RoleList.Select(id => Rules.RandomList(id) is List<int> from ? from[random_.Next(from.Count)] : id).OrderBy(_ => random_.Next()).ToList();
-            for (int p = 0; p < Seats.Count; p++) Seats[p].RoleId = dealt[p];
+            for (int p = 0; p < Seats.Count; p++) Seats[p].RoleId = dealt[p] = Seats[p].Session?.ChosenRoleId ?? dealt[p];
             string lots = string.Join("*", dealt.Distinct().Select(id => string.Format("{0},{1},{2}", id, 10 * dealt.Count, 10 * dealt.Count(d => d == id))));
             ToAll(ServerMessage.RoleLotsInfo, Encoding.UTF8.GetBytes(lots));
             for (int p = 0; p < Seats.Count; p++)
