@@ -2,7 +2,8 @@
 // view, and each view shows its panels (BaseHomeSceneController.ViewStates): a panel the home
 // controller names in a field, or a view's own controller that the scene holds beside it. The home
 // view's live tiles show the "Home" tiles; the name change popup waits hidden. In every scene, a
-// settings panel's toggles and sliders set the property of their name (MusicEnabledToggle -> MusicEnabled).
+// settings panel's toggles and sliders set the property of their name (MusicEnabledToggle -> MusicEnabled),
+// and live tiles' page pips are one toggle group.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -27,6 +28,7 @@ static class HomeSceneData
     public static void Complete(Component c)
     {
         if (c is BaseSettingsController settings) WireSettings(settings);
+        if (c is LiveTilesController live && live.PipContainer.GetComponent<ToggleGroup>() == null) live.PipContainer.gameObject.AddComponent<ToggleGroup>();
         if (!(c is BaseHomeSceneController home)) return;
         home.StartingView = View.Home;
         home.nameChangePopup.gameObject.SetActive(false);

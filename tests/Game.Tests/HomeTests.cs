@@ -290,6 +290,7 @@ namespace Game.Tests
             Run(() => tiles.TitleText.text == "Featured");
             tiles.HandleClickNextPage();
             Run(() => tiles.TitleText.text == "Welcome");
+            Assert.Equal(new[] { false, true }, tiles.PipContainer.GetComponentsInChildren<Toggle>().Select(t => t.isOn));
 
             XmlImageController tile = Find<XmlImageController>();
             tile.OnPointerClick(null);
