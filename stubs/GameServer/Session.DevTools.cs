@@ -1,6 +1,7 @@
 // Stand-in for the game server's system commands, which the debug panel sends: setting the user's role
-// for the next game (kept on the session), and ending the cauldron's cooldown (Session.Shop.cs sends its status). Each is
-// answered with a system message saying what was done; other commands are answered as unknown.
+// for the next game (kept on the session), and ending the cauldron's cooldown (Session.Shop.cs sends its status), each
+// answered with a system message saying what was done; asking for a promotion, answered with the first of Shop.xml's
+// promotions at half price for ten minutes. Other commands are answered as unknown.
 using System.Text;
 using ServerMessage = Server.MessageType;
 
@@ -8,7 +9,7 @@ namespace GameServer
 {
     public partial class Session
     {
-        private const int SetRoleCommand = 28, ResetCauldronCooldownCommand = 35;
+        private const int RequestPromotionCommand = 15, SetRoleCommand = 28, ResetCauldronCooldownCommand = 35;
 
         /// The role id the user asked for with the set-role command, for the next game.
         public int? ChosenRoleId;
@@ -27,6 +28,9 @@ namespace GameServer
                 case ResetCauldronCooldownCommand:
                     ResetCauldronCooldown();
                     Send(ServerMessage.SystemMessage, "The cauldron's cooldown is reset.");
+                    break;
+                case RequestPromotionCommand:
+                    Send(ServerMessage.PresentPromotion, "1,1,0.5,600," + ShopCatalog.Instance.Promotions[0]);
                     break;
                 default:
                     Send(ServerMessage.SystemMessage, "Unknown system command " + (message[1] - 1) + " " + args);

@@ -28,6 +28,9 @@ namespace GameServer
 
         readonly Dictionary<string, Product> products_ = new Dictionary<string, Product>();
 
+        /// The promotions' product ids, in the order Shop.xml lists them.
+        public readonly List<string> Promotions = new List<string>();
+
         public ShopCatalog(string path)
         {
             XmlDocument doc = new XmlDocument();
@@ -43,6 +46,7 @@ namespace GameServer
                     AddProduct(item, "FreeProductId", "FreeCurrency", false, type.Value, id, consumable);
                 }
             }
+            foreach (XmlElement promotion in doc.GetElementsByTagName("Promotion")) Promotions.Add(promotion.InnerText);
         }
 
         void AddProduct(XmlElement item, string idElement, string priceElement, bool townPoints, int type, int id, bool consumable)
