@@ -34,6 +34,7 @@ static class GameSceneData
     {
         if (c is BaseGameSceneUIController game) CompleteGame(game);
         if (c is ActionPanelController panel && panel.RoleIconSpriteAtlas == null) panel.RoleIconSpriteAtlas = new SpriteAtlas();
+        if (c is BaseActionPanelController && c.GetComponent<ActionWiring>() == null) c.gameObject.AddComponent<ActionWiring>();
         if (c is BaseTargetMenuItemController item && item.RoleIconAtlas == null)
         {
             item.RoleIconAtlas = new SpriteAtlas();
@@ -122,6 +123,22 @@ static class GameSceneData
             graveyard.ActionPanelDefaultPrefab = Prefab<GraveyardActionPanelController>("GraveyardActionPanel");
             graveyard.ActionPanelPrefabs = new List<GraveyardActionPanelConfig.ActionPanelItem>();
             big.BigGraveyardActionPanelConfig = graveyard;
+        }
+    }
+
+    /// An action panel prefab's buttons call its handler of the same name (AbilityButton -> HandleToggleAbilityAction,
+    /// TauntButton -> HandleClickTauntAction); it sits on the prefab, so each copy wires its own buttons.
+    class ActionWiring : MonoBehaviour
+    {
+        void Awake()
+        {
+            var panel = GetComponent<BaseActionPanelController>();
+            foreach (var field in panel.GetType().GetFields().Where(f => f.FieldType == typeof(Button) && f.Name.EndsWith("Button")))
+            {
+                string action = field.Name.Substring(0, field.Name.Length - 6) + "Action";
+                var handler = panel.GetType().GetMethod("HandleToggle" + action) ?? panel.GetType().GetMethod("HandleClick" + action);
+                if (handler != null) ((Button)field.GetValue(panel)).onClick.AddListener(() => handler.Invoke(panel, null));
+            }
         }
     }
 
