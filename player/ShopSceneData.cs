@@ -62,6 +62,9 @@ static class ShopSceneData
                     tab.group = tabs;
                 }
                 break;
+            case CustomizationSelectionListItem cell:
+                cell.scrollButtonSprites = cell.otherButtonSprites = new Sprite[4];
+                break;
             case AchievementsContentItem item:
                 item.imageAtlas = new SpriteAtlas();
                 break;

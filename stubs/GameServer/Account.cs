@@ -1,6 +1,7 @@
 // Stand-in for what the game server keeps of an account between connections: its currency, the items it
 // owns (item type -> id -> count, types numbered as the client's UserItemType), its customization picks
-// (as the SelectionSettings message carries them), its earned achievements and its cauldron.
+// (as the SelectionSettings message carries them), its earned achievements and its cauldron. A new account
+// owns two items of each kind to pick from, and a scroll.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -25,7 +26,9 @@ namespace GameServer
             foreach (int type in new[] { Character, House, Background, Pet, LobbyIcon, DeathAnimation })
             {
                 Add(type, 0, 1);
+                Add(type, type == DeathAnimation ? 3 : type == LobbyIcon ? 1 : 2, 1);
             }
+            Add(Scroll, 0, 1);
         }
 
         public int Count(int type, int id)
