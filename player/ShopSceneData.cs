@@ -23,15 +23,8 @@ static class ShopSceneData
                 home.profilePopupPrefab = Panel<CustomizationProfilePopupController>(home.SafeZone, "ProfilePopup");
                 break;
             case CauldronViewController cauldron when cauldron.homeSceneController != null:
-                var scene = cauldron.transform.parent.GetComponent<BaseHomeSceneController>();
-                Object.DestroyImmediate(cauldron.homeSceneController.gameObject);
                 Object.DestroyImmediate(cauldron.popupsController.gameObject);
-                cauldron.homeSceneController = scene;
-                cauldron.popupsController = scene.PopupController;
-                break;
-            case CauldronViewController unused:
-                // One made inside the stand-in's own copy of a home (which the case above removes) never starts.
-                unused.gameObject.SetActive(false);
+                cauldron.popupsController = cauldron.homeSceneController.PopupController;
                 break;
             case CustomizationSelectionPopupController selection:
                 selection.headerText = Child<TextMeshProUGUI>(selection.transform, "headerText");
