@@ -163,7 +163,7 @@ namespace GameServer
             if (cauldron.CooldownLeft == 0 && !cauldron.Completed && cauldron.Progress < Cauldron.Target)
             {
                 cauldron.Progress++;
-                cauldron.CooldownEnd = DateTime.UtcNow.AddSeconds(Cauldron.CooldownSeconds);
+                if (cauldron.Progress < Cauldron.Target) cauldron.CooldownEnd = DateTime.UtcNow.AddSeconds(Cauldron.CooldownSeconds);
                 account.MeritPoints += Cauldron.DailyMeritPoints;
                 awards.Add(string.Format("{0},1,{1}", Account.Currency, Cauldron.DailyMeritPoints));
                 Send(ServerMessage.UpdateMeritPoints, account.MeritPoints.ToString());
