@@ -24,7 +24,7 @@ static class GameSceneData
         { "SecondaryTarget", typeof(SecondaryTargetController) },
         { "Necromancer", typeof(NecromancerAbilityMenuController) },
         { "CovenLeader", typeof(CovenLeaderAbilityMenuController) },
-        { "Transporter", typeof(TransporterAbilityMenuController) },
+        { "Transporter", typeof(SecondaryTargetController) },
         { "Forger", typeof(ForgerAbilityController) },
         { "Hypnotist", typeof(HypnotistAuxAbilityMenuController) },
         { "PotionMaster", typeof(PotionMasterAbilityMenuController) },

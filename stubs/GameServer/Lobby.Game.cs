@@ -60,17 +60,17 @@ namespace GameServer
             Schedule(Seconds("night_transition"), StartNight);
         }
 
-        /// The night: a Jailor's prisoner and a Pirate's duel are told to both sides, a Potion Master hears its potions are ready.
+        /// The night: a Jailor's prisoner (and that the Jailor may execute) and a Pirate's duel are told to both sides, a Potion Master hears its potions are ready (before the night starts, as the client queues them for it).
         private void StartNight()
         {
             Night++;
             NightTargets.Clear();
-            ToAll(ServerMessage.StartNight);
             foreach (var day in DayTargets.Where(d => IsAlive(d.Key) && IsAlive(d.Value)))
             {
                 Session own = Seats[day.Key].Session, other = Seats[day.Value].Session;
                 if (Seats[day.Key].RoleId == Jailor)
                 {
+                    own?.Deliver(ServerMessage.HowManyAbilitiesLeft, 2);
                     own?.Deliver(ServerMessage.JailedTarget, (byte)(day.Value + 1), No);
                     other?.Deliver(ServerMessage.BeingJailed);
                 }
@@ -84,6 +84,7 @@ namespace GameServer
             {
                 Seats[p].Session.Deliver(ServerMessage.PotionMasterPotions, 1, 1, 1);
             }
+            ToAll(ServerMessage.StartNight);
             Schedule(Seconds("night"), DayTransition);
         }
 

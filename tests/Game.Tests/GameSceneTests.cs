@@ -39,6 +39,7 @@ namespace Game.Tests
             if (bob_ != null) bob_.Disconnect();
             server_.Stop();
             ServerLobby.TimeScale = 1;
+            ServerLobby.Days = 1;
         }
 
         void Run(Func<bool> until, int seconds = 30)
@@ -240,6 +241,31 @@ namespace Game.Tests
             potions.HandlePotionSelected(1);
             potions.HandleClickConfirm();
             Assert.Equal(new[] { state_.Players[1] }, state_.Me.AbilityTargets);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheJailorHearsTheJailingWhenTheNightStarts()
+        {
+            Play(false, R.JAILOR, R.JAILOR);
+            Panel(1).HandleToggleAbilityAction();
+            RunTo(GameState.Phase.Night);
+            Run(() => Chat().Contains("You have hauled your prisoner off to jail."));
+            NoErrors();
+        }
+
+        [Fact]
+        public void AJailorMayExecuteItsPrisonerFromTheSecondNight()
+        {
+            ServerLobby.Days = 2;
+            Play(false, R.JAILOR, R.JAILOR);
+            Panel(1).HandleToggleAbilityAction();
+            RunTo(GameState.Phase.Night);
+            Assert.False(state_.Me.CanTarget(state_, state_.Players[1]));
+            RunTo(GameState.Phase.Voting);
+            Panel(1).HandleToggleAbilityAction();
+            RunTo(GameState.Phase.Night);
+            Run(() => state_.Me.AbilitiesRemaining > 0 && state_.Me.CanTarget(state_, state_.Players[1]));
             NoErrors();
         }
 
