@@ -330,7 +330,7 @@ namespace GameServer
             }
         }
 
-        /// A taunt at a player: shown to everyone.
+        /// A taunt at a player: shown to everyone; one the taunter owns is used up.
         public void Taunt(Session session, int target, int subTarget, int tauntId)
         {
             lock (this)
@@ -338,6 +338,9 @@ namespace GameServer
                 if (PositionOf(session) >= 0 && target >= 0 && target < Seats.Count)
                 {
                     ToAll(ServerMessage.TauntActivated, With(new[] { (byte)(target + 1), (byte)(subTarget + 1) }, tauntId.ToString()));
+                    if (session.Data.Count(Account.Taunt, tauntId) == 0) return;
+                    session.Data.Add(Account.Taunt, tauntId, -1);
+                    session.Deliver(ServerMessage.TauntConsumed, With(new byte[0], tauntId.ToString()));
                 }
             }
         }
