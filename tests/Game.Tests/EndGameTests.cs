@@ -3,7 +3,6 @@ extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UI.ZooEndGame;
@@ -46,14 +45,7 @@ namespace Game.Tests
 
         void Run(Func<bool> until)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out in " + SceneManager.GetActiveScene().name);
-                Engine.Tick(1f / 30f);
-                if (bob_ != null) bob_.Poll();
-                Thread.Sleep(2);
-            }
+            Assert.True(Frames.Run(until, 30, () => bob_?.Poll()), "timed out in " + SceneManager.GetActiveScene().name);
         }
 
         void LogInBob()

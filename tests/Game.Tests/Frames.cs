@@ -6,14 +6,16 @@ namespace Game.Tests
 {
     static class Frames
     {
-        /// Runs frames until the condition holds (true) or the seconds run out (false).
-        public static bool Run(Func<bool> until, double seconds = 30)
+        /// Runs frames until the condition holds (true) or the seconds run out (false); eachFrame runs
+        /// after each frame (a second client polling its connection).
+        public static bool Run(Func<bool> until, double seconds = 30, Action eachFrame = null)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!until())
             {
                 if (clock.Elapsed.TotalSeconds > seconds) return false;
                 Engine.Tick(1f / 30f);
+                eachFrame?.Invoke();
                 Thread.Sleep(5);
             }
             return true;

@@ -34,13 +34,7 @@ namespace Game.Tests
 
         static void Run(Func<bool> until)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
-                Engine.Tick(1f / 30f);
-                Thread.Sleep(5);
-            }
+            Assert.True(Frames.Run(until, 20), "timed out");
         }
 
         static T Find<T>() where T : UnityEngine.Object

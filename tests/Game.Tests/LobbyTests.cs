@@ -3,7 +3,6 @@ extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -67,14 +66,7 @@ namespace Game.Tests
 
         void Run(Func<bool> until)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
-                Engine.Tick(1f / 30f);
-                if (bob_ != null) bob_.Network.Poll();
-                Thread.Sleep(5);
-            }
+            Assert.True(Frames.Run(until, 20, () => bob_?.Network.Poll()), "timed out");
         }
 
         /// The program logged in as Alice, with Bob logged in too.

@@ -2,7 +2,6 @@ extern alias GameServer;
 extern alias Player;
 using System;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -35,13 +34,7 @@ namespace Game.Tests
 
         static void Run(Func<bool> until)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
-                Engine.Tick(1f / 30f);
-                Thread.Sleep(5);
-            }
+            Assert.True(Frames.Run(until, 20), "timed out");
         }
 
         /// The program started up to its login scene (whose Start hides the unsupported Facebook button).

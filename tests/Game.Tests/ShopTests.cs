@@ -3,7 +3,6 @@ extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -35,13 +34,7 @@ namespace Game.Tests
 
         static void Run(Func<bool> until)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!until())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
-                Engine.Tick(1f / 30f);
-                Thread.Sleep(5);
-            }
+            Assert.True(Game.Tests.Frames.Run(until, 20), "timed out");
         }
 
         static void Frames(int count)
