@@ -1,7 +1,7 @@
 // Stand-in for what the game server keeps of an account between connections: its currency, the items it
 // owns (item type -> id -> count, types numbered as the client's UserItemType), its customization picks
-// (as the SelectionSettings message carries them), its earned achievements and its cauldron. A new account
-// owns two items of each kind to pick from, and a scroll.
+// (as the SelectionSettings message carries them), its earned achievements, whether it is restricted, and its
+// cauldron. A new account owns two items of each kind to pick from, and a scroll.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,6 +15,7 @@ namespace GameServer
         public int TownPoints = 1000;
         public int MeritPoints = 500;
         public string Selections = "0,0,0,0,0,0,-2,-2,-2,";
+        public bool Restricted;
         /// The stand-in starts each account with the first achievement earned, so that one shows as earned.
         public readonly List<int> Achievements = new List<int> { 1 };
         public readonly Dictionary<int, Dictionary<int, int>> Items = new Dictionary<int, Dictionary<int, int>>();

@@ -86,6 +86,7 @@ namespace GameServer
             {
                 sessions_.Remove(session);
             }
+            session.GoOffline();
         }
 
         private void Accept()

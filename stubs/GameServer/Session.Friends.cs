@@ -1,7 +1,10 @@
 // Stand-in for the game server's friends: a request goes to a user it knows (an unknown name, oneself or
 // a friend already is refused) and waits for that user's answer; accepting makes both friends, declining
 // drops the request; removing ends the friendship for both; a friend's message goes to the friend when
-// connected and back to the sender. Each user has five referral codes.
+// connected and back to the sender. A user who disconnects leaves its party and its friends hear it is
+// offline. Each user is handed five referral codes (Listener.Referrals.cs); a code entered is redeemed for
+// its owner once, unless it is unknown or the user's own (invalid), already redeemed (used), or from another
+// owner than the one the user already came in with (a mismatch, unless the user asks to switch).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,8 +16,9 @@ namespace GameServer
     public partial class Session
     {
         private const int Offline = 0, Online = 1; // ActivityStatus
-        private const int ReferralCodeCount = 5;
-        private const char CodeAvailable = (char)1; // FriendReferralStatus.Available
+        private const char CodeAvailable = (char)1, CodeRedeemed = (char)2; // FriendReferralStatus
+        // FriendReferralFeedbackStatus
+        private const byte InvalidCode = 1, CodeUsed = 2, ReferralMismatch = 3, ReferralSuccess = 4;
 
         /// At login: the friend list and the requests waiting; connected friends hear the user is online.
         private void SendFriends()
@@ -30,9 +34,24 @@ namespace GameServer
             {
                 Send(ServerMessage.FriendRequestNotification, string.Join("*", requests.ConvertAll(r => r + "," + server_.AccountId(r))));
             }
+            TellFriends(friends, Online);
+        }
+
+        /// At disconnect (unless connected again): the user leaves its party, and connected friends hear it is offline.
+        public void GoOffline()
+        {
+            if (Username == null || server_.Online(Username) != null) return;
+            LeaveParty(false);
+            List<string> friends;
+            lock (server_.FriendsLock) friends = new List<string>(server_.FriendsOf(Username));
+            TellFriends(friends, Offline);
+        }
+
+        private void TellFriends(List<string> friends, int status)
+        {
             foreach (string friend in friends)
             {
-                Tell(friend, ServerMessage.FriendUpdate, AccountId + "," + Online);
+                Tell(friend, ServerMessage.FriendUpdate, AccountId + "," + status);
             }
         }
 
@@ -139,15 +158,50 @@ namespace GameServer
             Send(ServerMessage.FriendMessage, (char)Yes + string.Format("{0},{1},{2}", server_.AccountId(name), now, texts[1]));
         }
 
-        /// [RequestCodes]: the user's codes, all still available.
+        /// [RequestCodes]: the user's codes, each with its status and who redeemed it.
         private void RequestCodes()
         {
-            List<string> codes = new List<string>();
-            for (int i = 1; i <= ReferralCodeCount; i++)
+            List<string> codes;
+            lock (server_.FriendsLock)
             {
-                codes.Add(string.Format("RAF{0}-{1},{2}", AccountId, i, CodeAvailable));
+                codes = server_.ReferralCodesOf(Username).ConvertAll(c => c.RedeemedBy == null
+                    ? c.Code + "," + CodeAvailable : c.Code + "," + CodeRedeemed + "," + c.RedeemedBy);
             }
             Send(ServerMessage.ReferralCodes, string.Join("*", codes));
+        }
+
+        /// [SendReferralCode] code,switch (1 to take this owner instead of the one the user came in with)
+        private void SendReferralCode(byte[] message)
+        {
+            string[] parts = Texts(message, 1)[0].Split(',');
+            byte status;
+            string names = "";
+            lock (server_.FriendsLock)
+            {
+                ReferralCode code = server_.FindReferralCode(parts[0]);
+                string referrer = server_.ReferrerOf(Username);
+                if (code == null || code.Owner.Equals(Username, StringComparison.OrdinalIgnoreCase))
+                {
+                    status = InvalidCode;
+                }
+                else if (code.RedeemedBy != null)
+                {
+                    status = CodeUsed;
+                }
+                else if (referrer != null && !referrer.Equals(code.Owner, StringComparison.OrdinalIgnoreCase)
+                    && (parts.Length < 2 || parts[1] != "1"))
+                {
+                    status = ReferralMismatch;
+                    names = referrer + "," + code.Owner;
+                }
+                else
+                {
+                    server_.Redeem(code, Username);
+                    status = ReferralSuccess;
+                    names = code.Owner;
+                }
+            }
+            Send(ServerMessage.ReferralFeedback, (char)status + names);
         }
     }
 }

@@ -32,8 +32,7 @@ namespace GameServer
             // character, house, background, pet, lobby icon, death animation, three empty scroll slots, in-game name
             Send(ServerMessage.SelectionSettings, account.Selections);
             Send(ServerMessage.UserStatistics, "0,0,0,0,0,0");
-            // owns web premium, coven, steam, mobile premium; restricted; trial
-            Send(ServerMessage.AccountFlags, No, No, No, No, No, No);
+            SendAccountFlags(account);
             Send(ServerMessage.ServerFlags, No, No);
             // Classic, Custom, Ranked, All Any (+1)
             Send(ServerMessage.ActiveGameModes, 2, 3, 7, 11);
@@ -50,6 +49,12 @@ namespace GameServer
             Send(ServerMessage.ActiveSpecialEvents);
             SendFriends();
             Send(ServerMessage.LoadHomePage);
+        }
+
+        private void SendAccountFlags(Account account)
+        {
+            // owns web premium, coven, steam, mobile premium; restricted; trial
+            Send(ServerMessage.AccountFlags, No, No, No, No, account.Restricted ? Yes : No, No);
         }
     }
 }

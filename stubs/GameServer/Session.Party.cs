@@ -115,7 +115,14 @@ namespace GameServer
             bool accepted = response == ResponseAccept;
             Send(ServerMessage.AcceptedPartyInvite, (byte)((accepted ? InviteAccepted : InviteLoading) + 1));
             ToParty(party, Username, ServerMessage.PendingPartyInviteStatus, Username + "*" + (accepted ? InviteAccepted : InviteLoading));
-            if (!accepted) return;
+            if (!accepted)
+            {
+                // The joiner hears who hosts before any member's status, so that a client that hosted a party
+                // before no longer acts as its host; once it accepts, it hears it again after the statuses, so
+                // that the host among the members is marked.
+                Send(ServerMessage.NewPartyHostNotification, party.Host);
+                return;
+            }
             foreach (string member in members)
             {
                 Send(ServerMessage.PendingPartyInviteStatus, member + "*" + InviteAccepted);

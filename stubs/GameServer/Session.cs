@@ -129,6 +129,9 @@ namespace GameServer
                 case ClientMessage.RequestCodes:
                     RequestCodes();
                     break;
+                case ClientMessage.SendReferralCode:
+                    SendReferralCode(message);
+                    break;
                 case ClientMessage.PartyCreate:
                     CreateParty();
                     break;

@@ -223,6 +223,59 @@ namespace Game.Tests
             Assert.StartsWith("RAF", item.Code.text);
         }
 
+        /// The codes the stand-in hands that player, as its ReferralCodes message lists them.
+        static List<FriendReferral> CodesOf(Remote player)
+        {
+            player.Received.RemoveAll(m => m is Server.ReferralCodesMessage);
+            player.Network.SendMessage(new Client.Home.RequestCodesMessage());
+            player.Run(() => player.Got(Server.MessageType.ReferralCodes));
+            return player.Received.OfType<Server.ReferralCodesMessage>().Single().referralCodesList;
+        }
+
+        [Fact]
+        public void AReferralCodeIsRedeemedForItsOwnerOnceAndRefusedWhereItDoesNotApply()
+        {
+            Remote bob = Connect("Bob");
+            Remote carol = Connect("Carol");
+            StartAlice();
+            string bobs = CodesOf(bob)[0].Code, carols = CodesOf(carol)[0].Code;
+            GlobalServiceLocator.UserService.RequestReferralCodes();
+            Run(() => GlobalServiceLocator.UserService.ReferralCodes.Count == 5);
+            List<FriendReferralFeedback> feedback = new List<FriendReferralFeedback>();
+            GlobalServiceLocator.UserService.OnFriendReferralFeedbackReceived += feedback.Add;
+            BaseHomeSceneController home = UnityEngine.Object.FindObjectOfType<BaseHomeSceneController>();
+            home.ShowRestrictedPopup();
+            RestrictedPopupController popup = UnityEngine.Object.FindObjectOfType<RestrictedPopupController>();
+            FriendReferralFeedback.FriendReferralFeedbackStatus Enter(string code)
+            {
+                popup.ReferralCodeInputField.text = code;
+                popup.OnInputFieldValueChanged(code);
+                Assert.True(popup.ReferralCodeSubmitButton.interactable);
+                int count = feedback.Count;
+                popup.ReferralCodeSubmitButton.onClick.Invoke();
+                Run(() => feedback.Count > count);
+                Dialog().Close();
+                return feedback[count].Status;
+            }
+
+            Assert.Equal(FriendReferralFeedback.FriendReferralFeedbackStatus.INVALID_CODE, Enter("RAF-99999999-0000001"));
+            Assert.Equal(FriendReferralFeedback.FriendReferralFeedbackStatus.INVALID_CODE, Enter(GlobalServiceLocator.UserService.ReferralCodes[0].Code));
+            Assert.Equal(FriendReferralFeedback.FriendReferralFeedbackStatus.REFERRAL_SUCCESS, Enter(bobs));
+            Assert.Equal("Bob", feedback.Last().ReferrerUsername);
+            Run(() => popup == null);
+            home.ShowRestrictedPopup();
+            popup = UnityEngine.Object.FindObjectOfType<RestrictedPopupController>();
+            Assert.Equal(FriendReferralFeedback.FriendReferralFeedbackStatus.CODE_USED, Enter(bobs));
+            Assert.Equal(FriendReferralFeedback.FriendReferralFeedbackStatus.REFERRAL_MISMATCH, Enter(carols));
+            Assert.Equal(("Bob", "Carol"), (feedback.Last().ReferrerMismatchUsername1, feedback.Last().ReferrerMismatchUsername2));
+
+            popup.overrideExistingRAF = true;
+            Assert.Equal(FriendReferralFeedback.FriendReferralFeedbackStatus.REFERRAL_SUCCESS, Enter(carols));
+            Assert.Equal("Carol", feedback.Last().ReferrerUsername);
+            FriendReferral redeemed = CodesOf(bob)[0];
+            Assert.Equal((FriendReferralStatus.Redeemed, "Alice"), (redeemed.Status, redeemed.ReferredUsername));
+        }
+
         /// Alice hosts a party Bob has joined through the invite popup, as the party view answers for him.
         (IFriendService, Remote) PartyOfAliceAndBob()
         {
@@ -256,6 +309,42 @@ namespace Game.Tests
             bob.Friends.LeaveParty();
             Run(() => !bob.Friends.InParty && players.Count == 1);
             Assert.Equal(PartyMemberInviteStatus.Left, alice.PartyMemberInvites.Single().Status);
+        }
+
+        [Fact]
+        public void AFriendWhoDisconnectsIsOfflineAndLeavesTheParty()
+        {
+            (IFriendService alice, Remote bob) = PartyOfAliceAndBob();
+            Assert.Equal(ActivityStatus.Online, alice.Friends.Single().Status);
+
+            bob.Network.Disconnect();
+            Run(() => alice.Friends.Single().Status == ActivityStatus.Offline && alice.PartyMembers.Count == 1);
+            Assert.Equal(PartyMemberInviteStatus.Left, alice.PartyMemberInvites.Single().Status);
+        }
+
+        [Fact]
+        public void AFormerHostJoinsAnotherPartyAsAMember()
+        {
+            (IFriendService alice, Remote bob) = AliceAndBob(true);
+            alice.CreateParty();
+            Run(() => alice.InParty && alice.IAmPartyHost);
+            Frames(5);
+            alice.LeaveParty();
+            Run(() => !alice.InParty);
+            List<int> results = new List<int>();
+            alice.OnHostSetPartyConfigs += (brand, mode, result) => results.Add(result);
+
+            bob.Friends.CreateParty();
+            bob.Run(() => bob.Friends.InParty);
+            bob.Friends.InvitePlayerToParty("Alice");
+            Run(() => alice.PartyInvites.Count == 1);
+            alice.SendPartyInviteResponse(alice.PartyInvites[0], PartyResponse.Loading);
+            Run(() => alice.PartyMembers.Count == 2 && bob.Friends.PartyMembers.Count == 2);
+            Frames(10);
+
+            Assert.False(alice.IAmPartyHost);
+            Assert.Equal("Bob", alice.PartyMembers.Single(m => m.IsHost).Username);
+            Assert.Empty(results);
         }
 
         [Fact]

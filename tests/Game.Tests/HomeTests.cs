@@ -277,6 +277,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARestrictedAccountIsAskedToLinkSteamOnPlayUntilTheRestrictionIsToggledOff()
+        {
+            LogIn("Alice");
+            GlobalServiceLocator.ChatService.SendPartyMessage("/system toggleuserrestricted");
+            Run(() => GlobalServiceLocator.UserService.IsRestrictedUser());
+            home_.PlayHandler();
+            Find<SteamLinkPopupController>();
+
+            LogIn("Alice");
+            Assert.True(GlobalServiceLocator.UserService.IsRestrictedUser());
+            GlobalServiceLocator.ChatService.SendPartyMessage("/system toggleuserrestricted");
+            Run(() => !GlobalServiceLocator.UserService.IsRestrictedUser());
+            home_.PlayHandler();
+            Run(() => home_.GameModeController.gameObject.activeInHierarchy);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<SteamLinkPopupController>());
+        }
+
+        [Fact]
+        public void AGrantedAchievementIsEarnedAndMarkedInTheAchievementsView()
+        {
+            LogIn("Alice");
+            var system = new System.Collections.Generic.List<string>();
+            GlobalServiceLocator.ChatService.OnSystemMessageReceived += system.Add;
+            GlobalServiceLocator.ChatService.SendPartyMessage("/system grantachievement two");
+            Run(() => system.Count == 1);
+            Assert.DoesNotContain(2, GlobalServiceLocator.UserService.EarnedAchievements);
+
+            GlobalServiceLocator.ChatService.SendPartyMessage("/system grantachievement 2");
+            Run(() => GlobalServiceLocator.UserService.EarnedAchievements.Contains(2));
+            home_.AchievementsHandler();
+            AchievementsViewController view = Find<AchievementsViewController>();
+            Run(() => view.contentPanel.ListItems.Count == 2);
+            Assert.All(view.contentPanel.ListItems.Cast<AchievementsContentItem>(), i => Assert.False(i.unearnedOverlay.gameObject.activeSelf));
+        }
+
+        [Fact]
         public void TheLiveTilesShowTheShippedTilesAndATileDoesWhatItsDataSays()
         {
             LogIn("Alice");
