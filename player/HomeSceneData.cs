@@ -29,6 +29,8 @@ static class HomeSceneData
     {
         if (c is BaseSettingsController settings) WireSettings(settings);
         if (c is LiveTilesController live && live.PipContainer.GetComponent<ToggleGroup>() == null) live.PipContainer.gameObject.AddComponent<ToggleGroup>();
+        // The AFK timer display is a part of the AFK warning: it shows and hides with it.
+        if (c is AFKDetectorController afk) afk.TimerDisplay.transform.SetParent(afk.AFKDisplayDialog.transform, false);
         if (!(c is BaseHomeSceneController home)) return;
         home.StartingView = View.Home;
         home.nameChangePopup.gameObject.SetActive(false);

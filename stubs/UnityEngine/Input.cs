@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's input: there is no keyboard or mouse here; the player drives
 // the program by its typed commands, so no key is ever down unless a test or the player sets one.
+// A typed command that acts (click, type, toggle, call) is the user's input: Input.Command() has
+// anyKey report a key down in the frame that follows it, as a key or a click does on the engine.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -24,7 +26,10 @@ namespace UnityEngine
         public static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
         public static readonly HashSet<KeyCode> PressedThisFrame = new HashSet<KeyCode>();
         public static Vector3 mousePosition { get; set; }
-        public static bool anyKey { get { return Held.Count > 0; } }
+        static int commandFrame_ = -1;
+        /// A typed command ran (between frames): the next frame sees the user's input.
+        public static void Command() { commandFrame_ = Time.frameCount + 1; }
+        public static bool anyKey { get { return Held.Count > 0 || Time.frameCount == commandFrame_; } }
         public static bool anyKeyDown { get { return PressedThisFrame.Count > 0; } }
         public static int touchCount { get { return 0; } }
         public static bool touchSupported { get { return false; } }

@@ -321,6 +321,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TypedCommandsKeepTheSessionAndAnIdleOneIsWarnedWithTheTimerShown()
+        {
+            LogIn("Alice");
+            AFKDetectorController afk = home_.AFKDetectorGO.GetComponent<AFKDetectorController>();
+            Action<float> idle = seconds => { for (float t = 0; t < seconds; t += 0.5f) Engine.Tick(0.5f); };
+            for (int minute = 0; minute < 7; minute++)
+            {
+                Player::Program.Run("click BigHomeSceneController/FriendsButton");
+                idle(60);
+            }
+            Assert.False(afk.AFKDisplayDialog.activeSelf);
+            Assert.Equal("BigHome", SceneManager.GetActiveScene().name);
+
+            idle(300);
+            Assert.True(afk.AFKDisplayDialog.activeSelf);
+            Assert.True(afk.TimerDisplay.gameObject.activeInHierarchy);
+            Player::Program.Run("call BigHomeSceneController PlayHandler");
+            Engine.Tick(1f / 30f);
+            Assert.False(afk.TimerDisplay.gameObject.activeInHierarchy);
+            Assert.True(GlobalServiceLocator.UserService.IsLoggedIn);
+        }
+
+        [Fact]
         public void TheDatedImageIsTheOneWhoseDaysHoldToday()
         {
             LogIn("Alice");
