@@ -1,7 +1,7 @@
 // What the end-game scene file holds beyond what the Unity stand-in fills: the details panel's players
-// panel holds the party member list (with the desktop list item in the desktop scene) and its stats panel
-// the stats; the chat box holds the end-game chat listener; the merit points earned label its quick ping;
-// the scene the skins of the character and pet, and the Facebook share, whose popups are prefabs.
+// panel holds the party member list and its stats panel the stats; the chat box holds the end-game
+// chat listener; the merit points earned label its quick ping; the scene the skins of the character
+// and pet, and the Facebook share, whose popups are prefabs.
 using UI.ZooEndGame;
 using UnityEngine;
 
@@ -10,9 +10,7 @@ static class EndGameSceneData
     public static void Complete(Component c)
     {
         if (!(c is BaseEndGameSceneController scene) || c.transform.parent != null) return;
-        EndGamePartyMembersListController list = scene.endGameDetailsPanelController.playersPanel.AddComponent<EndGamePartyMembersListController>();
-        if (scene is BigEndGameSceneController)
-            list.EndGamePartyMemberListItemTemplate = Resources.Load<GameObject>("EndGamePartyMemberListItem").AddComponent<BigEndGamePartyMemberListItem>();
+        scene.endGameDetailsPanelController.playersPanel.AddComponent<EndGamePartyMembersListController>();
         scene.endGameDetailsPanelController.endGameStatsPanel.AddComponent<EndGameStatsPanelController>();
         scene.meritPointsEarnedLabel.gameObject.AddComponent<EndGameQuickPingController>();
 

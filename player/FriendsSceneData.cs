@@ -1,8 +1,8 @@
 // What the home scene file holds for the friends and the party beyond what the Unity stand-in fills:
 // the party view's buttons have their labels, its chat box is the one beside its chat listener and
 // its popups are the home scene's; the header's friend bubbles follow the friends panel's list; the
-// notifications list shows the desktop kind of item; the referral panel holds its list of codes; the
-// party invite popup's players are buttons.
+// referral panel holds its list of codes; the party invite popup's players are buttons; a party member
+// item's host panels (give host, give invite power, kick) each hold a button calling its handler.
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -29,13 +29,7 @@ static class FriendsSceneData
                 party.PopupController = home.PopupController;
             }
         }
-        if (c is NotificationsListController notifications && notifications.NotificationListItemTemplate.GetType() == typeof(BaseNotificationsListItem))
-        {
-            GameObject template = notifications.NotificationListItemTemplate.gameObject;
-            foreach (Transform child in template.transform.Cast<Transform>().ToArray()) Object.DestroyImmediate(child.gameObject);
-            Object.DestroyImmediate(notifications.NotificationListItemTemplate);
-            notifications.NotificationListItemTemplate = template.AddComponent<BigNotificationsListItem>();
-        }
+        if (c is BasePartyMemberListItem member && member.GetComponent<HostButtons>() == null) member.gameObject.AddComponent<HostButtons>();
         if (c is PartyInvitePopupController invite && invite.ListItemTemplate.GetComponent<Button>() == null)
         {
             invite.ListItemTemplate.gameObject.AddComponent<Button>();
@@ -52,6 +46,18 @@ static class FriendsSceneData
             if (home == null) return;
             Object.DestroyImmediate(header.friendsListController.gameObject);
             header.friendsListController = home.FriendsPanelController.FriendsList;
+        }
+    }
+
+    /// The host panels' buttons: this sits on the item prefab, so each copy wires its own.
+    class HostButtons : MonoBehaviour
+    {
+        void Awake()
+        {
+            var item = GetComponent<BasePartyMemberListItem>();
+            item.giveHostButtonPanel.AddComponent<Button>().onClick.AddListener(item.OnGiveHostButtonClick);
+            item.giveInviteButtonPanel.AddComponent<Button>().onClick.AddListener(item.OnGiveInviteButtonClick);
+            item.kickButtonPanel.AddComponent<Button>().onClick.AddListener(item.OnKickButtonClick);
         }
     }
 }

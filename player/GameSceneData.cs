@@ -5,8 +5,9 @@
 // forger's animator, the pirate menus' options, the jailor's note reasons, the input wiring of wills
 // and notes, the who-died panel's animator and killer icons, the desktop target list's items and
 // action panels (with their configs), the death note prefabs by kind and the aux ability menus by
-// their GameRules.xml names; and a dialog's title in a title bar of its own (a dialog without a
-// title hides the bar, not itself).
+// their GameRules.xml names (those switched on to show start switched off), the Hypnotist's choices
+// (night messages by string table id: doused, gasoline washed off, cured of poison, poisoned); and a
+// dialog's title in a title bar of its own (a dialog without a title hides the bar, not itself).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +19,7 @@ using UnityEngine.UI;
 static class GameSceneData
 {
     const int KillerIcons = 4, JailorReasons = 4;
+    static readonly int[] HypnotistChoices = { 12, 92, 130, 132 };
 
     static readonly Dictionary<string, Type> AuxMenus = new Dictionary<string, Type>
     {
@@ -61,6 +63,11 @@ static class GameSceneData
         }
         if (c is DeathNoteController note) note.DeathNoteInput.onValueChanged.AddListener(note.OnValueChanged);
         if (c is LastWillController will) will.LastWillInput.onValueChanged.AddListener(will.OnValueChanged);
+        if (c is HypnotistAuxAbilityMenuController hypnotist)
+        {
+            hypnotist.Choices = HypnotistChoices;
+            hypnotist.ChoiceContainer.ItemTemplate.AddComponent<Image>();
+        }
         if (c is SingleTargetMenuController single) single.gameObject.AddComponent<Button>();
         if (c is WhoDiedAndHowController whoDied)
         {
@@ -116,7 +123,11 @@ static class GameSceneData
         game.DeathNotePrefabs[DeathNoteType.Jailor] = Prefab<JailorDeathNoteController>("JailorDeathNote");
         game.AuxAbilityMenus = new AuxAbilityMenuDictionary();
         foreach (var menu in AuxMenus)
-            game.AuxAbilityMenus[menu.Key] = (AuxAbilityMenuController)Prefab(menu.Value, menu.Key + "Menu");
+        {
+            var prefab = (AuxAbilityMenuController)Prefab(menu.Value, menu.Key + "Menu");
+            if (prefab.GetComponent<Drawer>() == null && prefab.GetComponent<Animator>() == null) prefab.gameObject.AddComponent<StartsHidden>();
+            game.AuxAbilityMenus[menu.Key] = prefab;
+        }
         if (game is BigGameSceneUIController big)
         {
             var graveyard = ScriptableObject.CreateInstance<GraveyardActionPanelConfig>();
@@ -139,6 +150,15 @@ static class GameSceneData
                 var handler = panel.GetType().GetMethod("HandleToggle" + action) ?? panel.GetType().GetMethod("HandleClick" + action);
                 if (handler != null) ((Button)field.GetValue(panel)).onClick.AddListener(() => handler.Invoke(panel, null));
             }
+        }
+    }
+
+    /// A menu shown by switching it on (no drawer or animator of its own) is saved switched off: each copy starts so.
+    class StartsHidden : MonoBehaviour
+    {
+        void Awake()
+        {
+            gameObject.SetActive(false);
         }
     }
 

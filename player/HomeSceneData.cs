@@ -2,8 +2,10 @@
 // view, and each view shows its panels (BaseHomeSceneController.ViewStates): a panel the home
 // controller names in a field, or a view's own controller that the scene holds beside it. The home
 // view's live tiles show the "Home" tiles; the name change popup waits hidden. In every scene, a
-// settings panel's toggles and sliders set the property of their name (MusicEnabledToggle -> MusicEnabled),
-// and live tiles' page pips are one toggle group.
+// settings panel's toggles and sliders set the property of their name (MusicEnabledToggle -> MusicEnabled)
+// and each of its dropdowns sits in the object shown and hidden for it (queueLanguageGO...); the desktop
+// anti-aliasing slider steps from off to 8x (0 to 3); a burger menu's button opens and closes its
+// settings panel and fills the panel's dropdowns; live tiles' page pips are one toggle group.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,6 +15,7 @@ using View = BaseHomeSceneController.View;
 
 static class HomeSceneData
 {
+    const int AntiAliasSteps = 3;
     static readonly Dictionary<View, string> Views = new Dictionary<View, string>
     {
         { View.Home, "LiveTilesController" },
@@ -27,7 +30,26 @@ static class HomeSceneData
 
     public static void Complete(Component c)
     {
-        if (c is BaseSettingsController settings) WireSettings(settings);
+        if (c is BaseSettingsController settings)
+        {
+            WireSettings(settings);
+            settings.queueLanguageDropdown.transform.SetParent(settings.queueLanguageGO.transform, false);
+            settings.UILanguageDropdown.transform.SetParent(settings.UILanguageGO.transform, false);
+            settings.tutorialBehaviorDropdown.transform.SetParent(settings.tutorialGO.transform, false);
+        }
+        if (c is BigSettingsController big)
+        {
+            big.AntiAliasSlider.maxValue = AntiAliasSteps;
+            big.AntiAliasSlider.wholeNumbers = true;
+        }
+        if (c is BaseBurgerMenuController burger)
+        {
+            var button = new GameObject("BurgerButton");
+            button.transform.SetParent(burger.transform, false);
+            Button.ButtonClickedEvent click = button.AddComponent<Button>().onClick;
+            click.AddListener(burger.RequestToggleBurgerMenu);
+            click.AddListener(() => burger.SettingsPanel.InitializeDropdowns());
+        }
         if (c is LiveTilesController live && live.PipContainer.GetComponent<ToggleGroup>() == null) live.PipContainer.gameObject.AddComponent<ToggleGroup>();
         if (!(c is BaseHomeSceneController home)) return;
         home.StartingView = View.Home;

@@ -4,8 +4,11 @@
 // the menu and its selection popup, and a button opening the scroll popup (a prefab); the cauldron pointing at
 // the scene's home and popups; the ranked profile's tabs (by permission level, one on at a time); the achievements'
 // genre items with their role lists, the labels the item prefabs hold and the icons' atlas; the
-// customization profile popup, a hidden panel of the home.
+// customization profile popup, a hidden panel of the home, with the account's currencies and its tabs
+// (one shown at a time): the home's referral panel, scrolls, taunts, tickets and account items. The
+// customization menu's selection popup is a prefab too: a closed one is opened anew.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.U2D;
@@ -21,6 +24,7 @@ static class ShopSceneData
         {
             case BaseHomeSceneController home when home.transform.parent == null:
                 home.profilePopupPrefab = Panel<CustomizationProfilePopupController>(home.SafeZone, "ProfilePopup");
+                AddProfileTabs(home.profilePopupPrefab, home.friendReferralProfileController);
                 break;
             case CauldronViewController cauldron when cauldron.homeSceneController != null:
                 Object.DestroyImmediate(cauldron.popupsController.gameObject);
@@ -66,9 +70,17 @@ static class ShopSceneData
 
     static void AddMenuButtons(CustomizationMenuListController menu)
     {
-        menu.selectionPopupInstance.gameObject.SetActive(false);
-        menu.onSelect.AddListener(menu.selectionPopupInstance.ShowPopup);
-        menu.selectionPopupInstance.OnSelectCustomizationItem += menu.OnCustomizationItemSelected;
+        Object.DestroyImmediate(menu.selectionPopupInstance.gameObject);
+        var selection = Resources.Load<GameObject>("SelectionPopup").AddComponent<CustomizationSelectionPopupController>();
+        menu.onSelect.AddListener(type =>
+        {
+            if (menu.selectionPopupInstance == null)
+            {
+                menu.selectionPopupInstance = Object.Instantiate(selection, menu.transform);
+                menu.selectionPopupInstance.OnSelectCustomizationItem += menu.OnCustomizationItemSelected;
+            }
+            menu.selectionPopupInstance.ShowPopup(type);
+        });
         foreach (Customization.CustomizationType type in Enum.GetValues(typeof(Customization.CustomizationType)))
         {
             var button = Panel<CustomizationMenuButtonController>(menu.transform, type + "Button", typeof(Button), typeof(Image));
@@ -79,6 +91,32 @@ static class ShopSceneData
         }
         var scrolls = Resources.Load<GameObject>("ScrollPopup").AddComponent<CustomizationScrollPopupController>();
         Child<Button>(menu.transform, "ScrollsButton").onClick.AddListener(() => Object.Instantiate(scrolls, menu.transform).ShowPopup());
+    }
+
+    static void AddProfileTabs(CustomizationProfilePopupController popup, FriendReferralProfileController referrals)
+    {
+        Child<CustomizationProfileCurrencyPanelController>(popup.transform, "CurrencyPanel");
+        referrals.gameObject.SetActive(false);
+        referrals.transform.SetParent(popup.transform, false);
+        var views = new List<GameObject> { referrals.gameObject };
+        foreach (UserItemType type in new[] { UserItemType.Scroll, UserItemType.Taunt, UserItemType.Ticket })
+        {
+            var list = Panel<CustomizationProfileShopItemListController>(popup.transform, type + "List");
+            list.itemType = type;
+            views.Add(list.gameObject);
+        }
+        views.Add(Panel<CustomizationAccountListController>(popup.transform, "AccountList").gameObject);
+        TabViewController tabs = popup.RAFScrollsTauntsTabViewController;
+        var group = tabs.gameObject.AddComponent<ToggleGroup>();
+        string[] names = { "Referrals", "Scrolls", "Taunts", "Tickets", "Account" };
+        tabs.Tabs = views.Select((view, i) =>
+        {
+            Toggle tab = Child<Toggle>(tabs.transform, names[i] + "Tab");
+            tab.group = group;
+            tab.onValueChanged.AddListener(view.SetActive);
+            return tab.gameObject;
+        }).ToArray();
+        tabs.Tabs[0].GetComponent<Toggle>().isOn = true;
     }
 
     /// A child object holding the component (and the others given), active.
