@@ -16,7 +16,7 @@ namespace GameServer
     {
         // Role ids (the client's RoleId / CustomGameSetup.Role) and a killer id (GameRules.xml Killers).
         public const int Jailor = 4, Mayor = 6, Pirate = 55, PotionMaster = 57, JailorKiller = 4;
-        public const int NoTarget = 29, Guilty = 1, Innocent = 2, Trials = 3;
+        public const int NoTarget = 29, Guilty = 1, Innocent = 2;
 
         public int Day, Night, OnTrial = -1;
         public bool Voting, Judging;
@@ -138,7 +138,7 @@ namespace GameServer
         private void Discussion()
         {
             ToAll(ServerMessage.StartDiscussion);
-            trialsLeft_ = Trials;
+            trialsLeft_ = Rules.TrialCount(Mode);
             votingLeft_ = Rules.Timing(Mode, "voting");
             Schedule(Seconds("discussion"), StartVoting);
         }

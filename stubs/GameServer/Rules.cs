@@ -32,6 +32,12 @@ namespace GameServer
             return int.Parse(Mode(mode)["MaximumPlayers"].InnerText);
         }
 
+        /// The trials a day of the mode allows.
+        public static int TrialCount(int mode)
+        {
+            return int.Parse(Mode(mode)["TrialCount"].InnerText);
+        }
+
         /// The mode's fixed role list (empty for a custom mode).
         public static List<int> RoleList(int mode)
         {

@@ -2,6 +2,7 @@ extern alias GameServer;
 extern alias Player;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -68,6 +69,26 @@ namespace Game.Tests
                 GlobalServiceLocator.NetworkService.Disconnect();
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void TheReferAFriendTesterShowsEachAwardWithItsShopItem()
+        {
+            Boot();
+            var testers = OpenDebugPanel<DebugPanelTestersController>();
+            ReferAFriendPopupController Award(int type)
+            {
+                testers.RAFType.text = type.ToString();
+                testers.HandleClickTestRAFGrantPopup();
+                return testers.GetComponentsInChildren<ReferAFriendPopupController>().Last();
+            }
+
+            var grim = Award(2);
+            Assert.True(Frames.Run(() => grim.ItemImage.sprite != null));
+            Assert.Equal("LobbyIcons/Grim.png", grim.ItemImage.sprite.name);
+            Assert.False(grim.LWFContainer.gameObject.activeSelf);
+            Assert.Equal(GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Pet, 23).Name, Award(3).LWFContainer.GetChild(0).name);
+            Assert.Equal(GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Character, 34).Name, Award(4).LWFContainer.GetChild(0).name);
         }
 
         [Fact]

@@ -187,6 +187,7 @@ namespace Game.Tests
             Panel(1).HandleToggleVoteAction();
             RunTo(GameState.Phase.Judgement);
             Assert.Equal(1, state_.TrialPosition);
+            Assert.Contains("3 trials remain today.", Chat());
             Assert.True(scene_.JudgementPanel.activeSelf);
             scene_.HandleGuiltySelected();
             Run(() => state_.Players[1].WasLynched);

@@ -126,11 +126,11 @@ public class ReferAFriendPopupController : UIController {
 				break;
 
 			case AwardType.GrimLobbyIcon:
-				item = GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Pet, 23);
+				item = GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.LobbyIcon, 9);
 				break;
 
 			case AwardType.FishPet:
-				item = GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.LobbyIcon, 9);
+				item = GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Pet, 23);
 				break;
 
 			default:
