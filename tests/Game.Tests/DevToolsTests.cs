@@ -88,7 +88,9 @@ namespace Game.Tests
             Assert.Equal("LobbyIcons/Grim.png", grim.ItemImage.sprite.name);
             Assert.False(grim.LWFContainer.gameObject.activeSelf);
             Assert.Equal(GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Pet, 23).Name, Award(3).LWFContainer.GetChild(0).name);
-            Assert.Equal(GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Character, 34).Name, Award(4).LWFContainer.GetChild(0).name);
+            var reaper = Award(4);
+            Assert.Equal(GlobalServiceLocator.ShopService.GetCommonData(Shop.CategoryType.Character, 34).Name, reaper.LWFContainer.GetChild(0).name);
+            Assert.True(Frames.Run(() => !reaper.LoadingTextContainer.activeSelf));
         }
 
         [Fact]

@@ -143,6 +143,7 @@ namespace Game.Tests
             button.onClick.Invoke();
             Func<CustomizationSelectionListItem> pick = () => menu.selectionPopupInstance.GetComponentsInChildren<CustomizationSelectionListItem>(true).FirstOrDefault(i => i.data.id == 1);
             Run(() => pick() != null);
+            Run(() => !pick().loadingText.gameObject.activeSelf);
             pick().toggle.isOn = true;
             Run(() => Account("Picker").Selections.StartsWith("1,"));
 
