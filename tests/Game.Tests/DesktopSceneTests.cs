@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Linq;
 using UnityEngine;
@@ -37,10 +36,7 @@ namespace Game.Tests
 
         void LogIn(string name)
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && SceneManager.GetActiveScene().name == "BigLogin");
             GlobalServiceLocator.UserService.Login(name, "pw", Client.LoginType.Mobile, 1);
             Run(() => (home_ = UnityEngine.Object.FindObjectOfType<BigHomeSceneController>()) != null && home_.PlayButtonLabel.text.Length > 0);

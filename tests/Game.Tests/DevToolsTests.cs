@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,10 +18,7 @@ namespace Game.Tests
     {
         static void Boot(string scene = "Loading", string port = null, string locator = "StandardServiceLocator")
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot(locator, "LocalProfile", port, scene);
+            Frames.Boot(port, locator, scene);
             Assert.True(Frames.Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
         }
 

@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,10 +64,7 @@ namespace Game.Tests
         BigEndGameSceneController PlayToTheEnd(int mode, bool withBob, int aliceRole = -1)
         {
             ServerLobby lobby = server_.LobbyFor(mode, false);
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && SceneManager.GetActiveScene().name == "BigLogin");
             GlobalServiceLocator.NetworkService.OnAnyMessage += aliceGot_.Add;
             GlobalServiceLocator.UserService.Login("Alice", "pw", Client.LoginType.Mobile, 1);

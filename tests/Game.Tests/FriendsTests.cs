@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -94,10 +93,7 @@ namespace Game.Tests
         /// The program, started as the player starts it and logged in as Alice: it is at home.
         IFriendService StartAlice()
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Game.Tests.Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete && SceneManager.GetActiveScene().name == "BigLogin");
             GlobalServiceLocator.UserService.Login("Alice", "pw", Client.LoginType.Mobile, 1);
             Run(() => GlobalServiceLocator.FriendService.Friends != null && SceneManager.GetActiveScene().name == "BigHome");

@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -57,10 +56,7 @@ namespace Game.Tests
         /// Alice hosts a custom game of these roles (she gets one of them, Bob when asked another) and plays it to its first day.
         void Play(bool withBob, params R[] roles)
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && SceneManager.GetActiveScene().name == "BigLogin");
             GlobalServiceLocator.UserService.Login("Alice", "pw", Client.LoginType.Mobile, 1);
             Run(() => SceneManager.GetActiveScene().name == "BigHome");
@@ -369,10 +365,7 @@ namespace Game.Tests
         [Fact]
         public void TheDesignModesSimulatorPlaysToTheSecondDaysDiscussion()
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("DebugServiceLocator", "LocalProfile", null, "DesignGame");
+            Frames.Boot(null, "DebugServiceLocator", "DesignGame");
             Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.GameService.ActiveGameState.CurrentPhase == GameState.Phase.Discussion, 200);
             scene_ = UnityEngine.Object.FindObjectOfType<BigGameSceneUIController>();
             state_ = GlobalServiceLocator.GameService.ActiveGameState;

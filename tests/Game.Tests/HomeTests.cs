@@ -47,10 +47,7 @@ namespace Game.Tests
         /// The program started anew (its saved settings kept) and logged in as that user, on the home scene.
         void LogIn(string name)
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete && SceneManager.GetActiveScene().name == "BigLogin");
             GlobalServiceLocator.UserService.Login(name, "pw", Client.LoginType.Mobile, 1);
             home_ = Find<BigHomeSceneController>();

@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,10 +71,7 @@ namespace Game.Tests
         /// The program logged in as Alice, with Bob logged in too.
         void StartAliceAndBob()
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete && SceneManager.GetActiveScene().name == "BigLogin");
             GlobalServiceLocator.UserService.Login("Alice", "pw", Client.LoginType.Mobile, 1);
             bob_ = new Remote(server_.Port, "Bob");

@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Linq;
 using UnityEngine;
@@ -40,10 +39,7 @@ namespace Game.Tests
         /// The program started up to its login scene (whose Start hides the unsupported Facebook button).
         void Start(Client.Platform platform = Client.Platform.STEAM)
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Frames.Boot(server_.Port.ToString());
             Run(() => (login_ = UnityEngine.Object.FindObjectOfType<BigLoginSceneController>()) != null && !login_.FacebookButtonGO.activeSelf);
             ApplicationController.ApplicationContext.PlatformConfig.Platform = platform;
         }

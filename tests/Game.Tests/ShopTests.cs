@@ -1,5 +1,4 @@
 extern alias GameServer;
-extern alias Player;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,10 +48,7 @@ namespace Game.Tests
         /// The program started and logged in as `name`, at home.
         void LogIn(string name)
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", server_.Port.ToString());
+            Game.Tests.Frames.Boot(server_.Port.ToString());
             Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete && SceneManager.GetActiveScene().name == "BigLogin");
             User.Login(name, "pw", Client.LoginType.Mobile, 1);
             Run(() => User.IsLoggedIn && SceneManager.GetActiveScene().name == "BigHome");

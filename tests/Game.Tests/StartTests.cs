@@ -1,4 +1,3 @@
-extern alias Player;
 using System;
 using System.IO;
 using System.Linq;
@@ -13,18 +12,10 @@ namespace Game.Tests
     [Collection("Engine")]
     public class StartTests
     {
-        static void Boot()
-        {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", null);
-        }
-
         [Fact]
         public void TheStartLoadsEveryServiceAndShowsTheLoginScene()
         {
-            Boot();
+            Frames.Boot(null);
 
             Assert.True(Frames.Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete));
             Assert.NotEmpty(GlobalServiceLocator.GameRulesService.GetGameRules().GameModes);
@@ -38,7 +29,7 @@ namespace Game.Tests
             File.Move(pets, pets + ".hidden");
             try
             {
-                Boot();
+                Frames.Boot(null);
                 DialogController dialog = null;
                 Assert.True(Frames.Run(() => (dialog = UnityEngine.Object.FindObjectOfType<DialogController>()) != null));
                 Assert.Equal("OK", dialog.button1Text.text);

@@ -1,4 +1,3 @@
-extern alias Player;
 using System;
 using System.IO;
 using System.Linq;
@@ -16,10 +15,7 @@ namespace Game.Tests
         [Fact]
         public void EveryKeyTheCodeNamesIsInTheStringTableTheProgramLoads()
         {
-            Engine.Reset();
-            GlobalServiceLocator.Destroy();
-            ApplicationController.ApplicationContext = null;
-            Player::Program.Boot("StandardServiceLocator", "LocalProfile", null);
+            Frames.Boot(null);
             Assert.True(Frames.Run(() => GlobalServiceLocator.IsReady && GlobalServiceLocator.ApplicationService.IsServiceInitializationComplete
                 && SceneManager.GetActiveScene().name == "BigLogin"));
 
