@@ -3,7 +3,8 @@
 // Facebook and Steam buttons (each *ButtonGO being its button's object). The registration, linking and
 // not-linked panels are their controllers' objects, hidden until shown; the registration panel's forms
 // are its controller's: the form's fields in the registration form, and in the notices form the terms
-// of use, a long text of the string table's GUI_TERMS_OF_USE_n.
+// of use, a long text of the string table's GUI_TERMS_OF_USE_n. The login's music is the home page's,
+// which the home scene keeps playing.
 using UnityEngine;
 
 static class LoginSceneData
@@ -13,6 +14,7 @@ static class LoginSceneData
     public static void Complete(Component c)
     {
         if (c is LongTextController text) text.textPartEntryNames = TermsOfUse;
+        if (c is DatedMusicController music) music.DefaultMusic = "Sound/Home/HomepageMusic";
         if (c is LinkingController || c is NotLinkedController) c.gameObject.SetActive(false);
         if (c is RegistrationController form)
         {

@@ -83,6 +83,7 @@ namespace Game.Tests
         public void ALoginReachesHomeAndRememberMeFillsTheNextStart()
         {
             Start(Client.Platform.WEB);
+            Run(() => login_.IsMusicPlaying("Sound/Home/HomepageMusic"));
             LogIn("Ann", "secret123", true);
             Run(AtHome);
 
