@@ -141,7 +141,7 @@ namespace Game.Tests
             Panel(0).HandleToggleCancelAbilityAction();
             Run(() => ServerTarget(lobby_.NightTargets) == null);
             Assert.Empty(state_.Me.AbilityTargets);
-            Assert.Contains("You have changed your mind.", Chat());
+            Assert.Contains("You cancelled tonight's choice.", Chat());
             NoErrors();
         }
 
@@ -189,7 +189,7 @@ namespace Game.Tests
             Run(() => state_.Players[1].WasLynched);
             Assert.Equal(GameState.Phase.Day, state_.Players[1].DeathPhase);
             Assert.Contains("voted guilty.", Chat());
-            Assert.Contains("by a vote of <b>1</b> to <b>0</b>", Chat());
+            Assert.Contains("The vote is <b>1</b> to <b>0</b>", Chat());
             Run(() => state_.Players[1].Tags.IsSet(PlayerTag.Graveyard));
             NoErrors();
         }
@@ -247,7 +247,7 @@ namespace Game.Tests
             Play(false, R.JAILOR, R.JAILOR);
             Panel(1).HandleToggleAbilityAction();
             RunTo(GameState.Phase.Night);
-            Run(() => Chat().Contains("You have hauled your prisoner off to jail."));
+            Run(() => Chat().Contains("Your prisoner is locked in your jail for the night."));
             NoErrors();
         }
 
@@ -372,7 +372,7 @@ namespace Game.Tests
             Assert.Equal("2", scene_.DayNumberLabel.text);
             Assert.All(state_.Players, p => Assert.False(p.IsAlive));
             Assert.Equal(Enumerable.Range(0, 15), state_.Players.OrderBy(p => p.DeathOrder).Select(p => p.Position));
-            Assert.Contains("<b>Me</b></color> died last night.", Chat());
+            Assert.Contains("<b>Me</b></color> did not live through the night.", Chat());
         }
 
         /// GameService over a network that is not connected: messages are fed to it as if received.
