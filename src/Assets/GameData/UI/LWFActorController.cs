@@ -56,6 +56,7 @@ public class LWFActorController : UIController
         {
             Destroy(child.gameObject);
         }
+        NameObject = null;
         foreach (var kvp in ActorData.Animations)
         {
             if (kvp.Value.Persistent)
@@ -217,6 +218,7 @@ public class LWFActorController : UIController
             yield return null;
             timeRemaining -= Time.deltaTime;
         }
+        gameObject.transform.localPosition = toPosition;
     }
 
     public void SetActorPosition(Vector3 position)
@@ -341,7 +343,7 @@ public class LWFActorController : UIController
         {
             PlayAnimation(ActorAnimation.WalkingForward);
         }
-        if (ActorData is CharacterData)
+        if (ActorData is CharacterData && NameObject != null)
         {
             NameObject.gameObject.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = CHAR_EXECUTE_SORT + 1;
         }
@@ -353,7 +355,10 @@ public class LWFActorController : UIController
         if (ActorData is CharacterData)
         {
             PlayAnimation(ActorAnimation.FrontIdle, CHAR_EXECUTE_SORT);
-            NameObject.gameObject.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = CHAR_EXECUTE_SORT + 1;
+            if (NameObject != null)
+            {
+                NameObject.gameObject.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = CHAR_EXECUTE_SORT + 1;
+            }
         }
         else if (ActorData is PetData)
         {
@@ -385,7 +390,7 @@ public class LWFActorController : UIController
         Vector3 toPosition = ActorData.Positions[ActorPositions.Town];
 
         yield return MoveActor(fromPosition, toPosition, duration);
-        if (ActorData is CharacterData)
+        if (ActorData is CharacterData && NameObject != null)
         {
             NameObject.gameObject.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = Sorting[ActorData.Position];
         }
@@ -421,7 +426,10 @@ public class LWFActorController : UIController
         if (ActorData is CharacterData)
         {
             PlayAnimation(ActorAnimation.FrontIdle, CHAR_EXECUTE_SORT);
-            NameObject.gameObject.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = CHAR_EXECUTE_SORT + 1;
+            if (NameObject != null)
+            {
+                NameObject.gameObject.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = CHAR_EXECUTE_SORT + 1;
+            }
         }
         else if (ActorData is PetData)
         {
