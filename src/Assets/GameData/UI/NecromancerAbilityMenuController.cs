@@ -49,7 +49,7 @@ public class NecromancerAbilityMenuController : SecondaryTargetController
         else
         {
             monsterType = l10n("GUI_ZOMBIE");
-            actionType = l10n("GUI_ROLE_ABILITY_VERB_" + firstTarget_.CurrentRole.Id);
+            actionType = firstTarget_.CurrentRole != null ? l10n("GUI_ROLE_ABILITY_VERB_" + firstTarget_.CurrentRole.Id) : "";
         }
 
         if (ActiveGameState.Me == secondTarget_)
