@@ -83,7 +83,7 @@ public class RoleListValidator {
             }
 
             if (minLimit.HasValue == true) {
-                valid = matches.Count >= minLimit.Value;
+                valid = (!maxLimit.HasValue || valid) && matches.Count >= minLimit.Value;
             }
         } else if (attribs.ContainsKey("faction") == true) {
             int factionId = int.Parse(attribs["faction"]);
@@ -94,7 +94,7 @@ public class RoleListValidator {
             }
 
             if (minLimit.HasValue == true) {
-                valid = matches.Count >= minLimit.Value;
+                valid = (!maxLimit.HasValue || valid) && matches.Count >= minLimit.Value;
             }
         }
 
