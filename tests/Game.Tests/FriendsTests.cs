@@ -327,6 +327,7 @@ namespace Game.Tests
             Frames(5);
             alice.LeaveParty();
             Run(() => !alice.InParty);
+            Assert.False(alice.IAmPartyHost);
             List<int> results = new List<int>();
             alice.OnHostSetPartyConfigs += (brand, mode, result) => results.Add(result);
 

@@ -865,6 +865,7 @@ public class FriendService : IFriendService
 			PendingPartyInvite = null;
 			PartyChatMessages.Clear();
 			
+			IAmPartyHost_ = false;
 			IHavePartyInvitePower_ = false;
 			PartyMemberInvites.Clear();
 
