@@ -17,6 +17,7 @@ public class FacebookService : IFacebookService
         this.logger = logger;
         this.profile = profile;
         this.IsSupported = false;
+        Initialize();
     }
 
     private void Initialize()
