@@ -37,6 +37,7 @@ public class LiveTilesController : UIController
 	private const float displayTimeSeconds = 12f;
 
 	private bool stopLooping;
+	private Coroutine loopCoroutine_;
 
 	private LiveTilesXmlLoader loader_;
 	private LiveTilesData liveTilesData_;
@@ -439,7 +440,11 @@ public class LiveTilesController : UIController
 
 	public void StartLooping(float duration)
 	{
-		StartCoroutine(CycleLiveTiles(duration));
+		if (loopCoroutine_ != null)
+		{
+			StopCoroutine(loopCoroutine_);
+		}
+		loopCoroutine_ = StartCoroutine(CycleLiveTiles(duration));
 	}
 
 	protected IEnumerator CycleLiveTiles(float duration)
@@ -467,7 +472,7 @@ public class LiveTilesController : UIController
 		var nextTileIndex = GetNextTileIndex(currentPage);
 		var delay = GetLiveTileDuration(nextTileIndex);
 		
-		StartCoroutine(CycleLiveTiles(delay));
+		loopCoroutine_ = StartCoroutine(CycleLiveTiles(delay));
 	}
 	
 	private int GetNextTileIndex(int page)
