@@ -141,6 +141,7 @@ public class FriendReferralProfileController : UIController
 			return;
 		}
 		
+		m_isEligibleForCodes = false;
 		if (m_gamesPlayed >= 10 && m_codesAmount <= 0)
 		{
 			m_isEligibleForCodes = true;
