@@ -90,6 +90,7 @@ public class XmlAssetLoader : UIController
     public void Load(XmlAsset.AssetList assetList)
     {
         assetToObjectMap_.Clear();
+        textToTokenAssetMap_.Clear();
         assetList_ = assetList;
         nLoaded_ = 0;
         nTotal_ = assetList_.Assets.Count;
@@ -166,7 +167,7 @@ public class XmlAssetLoader : UIController
         this.percentFill = percentFill;
         
         totalChildRect = new Rect();
-        Rect referenceRect = referenceTransform.rect;
+        referenceRect = new Rect();
 
         List<Rect> childRects = new List<Rect>(assetToObjectMap_.Count);
         
@@ -295,17 +296,18 @@ public class XmlAssetLoader : UIController
     {
         var text = asset.text;
         var tokens = curlyBracePattern_.Matches(text);
+        var key = textToTokenAssetMap_.Count + ":" + text;
 
         foreach(Match token in tokens)
         {
-            if (!textToTokenAssetMap_.ContainsKey(text))
+            if (!textToTokenAssetMap_.ContainsKey(key))
             {
-                textToTokenAssetMap_.Add(text, new XmlTokenReplacementGroup() { workingText = text, originalText = text, textAsset = asset, tokenList = new List<string>() });
-                textToTokenAssetMap_.GetValue(text).tokenList.Add(token.Value);
+                textToTokenAssetMap_.Add(key, new XmlTokenReplacementGroup() { workingText = text, originalText = text, textAsset = asset, tokenList = new List<string>() });
+                textToTokenAssetMap_.GetValue(key).tokenList.Add(token.Value);
             }
             else
             {
-                var group = textToTokenAssetMap_.GetValue(text);
+                var group = textToTokenAssetMap_.GetValue(key);
 
                 if(!group.tokenList.Contains(token.Value))
                 {
@@ -325,7 +327,7 @@ public class XmlAssetLoader : UIController
 
                 if(textObject != null)
                 {
-                    var textMesh = textObject.GetComponent<TextMeshProUGUI>();
+                    var textMesh = textObject.GetComponentInChildren<TMP_Text>(true);
 
                     if(alwaysUpdateFromOriginalText)
                     {
