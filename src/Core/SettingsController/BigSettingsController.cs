@@ -197,7 +197,7 @@ public class BigSettingsController : BaseSettingsController
 			}
 			else
 			{
-				AntiAlias = QualitySettings.antiAliasing;
+				AntiAlias = QualitySettings.antiAliasing == 0 ? 0 : Mathf.Log(QualitySettings.antiAliasing, 2);
 			}
 
 			if (PlayerPrefs.HasKey(KEY_PREFIX + UserSettings.Type.PlayerLogEnabled))
@@ -245,6 +245,11 @@ public class BigSettingsController : BaseSettingsController
 	{
 		base.OnEnable();
 
+		if (windowedWidth == 0)
+		{
+			windowedWidth = Screen.width;
+			windowedHeight = Screen.height;
+		}
 		FullscreenEnabled = UnityEngine.Screen.fullScreen;
 		// We don't want to react to user input, just poll
 		pollFullscreenEnabled = true;
@@ -386,13 +391,14 @@ public class BigSettingsController : BaseSettingsController
 				// Update UI toggle
 				FullscreenEnabledToggle.isOn = Screen.fullScreen;
 
-				Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+				if (Screen.fullScreen)
+					Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
 			}
 			StartCoroutine(PollFullscreen());
 		}
 	}
 
 	// FULLSCREEN CACHING
-	int windowedWidth = Screen.width;
-	int windowedHeight = Screen.height;
+	int windowedWidth;
+	int windowedHeight;
 }
