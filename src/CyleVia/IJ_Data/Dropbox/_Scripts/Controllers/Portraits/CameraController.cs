@@ -47,8 +47,8 @@ public class CameraController : MonoBehaviour {
     }
 
     private IEnumerator FocusCameraOnRoutine(Vector3 targetPosition, float duration, float zoom = -1) {
-        float endingSize = zoom;
         float startingSize = m_camera.orthographicSize;
+        float endingSize = zoom > 0f ? zoom : startingSize;
         float focusDurationRemaining = duration;
 
         Vector3 startingPos = m_camera.transform.position;
