@@ -156,7 +156,7 @@ public class PurchasePaidCurrencyPopupController : UIController
                 if (cellWidth < PreferredWidth)
                 {
                     Debug.LogFormat("Cannot fit preferred amount of columns {0} into renderer at preferred width {1}", currentCategory_.Columns, PreferredWidth);
-                    currentCategoryController_.Columns = Mathf.FloorToInt(gridWidth / PreferredWidth);
+                    currentCategoryController_.Columns = Mathf.Max(1, Mathf.FloorToInt(gridWidth / PreferredWidth));
                 }
 
                 // now calculate our width based on our column count
