@@ -159,7 +159,7 @@ public class ReferAFriendPopupController : UIController {
 				LoadingTextContainer.SetActive(false);
 			});
 		}
-		else if (item.Images.Count > 0)
+		else if (item != null && item.Images.Count > 0)
 		{
 			ItemImage.color = new Color(1f, 1f, 1f, 0f);
 			ItemImage.gameObject.SetActive(true);
@@ -176,7 +176,7 @@ public class ReferAFriendPopupController : UIController {
 		UnlockedContainer.SetActive(true);
 
 		string itemNameString = l10n("GUI_RAFUNLOCKED");
-		UnlockedText.SetText(itemNameString.Replace("%item%", item.Name));
+		UnlockedText.SetText(itemNameString.Replace("%item%", item != null ? item.Name : string.Empty));
 	}
 
 	private void Close()
