@@ -345,6 +345,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHostOnTheCovenBrandWithoutCovenIsOfferedClassicForTheParty()
+        {
+            IFriendService alice = StartAlice();
+            alice.CreateParty();
+            Run(() => alice.InParty && alice.IAmPartyHost);
+            GlobalServiceLocator.UserService.CurrentBrand = PermissionLevel.Coven;
+            UnityEngine.Object.FindObjectOfType<PartyViewController>().OnClickGameMode();
+            var popup = UnityEngine.Object.FindObjectOfType<PartyGameModeSelectPopupController>();
+
+            Assert.True(popup.SwitchToClassicPanel.activeSelf);
+            popup.HandleButtonSwitchToClassicClicked();
+            Assert.False(popup.SwitchToClassicPanel.activeSelf);
+        }
+
+        [Fact]
         public void TheHostGivesInvitePowerAndHostThenIsKicked()
         {
             (IFriendService alice, Remote bob) = PartyOfAliceAndBob();

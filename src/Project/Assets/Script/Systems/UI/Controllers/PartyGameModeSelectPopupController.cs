@@ -127,7 +127,7 @@ public class PartyGameModeSelectPopupController : UIController
             case PermissionLevel.Coven:
                 LabelPageTitle.colorGradientPreset = CovenFontGradient;
                 LabelPopupTitle.colorGradientPreset = CovenFontGradient;
-                SwitchToClassicPanel.SetActive(!ShouldShowMoreInfo());
+                SwitchToClassicPanel.SetActive(ShouldShowMoreInfo());
                 Tinter.UpdateTintColors(brand_, gameObject);
                 break;
             default:
