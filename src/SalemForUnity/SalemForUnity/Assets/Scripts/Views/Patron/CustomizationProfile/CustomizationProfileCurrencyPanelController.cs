@@ -42,13 +42,13 @@ public class CustomizationProfileCurrencyPanelController : UIController
         if (mpCount != info.CurrencyTotal[CurrencyType.MeritPoints])
         {
             mpCount = info.CurrencyTotal[CurrencyType.MeritPoints];
-            HandleOnCurrencyUpdated(CurrencyType.MeritPoints, mpCount);
+            SetCurrencyLabel(CurrencyType.MeritPoints, mpCount);
         }
 
         if (tpCount != info.CurrencyTotal[CurrencyType.TownPoints])
         {
             tpCount = info.CurrencyTotal[CurrencyType.TownPoints];
-            HandleOnCurrencyUpdated(CurrencyType.TownPoints, tpCount);
+            SetCurrencyLabel(CurrencyType.TownPoints, tpCount);
         }
     }
 
