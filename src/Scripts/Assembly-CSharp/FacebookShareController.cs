@@ -64,6 +64,7 @@ public class FacebookShareController : UIController {
         if (ShareWinTimer != null)
         {
             ShareWinTimer.ScheduleFor(SECONDS_REMAINING);
+            ShareWinTimer.OnCountdownComplete -= HandleOnShareWinCountdownComplete;
             ShareWinTimer.OnCountdownComplete += HandleOnShareWinCountdownComplete;
         }
     }
@@ -73,6 +74,7 @@ public class FacebookShareController : UIController {
         if (ShareAchievementTimer != null)
         {
             ShareAchievementTimer.ScheduleFor(SECONDS_REMAINING);
+            ShareAchievementTimer.OnCountdownComplete -= HandleOnShareAchievementCountdownComplete;
             ShareAchievementTimer.OnCountdownComplete += HandleOnShareAchievementCountdownComplete;
         }
     }
