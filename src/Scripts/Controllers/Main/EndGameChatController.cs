@@ -29,9 +29,13 @@ public class EndGameChatController : UIController
     {
         if (!string.IsNullOrEmpty(message.Trim()) && endGameData_ != null && endGameData_.PartyMemberList != null)
         {
-            var playerName = endGameData_.PartyMemberList.Find(p => p.Position == position).OriginalName;
-            chatController.AddUserMessage(playerName, message.Trim(), EndGameChatStyle.User);
-            PlaySound("Sound/Common/ChatboxSound");
+            EndGamePartyMemberInfo matchedPlayer = endGameData_.PartyMemberList.Find(p => p.Position == position);
+            if (matchedPlayer != null)
+            {
+                var playerName = matchedPlayer.OriginalName;
+                chatController.AddUserMessage(playerName, message.Trim(), EndGameChatStyle.User);
+                PlaySound("Sound/Common/ChatboxSound");
+            }
         }
     }
 
