@@ -39,6 +39,9 @@ public class WaterWheelController : UIController {
     var restOfRoles = new Role[roleLotInfo_.Keys.Count];
     roleLotInfo_.Keys.CopyTo(restOfRoles, 0);
     var count = restOfRoles.Length;
+    if (count == 0) {
+      return;
+    }
 
     var i = 0;
     foreach (var roleSlot in OtherRoleSlots) {
