@@ -40,8 +40,8 @@ public class WaterWheelRoleController : MonoBehaviour {
     var minY = m_viewportWorldCorners[0].y;
     var totalDistance = (maxY - minY) / 2;
     var itemCenter = (m_roleWorldCorners[0].y + m_roleWorldCorners[1].y) / 2;
-    var itemAbsoluteDistance = totalDistance - minY;
-    var totalItemDistance = totalDistance - itemAbsoluteDistance;
+    var itemAbsoluteDistance = totalDistance + minY;
+    var totalItemDistance = itemAbsoluteDistance - minY;
     var itemItemDistance = (itemCenter - itemAbsoluteDistance);
 
     var posX = -xOffsetFromMidpoint - POS_X_AT_MIDDLE * Mathf.Cos((itemItemDistance / totalItemDistance) * 1.5707964f);
