@@ -82,6 +82,7 @@ public class AssetService : IAssetService
         }
 
         string remoteInfoHash = null;
+        string remoteInfoText = null;
         string localInfoHash = null;
         string localManifestInfoFile = Path.Combine(platformConfig_.AssetCacheDirectory, MANIFEST_INFO_FILE);
         string localManifestInfoURL = "file://" + platformConfig_.AssetCacheDirectory.TrimEnd(Path.PathSeparator) + "/" + MANIFEST_INFO_FILE;
@@ -113,7 +114,7 @@ public class AssetService : IAssetService
         {
             if (!string.IsNullOrEmpty(text))
             {
-                SaveFile(localManifestInfoFile, Encoding.UTF8.GetBytes(text));
+                remoteInfoText = text;
                 ManifestInfo info = JsonUtility.FromJson<ManifestInfo>(text);
                 remoteInfoHash = info.hash;
                 Logger.LogFormat("Remote {0} Loaded from <b>{1}</b>. Hash = <b>{2}</b>.", MANIFEST_INFO_FILE, remoteManifestInfoURL, remoteInfoHash);
@@ -126,7 +127,14 @@ public class AssetService : IAssetService
 
         if (string.IsNullOrEmpty(remoteInfoHash) || string.IsNullOrEmpty(localInfoHash) || localInfoHash != remoteInfoHash)
         {
-            yield return DownloadFile(remoteManifestURL, localManifestFile);
+            yield return LoadFile(remoteManifestURL, new DownloadHandlerBuffer(), BytesProcessor, (data) =>
+            {
+                SaveFile(localManifestFile, data);
+                if (!string.IsNullOrEmpty(remoteInfoText))
+                {
+                    SaveFile(localManifestInfoFile, Encoding.UTF8.GetBytes(remoteInfoText));
+                }
+            });
             Logger.LogFormat("Manifest download required. Downloaded <b>{0}</b>", remoteManifestURL);
         }
 
@@ -461,6 +469,13 @@ public class AssetService : IAssetService
     public override void PurgeTextureCache()
     {
         textureCache_.Clear();
+        foreach (var pending in textureQueue_)
+        {
+            foreach (Promise<Texture2D> p in pending.Value)
+            {
+                p.Reject(new Exception(string.Format("Texture cache purged while loading {0}", pending.Key)));
+            }
+        }
         textureQueue_.Clear();
     }
 
@@ -496,7 +511,7 @@ public class AssetService : IAssetService
 
     protected IEnumerator GetFile<TType>(string filename, Promise<TType> promise, DownloadHandler handler, Func<DownloadHandler, TType> processor)
     {
-        string webUrl = profile_.AssetURL + filename;
+        string webUrl = assetRoot_ + filename;
         string absolutePath = Path.Combine(platformConfig_.AssetCacheDirectory, filename);
         string localUrl = "file://" + platformConfig_.AssetCacheDirectory.TrimEnd(new char[] { '/', '\\' }) + "/" + filename;
 
