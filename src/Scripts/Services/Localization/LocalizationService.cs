@@ -220,8 +220,11 @@ public class LocalizationService : ILocalizationService
         PlayerPrefs.SetInt(KEY_PREFIX + UserSettings.Type.QueueLanguage.ToString(), languageId);
 
         
-        charactersAllowedLocalizedUCase_ = languageResults.UCaseCharactersAllowed;
-        charactersAllowedLocalized_ = languageResults.CharactersAllowed;
+        if (languageResults != null)
+        {
+            charactersAllowedLocalizedUCase_ = languageResults.UCaseCharactersAllowed;
+            charactersAllowedLocalized_ = languageResults.CharactersAllowed;
+        }
     }
 
     public override string GetCurrentUILanguageCode()
