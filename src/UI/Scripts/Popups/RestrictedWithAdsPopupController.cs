@@ -213,7 +213,7 @@ public class RestrictedWithAdsPopupController : UIController
             }
 
             AdButtonLoadingCircle.SetActive(false);
-            if ( isReady )
+            if ( isReady && m_controller != null )
             {
                 m_controller.ad = Monetization.GetPlacementContent( placementId ) as ShowAdPlacementContent;
                 if ( m_controller.ad != null )
