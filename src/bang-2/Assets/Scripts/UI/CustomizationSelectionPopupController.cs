@@ -479,7 +479,7 @@ public class CustomizationSelectionPopupController : UIController
 		{
 			filteredData_ = unfiltered.FindAll(data =>
 			{
-				int index = data.Name.IndexOf(filterText_, StringComparison.CurrentCultureIgnoreCase);
+				int index = string.IsNullOrEmpty(data.Name) ? -1 : data.Name.IndexOf(filterText_, StringComparison.CurrentCultureIgnoreCase);
 				return string.IsNullOrEmpty(data.Name) || (index >= 0);
 			});
 		}
