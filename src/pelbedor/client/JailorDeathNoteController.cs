@@ -10,7 +10,7 @@ public class JailorDeathNoteController : BaseDeathNoteController
         set {
             text_ = value;
             int index = -1;
-            int.TryParse (value, out index);
+            if (!int.TryParse (value, out index)) index = -1;
             if (index >= 0 && index < ReasonToggles.Length) {
                 for ( int i = 0; i < ReasonToggles.Length; ++i ) {
                     ReasonToggles [i].isOn = (index == i);
