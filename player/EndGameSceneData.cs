@@ -2,7 +2,7 @@
 // panel holds the party member list and its stats panel the stats; the chat box holds the end-game
 // chat listener; the merit points earned label its quick ping; the scene the skins of the character
 // and pet, and the Facebook share, whose popups are prefabs.
-using UI.ZooEndGame;
+using UI.EndGame;
 using UnityEngine;
 
 static class EndGameSceneData

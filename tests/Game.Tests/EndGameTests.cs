@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UI.ZooEndGame;
+using UI.EndGame;
 using Xunit;
 using Listener = GameServer::GameServer.Listener;
 using ServerLobby = GameServer::GameServer.Lobby;

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using UI.ZooEndGame;
+using UI.EndGame;
 
 public class BaseEndGameSceneController : UIController
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace UI.ZooEndGame
+namespace UI.EndGame
 {
     public class EndGameDetailsPanelController : UIController
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 
-namespace UI.ZooEndGame
+namespace UI.EndGame
 {
     public class BigEndGameSceneController : BaseEndGameSceneController
     {
