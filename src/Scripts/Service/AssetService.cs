@@ -127,9 +127,8 @@ public class AssetService : IAssetService
 
         if (string.IsNullOrEmpty(remoteInfoHash) || string.IsNullOrEmpty(localInfoHash) || localInfoHash != remoteInfoHash)
         {
-            yield return LoadFile(remoteManifestURL, new DownloadHandlerBuffer(), BytesProcessor, (data) =>
+            yield return DownloadFile(remoteManifestURL, localManifestFile, () =>
             {
-                SaveFile(localManifestFile, data);
                 if (!string.IsNullOrEmpty(remoteInfoText))
                 {
                     SaveFile(localManifestInfoFile, Encoding.UTF8.GetBytes(remoteInfoText));
@@ -595,11 +594,15 @@ public class AssetService : IAssetService
         yield return LoadFile(fileUrl, new DownloadHandlerBuffer(), TextProcessor, callback);
     }
 
-    protected IEnumerator DownloadFile(string remoteURL, string localFilename)
+    protected IEnumerator DownloadFile(string remoteURL, string localFilename, Action onSaved = null)
     {
         yield return LoadFile(remoteURL, new DownloadHandlerBuffer(), BytesProcessor, (data) =>
         {
             SaveFile(localFilename, data);
+            if (onSaved != null)
+            {
+                onSaved();
+            }
         });
     }
 
