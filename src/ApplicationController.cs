@@ -424,7 +424,6 @@ public class ApplicationController : UIController
             {
                 GlobalServiceLocator.LocalizationService.LocalizeXML(doc);
             }
-            service.Load(doc);
 
             // Verify Secure XML.
             if (Profile.SecureXMLEnabled && secure)
@@ -447,6 +446,7 @@ public class ApplicationController : UIController
                 }
             }
 
+            service.Load(doc);
             Debug.LogFormat("[ApplicationController] Service Initialized: <b>{0}</b>", filename);
             return Promise.Resolved();
         })

@@ -9,12 +9,12 @@ namespace Game.Tests
     {
         /// The program started anew as the player starts it, its saved settings kept: the engine, the services
         /// and the application context of the last start are dropped first.
-        public static void Boot(string port, string locator = "StandardServiceLocator", string scene = "Loading")
+        public static void Boot(string port, string locator = "StandardServiceLocator", string scene = "Loading", string profile = "LocalProfile")
         {
             Engine.Reset();
             GlobalServiceLocator.Destroy();
             ApplicationController.ApplicationContext = null;
-            Player::Program.Boot(locator, "LocalProfile", port, scene);
+            Player::Program.Boot(locator, profile, port, scene);
         }
 
         /// Runs frames until the condition holds (true) or the seconds run out (false); eachFrame runs

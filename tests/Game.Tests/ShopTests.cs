@@ -193,6 +193,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheDailyPotionMovesOnWhenItsAwardPanelHasNoLabel()
+        {
+            LogIn("Unlabelled");
+            var view = ShowView<CauldronViewController>(BaseHomeSceneController.View.Cauldron);
+            Func<TMPro.TextMeshProUGUI> label = () => view.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).FirstOrDefault(t => t.transform.parent.name == "MPAwardPanel");
+            Run(() => label() != null);
+            UnityEngine.Object.DestroyImmediate(label());
+            ClickCauldron(view, "Balloon");
+            Run(() => view.GetComponentsInChildren<Transform>().Any(t => t.name == "PotionSpecializationBalloonPanel"));
+        }
+
+        [Fact]
         public void TheDailyPotionWaitsForTheCooldown()
         {
             LogIn("Eager");

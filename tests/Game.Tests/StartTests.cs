@@ -23,6 +23,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GameRulesWhoseSignatureFailsAreNotLoaded()
+        {
+            string rules = Path.Combine(Application.streamingAssetsPath, "res", "WebAssets", "XMLData", "GameRules.xml");
+            string profile = Path.Combine(Resources.RootPath, "SecureProfile.json");
+            string shipped = File.ReadAllText(rules);
+            File.WriteAllText(profile, File.ReadAllText(Path.Combine(Resources.RootPath, "LocalProfile.json")).Replace("\"SecureXMLEnabled\": false", "\"SecureXMLEnabled\": true"));
+            File.WriteAllText(rules, shipped.Replace("<GameRules>", "<GameRules hash=\"AAAA\">"));
+            try
+            {
+                Frames.Boot(null, profile: "SecureProfile");
+                Assert.True(Frames.Run(() => UnityEngine.Object.FindObjectOfType<DialogController>() != null));
+                Assert.Empty(GlobalServiceLocator.GameRulesService.GetGameRules().GameModes);
+            }
+            finally
+            {
+                File.WriteAllText(rules, shipped);
+                File.Delete(profile);
+            }
+        }
+
+        [Fact]
         public void APreloadThatFailsShowsTheErrorDialogAndOkReloads()
         {
             string pets = Path.Combine(Application.streamingAssetsPath, "res", "WebAssets", "XMLData", "Pets.xml");

@@ -368,8 +368,8 @@ public class DailyFreePotionState : BaseCauldronState
 		if (mpAwardLabelTMP != null)
 		{
 			mpAwardLabelTMP.SetText(awardPhrase);
-			m_controller.StartCoroutine(PopInAndOutMPAward());
 		}
+		m_controller.StartCoroutine(PopInAndOutMPAward());
 	}
 
 	private void PlayWitchSummoningFirstDayAnimation()
